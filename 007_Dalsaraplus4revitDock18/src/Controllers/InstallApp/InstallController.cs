@@ -1,0 +1,9 @@
+namespace Dalsara.plus4revitDock18.Controllers.InstallApp {
+
+    public class InstallController {
+
+        public InstallController() {
+        }
+    }
+
+}

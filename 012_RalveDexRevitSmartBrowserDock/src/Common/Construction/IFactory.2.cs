@@ -1,0 +1,10 @@
+namespace RalveDex.Revit.SmartBrowserDock.Common.Construction
+{
+    public interface IFactory<T, THelper>
+    {
+        /// <summary>
+        /// Builds a T from the given helper.
+        /// </summary>
+        T Construct(THelper helper);
+    }
+}

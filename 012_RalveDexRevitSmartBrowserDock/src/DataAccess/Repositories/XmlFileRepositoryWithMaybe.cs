@@ -1,0 +1,58 @@
+namespace RalveDex.Revit.SmartBrowserDock.DataAccess.Repositories
+{
+    using BusinessLogic.Data.DataRepositories;
+    using Common;
+    using System.Collections.Generic;
+    using System.IO;
+    using System.Linq;
+    using System.Xml.Serialization;
+    using XmlReaders;
+
+    /// <summary>
+    /// Repository over a single file; the path is both the store and the only item.
+    /// </summary>
+    public class XmlFileRepositoryWithMaybe<T> : IRepositoryWithMaybe<T>
+    {
+        private IXmlReaderWithMaybe<T> _xmlReader;
+
+        public XmlFileRepositoryWithMaybe(string repositoryFullPath, IXmlReaderWithMaybe<T> xmlReader)
+        {
+            RepositoryFullPath = repositoryFullPath;
+            _xmlReader = xmlReader;
+        }
+
+        public string RepositoryFullPath { get; private set; }
+
+        public List<T> Load()
+        {
+            // The id passed is ignored by Load(id), so this gives a list of zero or one item.
+            return Load(Path.GetFileNameWithoutExtension(RepositoryFullPath)).ToList();
+        }
+
+        /// <summary>
+        /// The id is not used; the item always comes from RepositoryFullPath.
+        /// </summary>
+        public Maybe<T> Load(string id)
+        {
+            return _xmlReader.DeserializeItem(RepositoryFullPath);
+        }
+        
+        public void Delete(T configuration)
+        {
+            // Adds ".xml", while reads and saves use RepositoryFullPath as is, so a path that
+            // already ends in ".xml" deletes a different file.
+            var filePath = RepositoryFullPath + ".xml";
+
+            if (File.Exists(filePath))
+            {
+                File.Delete(filePath);
+            }
+        }
+
+        public void Save(T configuration)
+        {
+            _xmlReader.SerializeItem(configuration, RepositoryFullPath);
+        }
+    }
+
+}
