@@ -4,11 +4,9 @@ using System.Linq;
 using Autodesk.Revit.DB;
 using RalveDex.Common.ValueProviders.Implementations.Parameters;
 using RalveDex.Common.ValueProviders.Interfaces;
-using RalveDex.ElementUtils.FamilyUtils;
 using RalveDex.Repository.Data.Factory.Interfaces;
 using RalveDex.Revit.UnitUtilities;
 using RalveDex.Utilities;
-using RalveDex.Utilities.EnumUtils;
 
 namespace RalveDex.Common.ValueProviders.Implementations.ElementsParametersProvider
 {

@@ -1,7 +1,6 @@
-namespace RalveDex.Revit.SmartBrowserDock.DataAccess.XmlReaders
+namespace RalveDex.Repository.Data.Xml.Implemantations
 {
-    using BusinessLogic.Data.DataRepositories;
-    using Common;
+    using Interfaces;
     using System.IO;
     using System.Xml;
     using System.Xml.Serialization;
@@ -40,7 +39,7 @@ namespace RalveDex.Revit.SmartBrowserDock.DataAccess.XmlReaders
 
             return item;
         }
-        public void SerializeItem(T item)
+        public bool SerializeItem(T item)
         {
             var filePath = XmlFilePath;
 
@@ -50,13 +49,14 @@ namespace RalveDex.Revit.SmartBrowserDock.DataAccess.XmlReaders
 
             try
             {
-                // FileMode.Create overwrites the whole file, and errors are silently dropped.
+                // FileMode.Create overwrites the whole file; an error gives false.
                 using (var fileStream = new FileStream(filePath, System.IO.FileMode.Create))
                 {
                     serializer.Serialize(fileStream, item);
                 }
+                return true;
             }
-            catch { }
+            catch { return false; }
         }
 
         private void CreateDirectoryIfNotExist(string fullPath)

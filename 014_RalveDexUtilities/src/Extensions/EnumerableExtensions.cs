@@ -1,4 +1,4 @@
-namespace RalveDex.Revit.SmartBrowserDock.Common.Extensions
+namespace RalveDex.Utilities.Extensions
 {
     using System;
     using System.Collections.Generic;

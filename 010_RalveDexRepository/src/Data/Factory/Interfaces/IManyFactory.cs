@@ -1,4 +1,4 @@
-namespace RalveDex.Revit.SmartBrowserDock.Common.Construction
+namespace RalveDex.Repository.Data.Factory.Interfaces
 {
     using System.Collections.Generic;
 

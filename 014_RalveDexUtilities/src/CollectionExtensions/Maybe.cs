@@ -1,6 +1,6 @@
-namespace RalveDex.Revit.SmartBrowserDock.Common
+namespace RalveDex.CollectionExtensions
 {
-    using Extensions;
+    using RalveDex.Utilities.Extensions;
     using System;
     using System.Collections;
     using System.Collections.Generic;

@@ -1,7 +1,7 @@
-namespace RalveDex.Revit.SmartBrowserDock.DataAccess.XmlReaders
+namespace RalveDex.Repository.Data.Xml.Interfaces
 {
     using System.Collections.Generic;
-    using Common;
+    using RalveDex.CollectionExtensions;
 
     /// <summary>
     /// The path is given on each call, so one reader can serve many files.
@@ -19,6 +19,6 @@ namespace RalveDex.Revit.SmartBrowserDock.DataAccess.XmlReaders
     public interface IXmlReader<T>
     {
         T DeserializeItem();
-        void SerializeItem(T item);
+        bool SerializeItem(T item);
     }
 }

@@ -1,0 +1,7 @@
+namespace RalveDex.Common.ValueProviders.Interfaces
+{
+	public interface IProvider<out T>
+	{
+		T Provide();
+	}
+}
