@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 
 namespace RalveDex.Geometry
 {
-    public static class CurveUtils
+    public static partial class CurveUtils
     {
         public static XYZ GetEndPoint(Curve curve, int index) => curve.GetEndPoint(index);
     }

@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 
 namespace RalveDex.Geometry
 {
-    public class LineUtils
+    public partial class LineUtils
     {
         /// <summary>
         /// Lines are equal when their start points and their end points coincide, in that order.

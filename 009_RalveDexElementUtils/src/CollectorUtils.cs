@@ -5,7 +5,7 @@ using Autodesk.Revit.DB;
 
 namespace RalveDex.ElementUtils
 {
-    public class CollectorUtils
+    public partial class CollectorUtils
     {
         /// <summary>
         /// Every element of the project that is of the given class; an empty list for a null project.

@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 
 namespace RalveDex.ElementUtils
 {
-    public static class ParameterUtils
+    public static partial class ParameterUtils
     {
         /// <summary>
         /// The element's built-in parameter, or null for a null element or a missing parameter.

@@ -4,7 +4,7 @@ using Autodesk.Revit.DB;
 
 namespace RalveDex.Utilities
 {
-    public static class CollectionEnumerableExtensions
+    public static partial class CollectionEnumerableExtensions
     {
         /// <summary>
         /// Keeps the first item of each key, in the source order.

@@ -5,7 +5,7 @@ namespace RalveDex.Utilities
     /// <summary>
     /// Compares lengths in internal units within a fixed tolerance.
     /// </summary>
-    public static class DoubleUtilities
+    public static partial class DoubleUtilities
     {
         public const double Tolerance = 1e-6;
 

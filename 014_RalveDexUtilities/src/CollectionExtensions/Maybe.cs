@@ -9,7 +9,7 @@ namespace RalveDex.CollectionExtensions
     /// Holds zero or one value as a list, so it can be enumerated and a missing value costs no null
     /// checks.
     /// </summary>
-    public class Maybe<T> :IEnumerable<T>
+    public partial class Maybe<T> :IEnumerable<T>
     {
         private IList<T> _item;
 

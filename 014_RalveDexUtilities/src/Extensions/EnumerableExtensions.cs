@@ -3,7 +3,7 @@ namespace RalveDex.Utilities.Extensions
     using System;
     using System.Collections.Generic;
 
-    public static class EnumerableExtensions
+    public static partial class EnumerableExtensions
     {
         /// <summary>
         /// Runs the action on each item at once and in order; an exception from the action stops

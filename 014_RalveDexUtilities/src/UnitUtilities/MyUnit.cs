@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 
 namespace RalveDex.Revit.UnitUtilities
 {
-    public static class MyUnit
+    public static partial class MyUnit
     {
         /// <summary>
         /// A unit type is usable for display units when it is neither undefined nor custom.

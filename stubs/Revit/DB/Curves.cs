@@ -5,9 +5,9 @@ using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
-    public abstract class GeometryObject { }
+    public abstract partial class GeometryObject { }
 
-    public abstract class Curve : GeometryObject
+    public abstract partial class Curve : GeometryObject
     {
         public bool IsBound { get; protected set; } = true;
         public abstract XYZ GetEndPoint(int index);
@@ -21,7 +21,7 @@ namespace Autodesk.Revit.DB
         public double GetEndParameter(int index) => index == 0 ? 0 : Length;
     }
 
-    public class Line : Curve
+    public partial class Line : Curve
     {
         readonly XYZ _start, _end;
 
@@ -59,7 +59,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class CurveArray : IEnumerable
+    public partial class CurveArray : IEnumerable
     {
         readonly List<Curve> _curves = new List<Curve>();
         public int Size => _curves.Count;
@@ -70,7 +70,7 @@ namespace Autodesk.Revit.DB
         public IEnumerator GetEnumerator() => _curves.GetEnumerator();
     }
 
-    public class Transform
+    public partial class Transform
     {
         public XYZ Origin { get; set; } = XYZ.Zero;
         public XYZ BasisX { get; set; } = XYZ.BasisX;

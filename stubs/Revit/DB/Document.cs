@@ -6,7 +6,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class Document
+    public partial class Document
     {
         readonly Dictionary<int, Element> _elements = new Dictionary<int, Element>();
         int _nextId = 1000;
@@ -57,7 +57,7 @@ namespace Autodesk.Revit.DB
 
     public enum TransactionStatus { Uninitialized, Started, RolledBack, Committed, Pending, Error, Proceed }
 
-    public class Transaction : IDisposable
+    public partial class Transaction : IDisposable
     {
         readonly Document _doc;
         internal readonly List<int> Created = new List<int>();
@@ -100,7 +100,7 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public class FilteredElementCollector : IEnumerable<Element>
+    public partial class FilteredElementCollector : IEnumerable<Element>
     {
         IEnumerable<Element> _items;
 
@@ -127,7 +127,7 @@ namespace Autodesk.Revit.Creation
 {
     using Autodesk.Revit.DB;
 
-    public class Document
+    public partial class Document
     {
         readonly DB.Document _doc;
         internal Document(DB.Document doc) { _doc = doc; }
@@ -142,29 +142,29 @@ namespace Autodesk.Revit.Creation
 
 namespace Autodesk.Revit.Exceptions
 {
-    public class ApplicationException : System.Exception
+    public partial class ApplicationException : System.Exception
     {
         public ApplicationException() { }
         public ApplicationException(string message) : base(message) { }
     }
 
-    public class ArgumentException : System.ArgumentException
+    public partial class ArgumentException : System.ArgumentException
     {
         public ArgumentException() { }
         public ArgumentException(string message) : base(message) { }
     }
 
-    public class ArgumentsInconsistentException : ArgumentException
+    public partial class ArgumentsInconsistentException : ArgumentException
     {
         public ArgumentsInconsistentException(string message) : base(message) { }
     }
 
-    public class InvalidOperationException : System.InvalidOperationException
+    public partial class InvalidOperationException : System.InvalidOperationException
     {
         public InvalidOperationException(string message) : base(message) { }
     }
 
-    public class ModificationOutsideTransactionException : InvalidOperationException
+    public partial class ModificationOutsideTransactionException : InvalidOperationException
     {
         public ModificationOutsideTransactionException() : base("Attempt to modify the model outside of transaction.") { }
     }

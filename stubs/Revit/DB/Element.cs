@@ -5,7 +5,7 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public class ElementId : IComparable<ElementId>
+    public partial class ElementId : IComparable<ElementId>
     {
         public ElementId(int id) { IntegerValue = id; }
         public ElementId(BuiltInCategory category) : this((int)category) { }
@@ -20,14 +20,14 @@ namespace Autodesk.Revit.DB
         public static bool operator !=(ElementId a, ElementId b) => !(a == b);
     }
 
-    public class Category
+    public partial class Category
     {
         public Category(BuiltInCategory category, string name) { Id = new ElementId(category); Name = name; }
         public ElementId Id { get; }
         public string Name { get; set; }
     }
 
-    public class Element
+    public partial class Element
     {
         readonly List<Parameter> _parameters = new List<Parameter>();
 
@@ -65,44 +65,44 @@ namespace Autodesk.Revit.DB
         public IList<Parameter> GetParameters(string name) => _parameters.Where(p => p.Definition.Name == name).ToList();
     }
 
-    public class ElementType : Element
+    public partial class ElementType : Element
     {
         public string FamilyName { get; set; } = "";
     }
 
-    public abstract class Location { }
+    public abstract partial class Location { }
 
-    public class LocationPoint : Location
+    public partial class LocationPoint : Location
     {
         public XYZ Point { get; set; }
         public double Rotation { get; set; }
     }
 
-    public class LocationCurve : Location
+    public partial class LocationCurve : Location
     {
         public Curve Curve { get; set; }
     }
 
-    public class Family : Element
+    public partial class Family : Element
     {
         public Category FamilyCategory { get; set; }
         public bool IsEditable { get; set; } = true;
     }
 
-    public class FamilySymbol : ElementType
+    public partial class FamilySymbol : ElementType
     {
         public Family Family { get; set; }
         public bool IsActive { get; set; }
         public void Activate() { IsActive = true; }
     }
 
-    public class Instance : Element
+    public partial class Instance : Element
     {
         public Transform Transform { get; set; } = Transform.Identity;
         public Transform GetTransform() => Transform;
     }
 
-    public class FamilyInstance : Instance
+    public partial class FamilyInstance : Instance
     {
         public FamilySymbol Symbol { get; set; }
         public override ElementId GetTypeId() => Symbol?.Id ?? TypeId;
@@ -111,16 +111,16 @@ namespace Autodesk.Revit.DB
         public Element Host { get; set; }
     }
 
-    public class Level : Element
+    public partial class Level : Element
     {
         public double Elevation { get; set; }
     }
 
-    public class View : Element
+    public partial class View : Element
     {
     }
 
-    public class ReferencePlane : Element
+    public partial class ReferencePlane : Element
     {
         public XYZ BubbleEnd { get; set; }
         public XYZ FreeEnd { get; set; }
@@ -129,16 +129,16 @@ namespace Autodesk.Revit.DB
         public XYZ Normal => Direction.CrossProduct(CutVector).Normalize();
     }
 
-    public class HostObjAttributes : ElementType { }
+    public partial class HostObjAttributes : ElementType { }
 
-    public class WallType : HostObjAttributes
+    public partial class WallType : HostObjAttributes
     {
         public double Width { get; set; }
     }
 
-    public class HostObject : Element { }
+    public partial class HostObject : Element { }
 
-    public class Wall : HostObject
+    public partial class Wall : HostObject
     {
         public bool Flipped { get; private set; }
         public XYZ Orientation

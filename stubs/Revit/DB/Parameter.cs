@@ -8,7 +8,7 @@ namespace Autodesk.Revit.DB
 {
     public enum StorageType { None, Integer, Double, String, ElementId }
 
-    public abstract class Definition
+    public abstract partial class Definition
     {
         protected Definition(string name, ParameterType parameterType)
         {
@@ -27,7 +27,7 @@ namespace Autodesk.Revit.DB
         public BuiltInParameterGroup ParameterGroup { get; set; } = BuiltInParameterGroup.INVALID;
     }
 
-    public class InternalDefinition : Definition
+    public partial class InternalDefinition : Definition
     {
         public InternalDefinition(string name, BuiltInParameter builtInParameter, ParameterType parameterType)
             : base(name, parameterType) { BuiltInParameter = builtInParameter; }
@@ -35,13 +35,13 @@ namespace Autodesk.Revit.DB
         public BuiltInParameter BuiltInParameter { get; }
     }
 
-    public class ExternalDefinition : Definition
+    public partial class ExternalDefinition : Definition
     {
         public ExternalDefinition(string name, Guid guid, ParameterType parameterType) : base(name, parameterType) { GUID = guid; }
         public Guid GUID { get; }
     }
 
-    public class Parameter
+    public partial class Parameter
     {
         object _value;
 
@@ -107,7 +107,7 @@ namespace Autodesk.Revit.DB
         public bool Set(ElementId value) => StorageType == StorageType.ElementId && SetValue(value);
     }
 
-    public class ParameterSet : IEnumerable
+    public partial class ParameterSet : IEnumerable
     {
         readonly List<Parameter> _items;
         internal ParameterSet(List<Parameter> items) { _items = new List<Parameter>(items); }
