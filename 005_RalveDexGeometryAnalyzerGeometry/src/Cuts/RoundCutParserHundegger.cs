@@ -47,10 +47,9 @@ namespace RalveDex.GeometryAnalyzer.GeometryParsers.Cuts
                                 {
                                     cutEdgesOnThisFace = CurveUtils.GetContiguosCurves(outerEdges);
                                     // A rectangular opening whose edges do not form one contiguous
-                                    // rectangle returns null, not an empty list, so callers can
-                                    // see null here.
+                                    // rectangle gives no operation.
                                     if (CollectionUtils.IsNullOrEmptyIList(cutEdgesOnThisFace) || !CurveUtils.IsRectangular(cutEdgesOnThisFace))
-                                        return null;
+                                        return new List<ICut>();
                                 }
 
 

@@ -1,0 +1,8 @@
+namespace RalveDex.Common.CoordinationUtils
+{
+    public enum VectorDirection
+    {
+        Horizontal,
+        Vertical,
+    }
+}

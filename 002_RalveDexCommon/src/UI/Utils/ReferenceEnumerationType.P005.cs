@@ -1,0 +1,8 @@
+namespace RalveDex.Common.UI.Utils
+{
+    public enum ReferenceEnumerationType
+    {
+        BottomEdge,
+        TopEdge,
+    }
+}

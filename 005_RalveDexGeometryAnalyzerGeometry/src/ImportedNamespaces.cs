@@ -1,0 +1,3 @@
+// Namespaces the sources import but take no type from; declaring them lets those imports resolve.
+namespace RalveDex.GeometryAnalyzer.GeometryParsers.Casts.Interfaces { }
+namespace RalveDex.Repository.ConnectionsRepository.Model { }
