@@ -82,16 +82,17 @@ namespace RalveDex.Geometry
     {
         /// <summary>
         /// The point where the curve's line crosses the plane; with infinity false only within the
-        /// curve's ends. Null when it runs parallel to the plane or misses it.
+        /// ends of a bound curve. Null when it runs parallel to the plane or misses it.
         /// </summary>
         public static XYZ CurvePlaneIntersection(Curve curve, Plane plane, bool infinity)
         {
-            var a = curve.GetEndPoint(0);
-            var d = curve.GetEndPoint(1) - a;
+            var unbound = curve is Line line && !line.IsBound;
+            var a = unbound ? ((Line)curve).Origin : curve.GetEndPoint(0);
+            var d = unbound ? ((Line)curve).Direction : curve.GetEndPoint(1) - a;
             var den = plane.Normal.DotProduct(d);
             if (Math.Abs(den) < 1e-12) return null;
             var s = plane.Normal.DotProduct(plane.Origin - a) / den;
-            if (!infinity && (s < -1e-9 || s > 1 + 1e-9)) return null;
+            if (!infinity && !unbound && (s < -1e-9 || s > 1 + 1e-9)) return null;
             return a + d * s;
         }
 
