@@ -13,7 +13,7 @@ using RalveDex.Utilities.AppDomainUtils;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 
-namespace RalveDex.Revit.SmartBrowser
+namespace RalveDex.Revit.SmartBrowser.ParameterUtils
 {
     /// <summary>
     /// Reads family files into the XML catalogue at _XML and keeps it in step with the files on
@@ -199,7 +199,7 @@ namespace RalveDex.Revit.SmartBrowser
                     checkXmlInformation = false;
                 }
                 // Attached for the whole batch and detached after the loop.
-                UIApp.DialogBoxShowing += new EventHandler<DialogBoxShowingEventArgs>(DialogWindowsManager.Application_DialogBoxShowing);
+                UIApp.DialogBoxShowing += new EventHandler<DialogBoxShowingEventArgs>(UpdateFamilyManager.Application_DialogBoxShowing);
                 //If the Xml Information is missing in the Xml document
                 if (checkXmlInformation)
                 {
@@ -338,7 +338,7 @@ namespace RalveDex.Revit.SmartBrowser
                 }
                 // A new delegate for the same static method compares equal to the one added, so
                 // this detaches the handler attached before the loop.
-                UIApp.DialogBoxShowing -= new EventHandler<DialogBoxShowingEventArgs>(DialogWindowsManager.Application_DialogBoxShowing);
+                UIApp.DialogBoxShowing -= new EventHandler<DialogBoxShowingEventArgs>(UpdateFamilyManager.Application_DialogBoxShowing);
                 // Saves only when something was added after the last successful intermediate save.
                 if (needToSave && families != null && families.OFamily != null && families.OFamily.Count > 0)
                 {
@@ -404,7 +404,7 @@ namespace RalveDex.Revit.SmartBrowser
                         }
                         families.XmlInformation = xMLInformation;
                     }
-                    UIApp.DialogBoxShowing += new EventHandler<DialogBoxShowingEventArgs>(DialogWindowsManager.Application_DialogBoxShowing);
+                    UIApp.DialogBoxShowing += new EventHandler<DialogBoxShowingEventArgs>(UpdateFamilyManager.Application_DialogBoxShowing);
                     Int32 count = families.OFamily.Count;
                     Int32 successFamCount = 0;
                     FamilyUtility existingFamilyFind = InitializeFamilyUtility(count);
@@ -477,7 +477,7 @@ namespace RalveDex.Revit.SmartBrowser
                             {
                                 MessageBox.Show(String.Format(Ac.Mui.Localization.GetString("messageRemovedElementsFromLibrary"), removedFamiliesCount.ToString(), count.ToString()), ConfigAppDomain.GetComponentDisplayName(), MessageBoxButtons.OK, MessageBoxIcon.Information);
                             }
-                            UIApp.DialogBoxShowing -= new EventHandler<DialogBoxShowingEventArgs>(DialogWindowsManager.Application_DialogBoxShowing);
+                            UIApp.DialogBoxShowing -= new EventHandler<DialogBoxShowingEventArgs>(UpdateFamilyManager.Application_DialogBoxShowing);
                             return true;
                         }
                         // The update loop must index the shortened list.
@@ -637,7 +637,7 @@ namespace RalveDex.Revit.SmartBrowser
                             }
                         }
                     }
-                    UIApp.DialogBoxShowing -= new EventHandler<DialogBoxShowingEventArgs>(DialogWindowsManager.Application_DialogBoxShowing);
+                    UIApp.DialogBoxShowing -= new EventHandler<DialogBoxShowingEventArgs>(UpdateFamilyManager.Application_DialogBoxShowing);
                     // Skipped after Cancel at the permission question or when no entry changed.
                     if (!needExit & needToSave && families != null && families.OFamily != null && families.OFamily.Count > 0)
                     {

@@ -920,7 +920,7 @@ namespace RalveDex.Revit.SmartBrowser.CommonFunctions
 				catSet.Insert(categories[BuiltInCategory.OST_ProjectInformation]);
 				sharedParametersToCreate[tmpSPName] = new RalveDex.Revit.Extentions.Utilities.SharedParameters.Definition(tmpSPName, parameterType, catSet, BuiltInParameterGroup.PG_IDENTITY_DATA, true, false);
 				RalveDex.Revit.Extentions.Utilities.SharedParameters.CreateSharedParametersNew(document, GlobalConstants.File_temporarySharedParametersFile, CurrentComponent.Component.DisplayName, sharedParametersToCreate, true, false, false, false, false, false);
-				Autodesk.Revit.DB.Parameter tmpParam = ParameterUtils.GetParameter(document.ProjectInformation, tmpSPName);
+				Autodesk.Revit.DB.Parameter tmpParam = RalveDex.ElementUtils.ParameterUtils.GetParameter(document.ProjectInformation, tmpSPName);
 				Autodesk.Revit.DB.DisplayUnitType dut = tmpParam.DisplayUnitType;
 				storageType = tmpParam.StorageType;
 				transaction.RollBack();
@@ -966,7 +966,7 @@ namespace RalveDex.Revit.SmartBrowser.CommonFunctions
 				catSet.Insert(categories[BuiltInCategory.OST_ProjectInformation]);
 				sharedParametersToCreate[tmpSPName] = new RalveDex.Revit.Extentions.Utilities.SharedParameters.Definition(tmpSPName, parameterType, catSet, parameterGroup, true, false);
 				RalveDex.Revit.Extentions.Utilities.SharedParameters.CreateSharedParametersNew(document, GlobalConstants.File_temporarySharedParametersFile, CurrentComponent.Component.DisplayName, sharedParametersToCreate, true, false, false, false, false, false);
-				Autodesk.Revit.DB.Parameter tmpParam = ParameterUtils.GetParameter(document.ProjectInformation, tmpSPName);
+				Autodesk.Revit.DB.Parameter tmpParam = RalveDex.ElementUtils.ParameterUtils.GetParameter(document.ProjectInformation, tmpSPName);
 				if (tmpParam == null)
 				{
 					foundStatus = false;

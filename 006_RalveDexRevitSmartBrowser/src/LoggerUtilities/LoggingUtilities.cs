@@ -4,7 +4,6 @@ using System.Threading;
 using System.IO;
 using System.Linq;
 using System.Diagnostics;
-using RalveDex.ElementUtils.FileUtils;
 using RalveDex.Revit.SmartBrowser.CgTraderWeb;
 using RalveDex.Revit.NetworkLicense.Classes;
 using Ac.Products;

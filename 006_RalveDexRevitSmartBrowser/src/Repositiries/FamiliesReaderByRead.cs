@@ -9,6 +9,7 @@ using RalveDex.Revit.SmartBrowser.XMLDataClases;
 using RalveDex.Utilities;
 using Ac.Gui.Forms;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 using RalveDex.Utilities.XMLUtils;
 using RalveDex.Utilities.AppDomainUtils;
 using System.Xml;

@@ -13,12 +13,15 @@ namespace Autodesk.Revit.DB
     public enum BuiltInParameterGroup
     {
         INVALID = -1,
+        PG_IDENTITY_DATA = -5000100,
+        PG_DATA = -5000101,
     }
 
     public enum BuiltInCategory
     {
         INVALID = -1,
         OST_Walls = -2000011,
+        OST_ProjectInformation = -2003101,
     }
 
     public enum ParameterType

@@ -26,7 +26,7 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
     /// version, folders, thumbnail, and the parameter values of each type) to the XML catalogue. It
     /// saves partial results at checkpoints and when the user cancels.
     /// </summary>
-    public class ReadParameters
+    public partial class FamilyUtility
     {
         private string XMLFilePath = string.Empty;
         /// <summary>
@@ -47,7 +47,7 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
 
                 // The handler stays attached while family files are opened in the loop. The cancel
                 // returns after a file has started, and the normal end, remove it again.
-                _uiApp.DialogBoxShowing += new EventHandler<DialogBoxShowingEventArgs>(DialogWindowsManager.Application_DialogBoxShowing);
+                _uiApp.DialogBoxShowing += new EventHandler<DialogBoxShowingEventArgs>(UpdateFamilyManager.Application_DialogBoxShowing);
 
                 ThumbnailCreator.ThumbnailCreator thumbnailCreator = new ThumbnailCreator.ThumbnailCreator(128, 128);
 
@@ -586,7 +586,7 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
                                             }
                                         }
 
-                                        _uiApp.DialogBoxShowing -= new EventHandler<DialogBoxShowingEventArgs>(DialogWindowsManager.Application_DialogBoxShowing);
+                                        _uiApp.DialogBoxShowing -= new EventHandler<DialogBoxShowingEventArgs>(UpdateFamilyManager.Application_DialogBoxShowing);
                                         if (Progress.IsShown)
                                         {
                                             Progress.Hide(true);
@@ -626,7 +626,7 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
                                     }
                                 }
 
-                                _uiApp.DialogBoxShowing -= new EventHandler<DialogBoxShowingEventArgs>(DialogWindowsManager.Application_DialogBoxShowing);
+                                _uiApp.DialogBoxShowing -= new EventHandler<DialogBoxShowingEventArgs>(UpdateFamilyManager.Application_DialogBoxShowing);
                                 InputOutputUtilities.DeleteFile(GlobalConstants.fullPathTemplateToCopy);
                                 if (Progress.IsShown)
                                 {
@@ -757,7 +757,7 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
                                     }
                                 }
 
-                                _uiApp.DialogBoxShowing -= new EventHandler<DialogBoxShowingEventArgs>(DialogWindowsManager.Application_DialogBoxShowing);
+                                _uiApp.DialogBoxShowing -= new EventHandler<DialogBoxShowingEventArgs>(UpdateFamilyManager.Application_DialogBoxShowing);
                                 if (Progress.IsShown)
                                 {
                                     Progress.Hide(true);
@@ -812,7 +812,7 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
                 {
                     InputOutputUtilities.DeleteFile(GlobalConstants.fullPathTemplateToCopy);
                 }
-                _uiApp.DialogBoxShowing -= new EventHandler<DialogBoxShowingEventArgs>(DialogWindowsManager.Application_DialogBoxShowing);
+                _uiApp.DialogBoxShowing -= new EventHandler<DialogBoxShowingEventArgs>(UpdateFamilyManager.Application_DialogBoxShowing);
                 Progress.Hide();
                 // The summary divides by the number of input paths, not by the number of files
                 // actually read.

@@ -1,0 +1,27 @@
+using Autodesk.Revit.DB;
+
+namespace RalveDex.Geometry
+{
+    public static partial class PlaneUtils
+    {
+        public static Plane NewPlane(XYZ normal, XYZ origin) => Plane.CreateByNormalAndOrigin(normal, origin);
+
+        /// <summary>A sketch plane on the plane; needs an open transaction.</summary>
+        public static SketchPlane NewSketchPlane(Document document, Plane plane) => SketchPlane.Create(document, plane);
+    }
+
+    public static partial class FaceUtils
+    {
+        /// <summary>The faces of an element's solids; the stand-in host has no geometry, so none.</summary>
+        public static System.Collections.Generic.List<Face> GetFacesAll(Element element) => new System.Collections.Generic.List<Face>();
+
+        /// <summary>The end points of a face's edges; none without geometry.</summary>
+        public static System.Collections.Generic.List<XYZ> GetPointsOfFaceEadges(Face face) => new System.Collections.Generic.List<XYZ>();
+    }
+
+    public partial class LineUtils
+    {
+        /// <summary>A bound or unbound line from p1 towards p2.</summary>
+        public static Line NewLine(XYZ p1, XYZ p2, bool bound) => bound ? Line.CreateBound(p1, p2) : Line.CreateUnbound(p1, p2 - p1);
+    }
+}
