@@ -230,8 +230,6 @@ namespace Autodesk.Revit.DB
     public partial class Document
     {
         internal readonly List<Tuple<ElementId, ElementId>> Joins = new List<Tuple<ElementId, ElementId>>();
-        ApplicationServices.Application _application;
-        public ApplicationServices.Application Application => _application ?? (_application = new ApplicationServices.Application());
     }
 }
 
