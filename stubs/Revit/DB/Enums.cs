@@ -8,17 +8,46 @@ namespace Autodesk.Revit.DB
         WALL_USER_HEIGHT_PARAM = -1001014,
         WALL_BASE_OFFSET = -1001108,
         WALL_STRUCTURAL_SIGNIFICANT = -1001133,
+        ALL_MODEL_MARK = -1001203,
+        CASEWORK_WIDTH = -1001301,
+        CASEWORK_HEIGHT = -1001302,
+        CASEWORK_DEPTH = -1001303,
+        FAMILY_WIDTH_PARAM = -1001308,
+        FAMILY_HEIGHT_PARAM = -1001309,
+        FAMILY_ROUGH_WIDTH_PARAM = -1001310,
+        FAMILY_ROUGH_HEIGHT_PARAM = -1001311,
+        ROOF_ATTR_THICKNESS_PARAM = -1001510,
+        RBS_CALCULATED_SIZE = -1140247,
+        IFC_GUID = -1019000,
     }
 
     public enum BuiltInParameterGroup
     {
         INVALID = -1,
+        PG_ADSK_MODEL_PROPERTIES = -5000223,
     }
 
     public enum BuiltInCategory
     {
         INVALID = -1,
         OST_Walls = -2000011,
+        OST_Windows = -2000014,
+        OST_Doors = -2000023,
+        OST_Floors = -2000032,
+        OST_Roofs = -2000035,
+        OST_Ceilings = -2000038,
+        OST_Columns = -2000100,
+        OST_GenericModel = -2000151,
+        OST_StructuralFoundation = -2001300,
+        OST_StructuralFraming = -2001320,
+        OST_StructuralColumns = -2001330,
+        OST_DuctCurves = -2008000,
+        OST_DuctAccessory = -2008016,
+        OST_PipeCurves = -2008044,
+        OST_PipeInsulations = -2008122,
+        OST_DuctInsulations = -2008123,
+        OST_CableTray = -2008130,
+        OST_Conduit = -2008132,
     }
 
     public enum ParameterType

@@ -13,7 +13,6 @@ using RalveDex.Revit.Extentions.CutOpening.ModelAnylyzerForElementPair;
 using RalveDex.Revit.Extentions.Common.Openings;
 using System.Linq;
 using RalveDex.ElementExtentions;
-using RalveDex.Revit.Extentions.CutOpening.Account;
 
 namespace RalveDex.Revit.Extentions.CutOpening.HtmlParser
 {

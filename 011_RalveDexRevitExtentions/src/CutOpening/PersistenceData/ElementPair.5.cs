@@ -2,12 +2,9 @@ using RalveDex.ElementExtentions;
 using RalveDex.ElementUtils.StorageClasses;
 using RalveDex.Geometry;
 using RalveDex.Revit.Extentions.Common.Openings;
-using RalveDex.Revit.Extentions.Common.StorageClasses;
 using RalveDex.Revit.Extentions.CutOpening.Interfaces;
-using RalveDex.Revit.Extentions.CutOpening.ViewModels;
 using RalveDex.Revit.Extentions.IFC;
 using RalveDex.Utilities;
-using RalveDex.Utilities.Collections;
 using Autodesk.Revit.DB;
 using System;
 using System.Collections.Generic;
@@ -21,17 +18,8 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
     /// Contains two references to 
     /// a cutting element and his host element
     /// </summary>
-    public class ElementPair : IPair
+    public partial class ElementPair : IPair
     {
-        /// <summary>
-        /// Not serialized, so a pair loaded from XML has no opening element until one is assigned
-        /// again.
-        /// </summary>
-        [XmlIgnore]
-        public Element oElement; //the opening element;
-
-        public string GUID { get; set; }
-        public int Id { get; set; }
         int _id = -1;
         /// <summary>
         /// Session-only state. After loading from XML it is back to None.
@@ -42,13 +30,6 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
         public CalculationSystem ElevationSystem = CalculationSystem.Project;
         public CalculationType ElevationPosition = CalculationType.Bottom;
 
-        public XYZPoint WidthVector;
-        public XYZPoint HeightVector;
-
-        public List<ElementPair> SubElementPairs { get; set; }
-        public string PairGuid;
-        public CuttingElement CuttingElement { get; set; }
-        public HostElement HostElement;
         /// <summary>
         /// Not serialized, so every pair loaded from XML starts with this set to true.
         /// </summary>
@@ -72,12 +53,6 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
 
         #region Xml Serialization Property Workarounds
 
-        /// <summary>
-        /// Not serialized, so it is null after OpenXmlFile. The insulation grouping reads it for
-        /// every pair, so it must be assigned before that grouping runs.
-        /// </summary>
-        [XmlIgnore]
-        public RalveDex.Revit.Extentions.CutOpening.HelperClasses.JoineryData JoinerySettings;
 
         #endregion
 

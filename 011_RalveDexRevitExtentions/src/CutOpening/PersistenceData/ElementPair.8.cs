@@ -11,8 +11,6 @@ using RalveDex.Revit.Extentions.Common.Openings;
 using RalveDex.ElementUtils;
 using RalveDex.ElementExtentions;
 using RalveDex.Utilities;
-using RalveDex.Utilities.CollectionUtilities;
-using RalveDex.Utilities.DictionaryUtilities;
 using RalveDex.Geometry;
 using RalveDex.Utilities.Comparers;
 using RalveDex.Revit.Extentions.CutOpening.HelperClasses;

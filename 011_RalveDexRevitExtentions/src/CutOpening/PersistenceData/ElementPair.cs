@@ -10,20 +10,12 @@ using RalveDex.ElementUtils.StorageClasses;
 using RalveDex.Geometry;
 using RalveDex.MepUtils;
 using RalveDex.Revit.Extentions;
-using RalveDex.Revit.Extentions.CutOpening.FormManagers;
 using RalveDex.Revit.Extentions.CutOpening.HelperClasses;
 using RalveDex.Revit.Extentions.CutOpening.Interfaces;
-using RalveDex.Revit.Extentions.CutOpening.Repository;
-using RalveDex.Revit.Extentions.Common.ElementHelpers;
-using RalveDex.Revit.Extentions.Common.FamilyDefinition;
 using RalveDex.Revit.Extentions.Common.Openings;
-using RalveDex.Revit.Extentions.Common.Updaters;
-using RalveDex.Revit.Extentions.Common.Utils;
 using RalveDex.Revit.Extentions.Utilities;
-using RalveDex.TreeListViewControl;
 using RalveDex.Utilities;
 using Autodesk.Revit.DB;
-using Ac.Revit.CutOpeningPro.OpeningUtils;
 using RalveDex.Revit.UnitUtilities;
 
 namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData {

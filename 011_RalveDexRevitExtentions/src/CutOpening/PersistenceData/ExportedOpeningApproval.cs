@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using RalveDex.Revit.Extentions.Common.Openings;
 using RalveDex.ElementExtentions;
 using RalveDex.ElementUtils;
-using RalveDex.Revit.ExcelReader;
 using Autodesk.Revit.DB;
 
 namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData

@@ -13,7 +13,6 @@ using RalveDex.Utilities.AppDomainUtils;
 using RalveDex.ElementUtils;
 using RalveDex.Revit.Extentions.Utilities;
 using RalveDex.Utilities.Comparers;
-using AC.SolvoLor.PropertyGridExtentions;
 using System.Collections;
 using System.ComponentModel;
 using Autodesk.Revit;
