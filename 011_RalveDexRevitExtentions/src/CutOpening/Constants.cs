@@ -102,6 +102,11 @@ namespace RalveDex.Revit.Extentions.CutOpening
             (BuiltInParameter) (-1012100),
         };
 
+        /// <summary>
+        /// The width assumed for a pipe, in feet.
+        /// </summary>
+        public static double PipeDefaultWidth = 1.0;
+
         public static string ParameterName_Slope = "Slope";
         public static string ParameterName_Rotate = "Rotate";
 

@@ -113,6 +113,7 @@ namespace Autodesk.Revit.DB
         public int GetNumberOfShellLayers(ShellLayerType shellLayerType) =>
             shellLayerType == ShellLayerType.Exterior ? GetFirstCoreLayerIndex() : _layers.Count - 1 - GetLastCoreLayerIndex();
         public bool IsVerticallyCompound => false;
+        public bool IsCoreLayer(int layerIdx) => layerIdx >= GetFirstCoreLayerIndex() && layerIdx <= GetLastCoreLayerIndex();
         public IList<int> GetRegionsAssociatedToLayer(int layerIdx) => new List<int> { layerIdx };
         public IList<int> GetAdjacentRegions(int segmentId) => new List<int>();
         public IList<int> GetSegmentIds() => new List<int>();
@@ -260,10 +261,12 @@ namespace Autodesk.Revit.DB
     public partial class SubTransaction : IDisposable
     {
         readonly Document _doc;
+        TransactionStatus _status = TransactionStatus.Uninitialized;
         public SubTransaction(Document doc) { _doc = doc; }
-        public TransactionStatus Start() => _doc.IsModifiable ? TransactionStatus.Started : throw new Exceptions.InvalidOperationException("No transaction is open.");
-        public TransactionStatus Commit() => TransactionStatus.Committed;
-        public TransactionStatus RollBack() => TransactionStatus.RolledBack;
+        public TransactionStatus Start() => _status = _doc.IsModifiable ? TransactionStatus.Started : throw new Exceptions.InvalidOperationException("No transaction is open.");
+        public TransactionStatus Commit() => _status = TransactionStatus.Committed;
+        public TransactionStatus RollBack() => _status = TransactionStatus.RolledBack;
+        public TransactionStatus GetStatus() => _status;
         public void Dispose() { }
     }
 }

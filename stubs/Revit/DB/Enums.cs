@@ -19,6 +19,7 @@ namespace Autodesk.Revit.DB
         ROOF_ATTR_THICKNESS_PARAM = -1001510,
         RBS_CALCULATED_SIZE = -1140247,
         IFC_GUID = -1019000,
+        RBS_REFERENCE_INSULATION_THICKNESS = -1140334,
     }
 
     public enum BuiltInParameterGroup

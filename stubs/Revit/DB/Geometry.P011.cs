@@ -8,6 +8,7 @@ namespace Autodesk.Revit.DB
 {
     public partial class UV
     {
+        public UV() { }
         public UV(double u, double v) { U = u; V = v; }
         public double U { get; }
         public double V { get; }
@@ -108,6 +109,8 @@ namespace Autodesk.Revit.DB
         public List<Face> FaceList { get; } = new List<Face>();
         public List<Edge> EdgeList { get; } = new List<Edge>();
         public double Volume { get; set; }
+        public XYZ Centroid { get; set; } = XYZ.Zero;
+        public XYZ ComputeCentroid() => Centroid;
     }
 
     public partial class Options
@@ -141,6 +144,11 @@ namespace Autodesk.Revit.DB
         /// <summary>The nearest point of the curve, found by sampling for curves that are not lines.</summary>
         public virtual IntersectionResult Project(XYZ point)
         {
+            if (this is Line line)
+            {
+                var p = line.Project(point);
+                return new IntersectionResult { XYZPoint = p, Distance = p.DistanceTo(point) };
+            }
             XYZ best = null;
             for (var i = 0; i <= 200; i++)
             {
@@ -148,6 +156,14 @@ namespace Autodesk.Revit.DB
                 if (best == null || p.DistanceTo(point) < best.DistanceTo(point)) best = p;
             }
             return new IntersectionResult { XYZPoint = best, Distance = best.DistanceTo(point) };
+        }
+
+        /// <summary>The curve moved sideways by the distance, on the side given by its direction crossed with the reference.</summary>
+        public Curve CreateOffset(double offsetDist, XYZ referenceVector)
+        {
+            if (this is Arc arc) return new Arc { Center = arc.Center, Radius = arc.Radius + offsetDist, Normal = arc.Normal, XDirection = arc.XDirection, StartAngle = arc.StartAngle, EndAngle = arc.EndAngle };
+            var side = (GetEndPoint(1) - GetEndPoint(0)).Normalize().CrossProduct(referenceVector).Normalize();
+            return CreateTransformed(Transform.CreateTranslation(side * offsetDist));
         }
     }
 

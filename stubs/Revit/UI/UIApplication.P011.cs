@@ -5,6 +5,7 @@ namespace Autodesk.Revit.ApplicationServices
     public partial class Application
     {
         public string Username { get; set; } = "";
+        public double ShortCurveTolerance => 0.00256;
     }
 }
 

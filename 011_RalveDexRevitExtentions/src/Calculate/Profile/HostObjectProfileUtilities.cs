@@ -3,7 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RalveDex.Geometry;
-using RalveDex.ElementUtils.GeometryUtils;
+
 using RalveDex.ElementUtils;
 
 namespace RalveDex.Revit.Extentions.Calculate.Profile

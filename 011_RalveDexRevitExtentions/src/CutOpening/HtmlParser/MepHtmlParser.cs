@@ -402,7 +402,7 @@ namespace RalveDex.Revit.Extentions.CutOpening.HtmlParser
                             {
                                 foreach(var doc in CutDocuments.AllDocuments)
                                 {
-                                    resultElement = doc.GetElement(id);
+                                    resultElement = doc.GetElement(new ElementId(id));
                                     if(resultElement != null && resultElement.Category !=null && resultElement.Category.Id != null)
                                     {
                                         if (CutDocuments.IsValidCuttingElement(resultElement) || CutDocuments.IsValidHost(resultElement))
@@ -543,7 +543,7 @@ namespace RalveDex.Revit.Extentions.CutOpening.HtmlParser
                                         {
                                             foreach(var doc in CutDocuments.AllDocuments)
                                             {
-                                                resultElement = doc.GetElement(id);
+                                                resultElement = doc.GetElement(new ElementId(id));
                                                 if (resultElement != null && resultElement.Category != null && resultElement.Category.Id != null)
                                                 {
                                                     if (CutDocuments.HostCategories.Contains(resultElement.Category.Id.IntegerValue))

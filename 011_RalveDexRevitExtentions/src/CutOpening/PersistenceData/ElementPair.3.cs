@@ -181,8 +181,8 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
 			}
 
 			//2. If dimention are already the same, leave this element in peace!
-			if (Utilities.DoubleUtilities.IsDoublesEqual(w_window, w_opening) &&
-				Utilities.DoubleUtilities.IsDoublesEqual(h_window, h_opening))
+			if (RalveDex.Utilities.DoubleUtilities.IsDoublesEqual(w_window, w_opening) &&
+				RalveDex.Utilities.DoubleUtilities.IsDoublesEqual(h_window, h_opening))
 				return true;
 
 

@@ -411,7 +411,7 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
             {
                 // Any failure, such as a missing file or unreadable XML, gives null. The fields
                 // marked XmlIgnore come back at their initial values, not their saved ones.
-                return AppDomainUtils.ApplicationData.DeserializeXmlFromPath(typeof(List<ElementPair>), filePath) as List<ElementPair>;
+                return RalveDex.Utilities.AppDomainUtils.ApplicationData.DeserializeXmlFromPath(typeof(List<ElementPair>), filePath) as List<ElementPair>;
             }
             catch (Exception) { }
             return null;

@@ -165,9 +165,9 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
                                     this.CopyHostParameters();
                                     if (!CuttingElement.ExportParameters.IsNullOrEmptyIList())
                                     {
-                                        // Only the export parameters the predicate accepts are
-                                        // written as approval values.
-                                        List<ParameterInfo> approvalParameters = CuttingElement.ExportParameters.FindAll(asr ?? (asr = asrS));
+                                        // Only the export parameters named as approval values
+                                        // (with or without the "##" prefix) are written.
+                                        List<ParameterInfo> approvalParameters = CuttingElement.ExportParameters.FindAll(p => ExportedOpeningApproval.ApprovalParameterNames.Contains(p.Name.TrimStart('#').Trim()));
                                         if (!approvalParameters.IsNullOrEmptyIList())
                                         {
                                             ExportedOpeningApproval.AssignApprovalParameters(this.oElement, approvalParameters, "##");

@@ -700,7 +700,7 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
                 Line generalLine = GetLineFromMepCurves(connectedPipes);
                 var mepWhVectors = InsertElements.InsertElements.MepCurveWidthHeightVectors.GetMepCurveWHVectorsByPositiveDirection(connectedPipes[0]);
                 XYZ location = LocationUtils.GetLocationPointPoint(damperWithChange);
-                var newFamInstance = CreateElementUtils.CreateFamilyInstanceUtils.NewFamilyInstance(doc, location, newDamperType, StructuralType.NonStructural);
+                var newFamInstance = RalveDex.ElementUtils.CreateElementUtils.CreateFamilyInstanceUtils.NewFamilyInstance(doc, location, newDamperType, StructuralType.NonStructural);
                 // The model is regenerated before the instance is positioned, so the new
                 // instance's connectors and location are current when they are read.
                 doc.Regenerate();

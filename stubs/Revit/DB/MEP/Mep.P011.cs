@@ -93,3 +93,11 @@ namespace Autodesk.Revit.DB.Electrical
     public partial class CableTray : MEPCurve { }
     public partial class Conduit : MEPCurve { }
 }
+
+namespace Autodesk.Revit.DB
+{
+    public partial class FamilyInstance
+    {
+        public Mechanical.Space Space { get; set; }
+    }
+}
