@@ -8,7 +8,6 @@ namespace RalveDex.Geometry
 {
     public partial class LineUtils
     {
-        public static Line NewLineBound(XYZ start, XYZ end) => Line.CreateBound(start, end);
 
         public static Line NewLine(XYZ start, XYZ end, bool bound) =>
             bound ? Line.CreateBound(start, end) : Line.CreateUnbound(start, end - start);
@@ -22,12 +21,6 @@ namespace RalveDex.Geometry
     public static partial class CurveUtils
     {
         public static XYZ GetMiddlePointOfCurve(this Curve curve) => curve.Evaluate(0.5, true);
-
-        public static bool IsOnCurve(Curve curve, XYZ point, double tolerance)
-        {
-            if (curve is Line line) return line.Project(point).DistanceTo(point) <= tolerance;
-            return Enumerable.Range(0, 65).Any(i => curve.Evaluate(i / 64.0, true).DistanceTo(point) <= tolerance);
-        }
 
         public static Line MakeLineUnbound(this Line line) => Line.CreateUnbound(line.Origin, line.Direction);
 
@@ -105,8 +98,6 @@ namespace RalveDex.Geometry
 
     public static partial class ProjectionUtils
     {
-        public static XYZ PointProjectionOnPlane(Plane plane, XYZ point) =>
-            point - plane.Normal * plane.Normal.DotProduct(point - plane.Origin);
 
         public static XYZ GetPointProjectedWith90Deg(Line line, XYZ point) =>
             line.Origin + line.Direction * line.Direction.DotProduct(point - line.Origin);
@@ -117,7 +108,7 @@ namespace RalveDex.Geometry
         public static XYZ GetMiddlePoint(XYZ first, XYZ second) => (first + second) / 2;
 
         public static XYZ GetMeanPoint(this List<XYZ> points) =>
-            points.Aggregate(XYZ.Zero, (s, p) => s + p) / points.Count;
+            points == null || points.Count == 0 ? null : points.Aggregate(XYZ.Zero, (s, p) => s + p) / points.Count;
 
         public static bool IsTwoPointsEqualByDoubleComparison(this XYZ first, XYZ second, double tolerance) =>
             Math.Abs(first.X - second.X) <= tolerance && Math.Abs(first.Y - second.Y) <= tolerance && Math.Abs(first.Z - second.Z) <= tolerance;
@@ -144,6 +135,5 @@ namespace RalveDex.Geometry
 
     public static partial class LocationUtils
     {
-        public static XYZ GetLocationPointPoint(Element element) => (element?.Location as LocationPoint)?.Point;
     }
 }

@@ -53,6 +53,8 @@ namespace RalveDex.Utilities.AppDomainUtils
 
         public static void SerializeXmlWithPath(object item, string path)
         {
+            var folder = Path.GetDirectoryName(path);
+            if (!string.IsNullOrEmpty(folder)) Directory.CreateDirectory(folder);
             using (var writer = new StreamWriter(path, false))
                 new XmlSerializer(item.GetType()).Serialize(writer, item);
         }

@@ -4,7 +4,7 @@ namespace Ac.Mui
 {
     public static partial class Localization
     {
-        public static string GetString(string key) => key;
+        public static string GetString(string key) => key ?? string.Empty;
         public static string GetString(string key, string defaultValue) => defaultValue ?? key;
     }
 }

@@ -14,13 +14,6 @@ namespace Autodesk.Revit.DB
         public List<ElementId> GeneratingElementIds { get; } = new List<ElementId>();
     }
 
-    public partial class Plane : GeometryObject
-    {
-        public XYZ Origin { get; private set; }
-        public XYZ Normal { get; private set; }
-        public static Plane CreateByNormalAndOrigin(XYZ normal, XYZ origin) => new Plane { Normal = normal.Normalize(), Origin = origin };
-    }
-
     public partial class Arc : Curve
     {
         public XYZ Center { get; private set; }
@@ -37,6 +30,7 @@ namespace Autodesk.Revit.DB
         public override double Length => Radius * (_end - _start);
         public override XYZ GetEndPoint(int index) => At(index == 0 ? _start : _end);
         public override XYZ Evaluate(double parameter, bool normalized) => At(normalized ? _start + parameter * (_end - _start) : _start + parameter / Radius);
+        internal Arc Offset(double distance) => Create(Center, Radius + distance, _start, _end, XDirection, YDirection);
         public override Curve CreateReversed() => Create(Center, Radius, -_end, -_start, XDirection, YDirection.Negate());
         public override Curve CreateTransformed(Transform t) => Create(t.OfPoint(Center), Radius, _start, _end, t.OfVector(XDirection), t.OfVector(YDirection));
     }
@@ -70,11 +64,6 @@ namespace Autodesk.Revit.DB
     }
 
     public enum SetComparisonResult { LeftEmpty = 1, RightEmpty = 2, BothEmpty = 4, Subset = 8, Superset = 16, Overlap = 32, Disjoint = 64, Equal = 128 }
-
-    public partial class IntersectionResult
-    {
-        public XYZ XYZPoint { get; set; }
-    }
 
     public partial class IntersectionResultArray : IEnumerable
     {
@@ -166,8 +155,8 @@ namespace Autodesk.Revit.DB
             Origin = origin; Axis = axis.Normalize(); _radius = radius;
         }
 
-        public XYZ Origin { get; }
-        public XYZ Axis { get; }
+        public XYZ Origin { get; set; }
+        public XYZ Axis { get; set; }
         public XYZ get_Radius(int index) => index == 0 ? _radius : Axis.CrossProduct(_radius);
         internal override Face Transformed(Transform t) => new CylindricalFace(t.OfPoint(Origin), t.OfVector(Axis), t.OfVector(_radius), Loops(t));
     }

@@ -60,9 +60,8 @@ namespace Autodesk.Revit.DB
         public static SketchPlane Create(Document document, Plane plane) => document.AddInTransaction(new SketchPlane { Plane = plane });
     }
 
-    public partial class ModelCurve : Element
+    public partial class ModelCurve : CurveElement
     {
-        public Curve GeometryCurve { get; internal set; }
         public SketchPlane SketchPlane { get; internal set; }
     }
 

@@ -13,7 +13,6 @@ using RalveDex.Revit.Extentions.CutOpening.ModelAnylyzerForElementPair;
 using RalveDex.Revit.Extentions.Common.Openings;
 using System.Linq;
 using RalveDex.ElementExtentions;
-using RalveDex.Revit.Extentions.CutOpening.Account;
 
 namespace RalveDex.Revit.Extentions.CutOpening.HtmlParser
 {
@@ -403,7 +402,7 @@ namespace RalveDex.Revit.Extentions.CutOpening.HtmlParser
                             {
                                 foreach(var doc in CutDocuments.AllDocuments)
                                 {
-                                    resultElement = doc.GetElement(id);
+                                    resultElement = doc.GetElement(new ElementId(id));
                                     if(resultElement != null && resultElement.Category !=null && resultElement.Category.Id != null)
                                     {
                                         if (CutDocuments.IsValidCuttingElement(resultElement) || CutDocuments.IsValidHost(resultElement))
@@ -544,7 +543,7 @@ namespace RalveDex.Revit.Extentions.CutOpening.HtmlParser
                                         {
                                             foreach(var doc in CutDocuments.AllDocuments)
                                             {
-                                                resultElement = doc.GetElement(id);
+                                                resultElement = doc.GetElement(new ElementId(id));
                                                 if (resultElement != null && resultElement.Category != null && resultElement.Category.Id != null)
                                                 {
                                                     if (CutDocuments.HostCategories.Contains(resultElement.Category.Id.IntegerValue))

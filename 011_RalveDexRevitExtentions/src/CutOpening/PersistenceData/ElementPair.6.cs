@@ -6,14 +6,11 @@ using RalveDex.ElementExtentions;
 using RalveDex.ElementUtils;
 using RalveDex.ElementUtils.StorageClasses;
 using System.Xml.Serialization;
-using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using RalveDex.Revit.Extentions.Common.Mep.Data;
 using RalveDex.Geometry;
 using RalveDex.Revit.Extentions.Common.Openings;
 using RalveDex.Revit.Extentions.CutOpening.Interfaces;
-using Autodesk.Revit.DB.Architecture;
 using RalveDex.Revit.Extentions.Utilities;
 using Ac.Mui;
 using Autodesk.Revit.DB.Structure;
@@ -168,9 +165,9 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
                                     this.CopyHostParameters();
                                     if (!CuttingElement.ExportParameters.IsNullOrEmptyIList())
                                     {
-                                        // Only the export parameters the predicate accepts are
-                                        // written as approval values.
-                                        List<ParameterInfo> approvalParameters = CuttingElement.ExportParameters.FindAll(asr ?? (asr = asrS));
+                                        // Only the export parameters named as approval values
+                                        // (with or without the "##" prefix) are written.
+                                        List<ParameterInfo> approvalParameters = CuttingElement.ExportParameters.FindAll(p => ExportedOpeningApproval.ApprovalParameterNames.Contains(p.Name.TrimStart('#').Trim()));
                                         if (!approvalParameters.IsNullOrEmptyIList())
                                         {
                                             ExportedOpeningApproval.AssignApprovalParameters(this.oElement, approvalParameters, "##");
