@@ -19,6 +19,8 @@ namespace Autodesk.Revit.DB
     {
         INVALID = -1,
         OST_Walls = -2000011,
+        OST_Doors = -2000023,
+        OST_GenericModel = -2000151,
     }
 
     public enum ParameterType

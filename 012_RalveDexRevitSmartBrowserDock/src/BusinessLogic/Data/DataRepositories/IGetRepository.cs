@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using RalveDex.Revit.SmartBrowserDock.Common;
+using RalveDex.CollectionExtensions;
 
 namespace RalveDex.Revit.SmartBrowserDock.BusinessLogic.Data.DataRepositories
 {

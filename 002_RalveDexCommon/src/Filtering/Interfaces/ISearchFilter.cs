@@ -1,4 +1,4 @@
-namespace RalveDex.Revit.SmartBrowserDock.Common.Searching
+namespace RalveDex.Common.Filtering.Interfaces
 {
     public interface ISearchFilter<T>
     {

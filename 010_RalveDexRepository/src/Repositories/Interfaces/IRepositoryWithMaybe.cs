@@ -1,4 +1,4 @@
-namespace RalveDex.Revit.SmartBrowserDock.BusinessLogic.Data.DataRepositories
+namespace RalveDex.Repository.Repositories.Interfaces
 {
     public interface IRepositoryWithMaybe<T> : IGetRepositoryWithMaybe<T>
     {

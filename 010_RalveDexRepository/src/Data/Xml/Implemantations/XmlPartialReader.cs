@@ -1,6 +1,7 @@
-namespace RalveDex.Revit.SmartBrowserDock.DataAccess.XmlReaders
+namespace RalveDex.Repository.Data.Xml.Implemantations
 {
-    using Common;
+    using Interfaces;
+    using RalveDex.CollectionExtensions;
     using System;
     using System.Collections.Generic;
     using System.Text;

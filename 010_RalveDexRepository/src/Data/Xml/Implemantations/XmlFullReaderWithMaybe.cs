@@ -1,7 +1,7 @@
-namespace RalveDex.Revit.SmartBrowserDock.DataAccess.XmlReaders
+namespace RalveDex.Repository.Data.Xml.Implemantations
 {
-    using BusinessLogic.Data.DataRepositories;
-    using Common;
+    using Interfaces;
+    using RalveDex.CollectionExtensions;
     using System.Collections.Generic;
     using System.IO;
     using System.Xml;
@@ -11,9 +11,9 @@ namespace RalveDex.Revit.SmartBrowserDock.DataAccess.XmlReaders
     /// Reads and writes whole objects, one XML file per path; errors are swallowed and come back as
     /// None.
     /// </summary>
-    public class XmlFullReaderOld<T> : IXmlReaderWithMaybe<T> where T : class
+    public class XmlFullReaderWithMaybe<T> : IXmlReaderWithMaybe<T> where T : class
     {
-        public XmlFullReaderOld(string repositoryPath)
+        public XmlFullReaderWithMaybe(string repositoryPath)
         {
             RepositoryPath = repositoryPath;
         }

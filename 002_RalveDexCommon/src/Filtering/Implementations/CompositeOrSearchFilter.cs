@@ -1,7 +1,8 @@
-namespace RalveDex.Revit.SmartBrowserDock.Common.Searching.Filters
+namespace RalveDex.Common.Filtering.Implementations
 {
     using System;
     using System.Collections.Generic;
+    using RalveDex.Common.Filtering.Interfaces;
 
     /// <summary>
     /// Matches when any inner filter matches, checking in order and stopping at the first match; an

@@ -1,6 +1,7 @@
-namespace RalveDex.Revit.SmartBrowserDock.BusinessLogic.Data.DataRepositories
+namespace RalveDex.Repository.Repositories.Implementations
 {
-    using Common;
+    using RalveDex.CollectionExtensions;
+    using RalveDex.Repository.Repositories.Interfaces;
     using System.Collections.Generic;
 
     public class EmptyRepository<T> : IRepositoryWithMaybe<T>
@@ -14,12 +15,12 @@ namespace RalveDex.Revit.SmartBrowserDock.BusinessLogic.Data.DataRepositories
         {
         }
 
-        public List<T> Load()
+        public List<T> Get()
         {
             return new List<T>();
         }
 
-        public Maybe<T> Load(string id)
+        public Maybe<T> Get(string id)
         {
             return Maybe<T>.None();
         }
