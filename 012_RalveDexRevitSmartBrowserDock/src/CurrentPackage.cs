@@ -1,6 +1,5 @@
 using System;
 using System.Reflection;
-using Ac.Gui;
 using Ac.Products;
 using Ac.Products.Licence;
 

@@ -3,6 +3,7 @@ using RalveDex.Revit.SmartBrowser;
 using RalveDex.Revit.SmartBrowserDock.Plugin.Services;
 using RalveDex.Utilities.AppDomainUtils;
 using RalveDex.Utilities.Extensions;
+using RalveDex.Revit.SmartBrowserDock.Common.Extensions;
 using Ac.Mui;
 using Ac.Revit.Menu;
 using Autodesk.Revit.UI;

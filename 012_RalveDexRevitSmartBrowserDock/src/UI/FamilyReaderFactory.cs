@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using RalveDex.CollectionExtensions;
+using RalveDex.Utilities.Extensions;
 using RalveDex.Repository.Data.Factory.Interfaces;
 using RalveDex.Revit.SmartBrowser.ParameterUtils;
 using RalveDex.Revit.SmartBrowserDock.BusinessLogic.Settings;

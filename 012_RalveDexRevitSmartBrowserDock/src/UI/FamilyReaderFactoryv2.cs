@@ -1,4 +1,5 @@
 using RalveDex.CollectionExtensions;
+using RalveDex.Utilities.Extensions;
 using RalveDex.Repository.Data.Factory.Interfaces;
 using RalveDex.Revit.SmartBrowser.ParameterUtils;
 using RalveDex.Revit.SmartBrowserDock.BusinessLogic.Settings;

@@ -1,6 +1,7 @@
 namespace RalveDex.Revit.SmartBrowserDock.Common.Construction
 {
     using System;
+    using RalveDex.Repository.Data.Factory.Interfaces;
 
     /// <summary>
     /// Adapts a delegate to IFactory; the delegate must not be null, which the constructor checks.

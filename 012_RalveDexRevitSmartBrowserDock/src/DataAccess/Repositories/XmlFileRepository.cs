@@ -1,10 +1,10 @@
 namespace RalveDex.Revit.SmartBrowserDock.DataAccess.Repositories
 {
     using System.IO;
-    using RalveDex.Revit.SmartBrowserDock.BusinessLogic.Data.DataRepositories;
-    using RalveDex.Revit.SmartBrowserDock.Common.Construction;
+    using RalveDex.Repository.Repositories.Interfaces;
+    using RalveDex.Repository.Data.Factory.Interfaces;
     using System.Xml.Serialization;
-    using XmlReaders;
+    using RalveDex.Repository.Data.Xml.Interfaces;
 
     /// <summary>
     /// Repository over one settings file that falls back to default settings when the file cannot

@@ -1,12 +1,12 @@
 namespace RalveDex.Revit.SmartBrowserDock.DataAccess.Repositories
 {
-    using BusinessLogic.Data.DataRepositories;
-    using Common;
+    using RalveDex.Repository.Repositories.Interfaces;
+    using RalveDex.CollectionExtensions;
     using System.Collections.Generic;
     using System.IO;
     using System.Linq;
     using System.Xml.Serialization;
-    using XmlReaders;
+    using RalveDex.Repository.Data.Xml.Interfaces;
 
     /// <summary>
     /// Repository over a single file; the path is both the store and the only item.
@@ -23,16 +23,16 @@ namespace RalveDex.Revit.SmartBrowserDock.DataAccess.Repositories
 
         public string RepositoryFullPath { get; private set; }
 
-        public List<T> Load()
+        public List<T> Get()
         {
-            // The id passed is ignored by Load(id), so this gives a list of zero or one item.
-            return Load(Path.GetFileNameWithoutExtension(RepositoryFullPath)).ToList();
+            // The id passed is ignored by Get(id), so this gives a list of zero or one item.
+            return Get(Path.GetFileNameWithoutExtension(RepositoryFullPath)).ToList();
         }
 
         /// <summary>
         /// The id is not used; the item always comes from RepositoryFullPath.
         /// </summary>
-        public Maybe<T> Load(string id)
+        public Maybe<T> Get(string id)
         {
             return _xmlReader.DeserializeItem(RepositoryFullPath);
         }

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using RalveDex.CollectionExtensions;
+using RalveDex.Utilities.Extensions;
 
 namespace RalveDex.Revit.SmartBrowserDock.UI.Base
 {

@@ -29,11 +29,11 @@ using RalveDex.Revit.SmartBrowserDock.BusinessLogic.Services;
 using RalveDex.Revit.SmartBrowserDock.UI.Mapping.DisplayMapping;
 using RalveDex.Revit.SmartBrowserDock.BusinessLogic.Settings;
 using RalveDex.Revit.SmartBrowserDock.BusinessLogic.Searching.Factory;
-using RalveDex.Common.Comparers.StringComparers.Implementations;
 using RalveDex.Revit.SmartBrowserDock.BusinessLogic.Filtering.Factories;
 using RalveDex.Revit.SmartBrowserDock.Common.DataStructures;
 using RalveDex.Revit.SmartBrowser.ParameterUtils;
 using RalveDex.Utilities;
+using AppDomainUtils = RalveDex.Utilities.AppDomainUtils;
 
 #endregion Using Directives
 

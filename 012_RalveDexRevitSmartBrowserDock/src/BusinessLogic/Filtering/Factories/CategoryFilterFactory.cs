@@ -5,6 +5,7 @@ using RalveDex.Revit.SmartBrowserDock.Common.Filtering.Filters;
 using System;
 using Autodesk.Revit.DB;
 using RalveDex.Utilities.Extensions;
+using RalveDex.Revit.SmartBrowserDock.Common.Extensions;
 
 namespace RalveDex.Revit.SmartBrowserDock.BusinessLogic.Filtering.Factories
 {

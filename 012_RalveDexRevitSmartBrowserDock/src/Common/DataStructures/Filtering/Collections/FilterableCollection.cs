@@ -45,7 +45,7 @@ namespace RalveDex.Revit.SmartBrowserDock.Common.DataStructures.Filtering.Collec
             }
 
             // Runs once after all items are added, before any filters or items are read.
-            _filterableTree.NormalizeTree();
+            _filterableTree.NormalizeTree(null);
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RalveDex.CollectionExtensions;
+using RalveDex.Utilities.Extensions;
 using RalveDex.Revit.SmartBrowserDock.Common.Filtering;
 
 namespace RalveDex.Revit.SmartBrowserDock.Common.DataStructures.Filtering.Trees
