@@ -12,8 +12,8 @@ using RalveDex.Revit.SmartBrowserDock.UI.Models.DisplayModels;
 namespace RalveDex.Revit.SmartBrowserDock.UI.ViewModels
 {
     /// <summary>
-    /// The groupings the user ticks, in list order, become the levels of the tree; none ticked groups
-    /// everything under "All".
+    /// The groupings the user ticks, in list order, become the levels of the tree under the one "All"
+    /// node, which shows every family.
     /// </summary>
     public class FilterFactoryListViewModel : ViewModelBase
     {
@@ -32,8 +32,9 @@ namespace RalveDex.Revit.SmartBrowserDock.UI.ViewModels
 
         public IEnumerable<IFilterFactory<FamilyModel>> GetSelectedFactories()
         {
-            var selected = FilterFactories.Where(f => f.Use).Select(f => f.Factory).ToList();
-            return selected.Count > 0 ? selected : new List<IFilterFactory<FamilyModel>> { new EmptyFilterFactory() };
+            return new IFilterFactory<FamilyModel>[] { new EmptyFilterFactory() }
+                .Concat(FilterFactories.Where(f => f.Use).Select(f => f.Factory))
+                .ToList();
         }
 
         private void ExecuteApplyCommand(object parameter)

@@ -40,22 +40,25 @@ namespace RalveDex.Revit.SmartBrowserDock.BusinessLogic.Searching.Factory
     }
 
     /// <summary>
-    /// Builds the type search of a search model; a field with no type values keeps every type.
+    /// Builds the type search of a search model from the fields that have type values (the field and its
+    /// inner search); with none, every type is kept.
     /// </summary>
     public class FamilyTypeModelSearcherFactory : IFactory<ISearcher<FamilyTypeModel>, SearchModel>
     {
         public ISearcher<FamilyTypeModel> Construct(SearchModel search)
         {
-            var getters = search.FamilyValueGetterFactory;
-            if (getters?.TypeValueGetterFactory == null)
+            var searchers = new List<ISearcher<FamilyTypeModel>>();
+            var inner = search.FamilyValueGetterFactory.InnerSearch;
+            foreach (var part in new[] { search, inner?.SearchFilterFactory == null ? null : inner })
             {
-                return new EmptySearcher<FamilyTypeModel>();
+                var typeValues = part?.FamilyValueGetterFactory?.TypeValueGetterFactory;
+                if (typeValues != null)
+                {
+                    searchers.Add(new FamilyTypeModelSearcher(SearchValues.Of(typeValues.Construct(search.SearchCriteria), part), part.SearchFilterFactory.Factory.Construct(null), SearchValues.Criteria(part)));
+                }
             }
 
-            return new FamilyTypeModelSearcher(
-                SearchValues.Of(getters.TypeValueGetterFactory.Construct(search.SearchCriteria), search),
-                search.SearchFilterFactory.Factory.Construct(null),
-                SearchValues.Criteria(search));
+            return searchers.Count == 0 ? new EmptySearcher<FamilyTypeModel>() : (ISearcher<FamilyTypeModel>)new CompositeSearcher<FamilyTypeModel>(searchers);
         }
     }
 
