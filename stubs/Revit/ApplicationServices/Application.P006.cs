@@ -35,15 +35,3 @@ namespace Autodesk.Revit.Exceptions
         public OperationCanceledException(string message) : base(message) { }
     }
 }
-
-namespace Autodesk.Revit.Attributes
-{
-    public enum TransactionMode { Automatic, Manual, ReadOnly }
-
-    [System.AttributeUsage(System.AttributeTargets.Class)]
-    public partial class TransactionAttribute : System.Attribute
-    {
-        public TransactionAttribute(TransactionMode mode) { Mode = mode; }
-        public TransactionMode Mode { get; }
-    }
-}

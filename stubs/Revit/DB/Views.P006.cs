@@ -88,10 +88,10 @@ namespace Autodesk.Revit.DB
             DocumentSavedAs?.Invoke(this, new Events.DocumentSavedAsEventArgs { Document = this });
         }
 
-        /// <summary>Loads the family file the host holds at the path into this document.</summary>
-        public bool LoadFamily(string path, out Family family)
+        /// <summary>Loads the family document the host holds at the path into this document.</summary>
+        bool LoadFamilyDocument(string path, out Family family)
         {
-            var source = Application?.OpenDocumentFile(path);
+            var source = Application.Files.ContainsKey(path) ? Application.OpenDocumentFile(path) : null;
             family = source?.OwnerFamily == null ? null : Add(new Family { Name = Path.GetFileNameWithoutExtension(path), FamilyCategory = source.OwnerFamily.FamilyCategory });
             if (family != null) LoadedFamilies[family.Id.IntegerValue] = source;
             return family != null;

@@ -20,8 +20,6 @@ namespace Autodesk.Revit.UI
             DialogBoxShowing?.Invoke(this, e);
             return e.Result != 0;
         }
-
-        public UIDocument OpenAndActivateDocument(string path) => ActiveUIDocument = new UIDocument(Application.OpenDocumentFile(path));
     }
 
     public partial class UIDocument
