@@ -24,7 +24,10 @@ namespace Selnotia.MsiAppInstaller
         InformingOnly = 1,
         NoAction = 2
     }
+}
 
+namespace Selnotia.MsiAppInstaller.Services
+{
     /// <summary>
     /// The shop catalogue as 001 names it.
     /// </summary>

@@ -6,6 +6,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Ac;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 using Selnotia.Dock.Api.Model.Apps;
 using Selnotia.Utilities;
 using Dalsara.plus4revitDock18.Controllers;

@@ -82,7 +82,7 @@ namespace Selnotia.MsiAppInstaller.Models
         /// The shop apps an install key names: the app of that short or full name, or the tools of
         /// the pack of that name. Null when the shop cannot be read.
         /// </summary>
-        public static AvailableApps GetAvailableAppsMerged(string revitVersion, string key, Session session)
+        public static Services.AvailableApps GetAvailableAppsMerged(string revitVersion, string key, Session session)
         {
             var source = CreateDefaultAndInit();
             var shopApps = source?._catalogue?.Versions.FirstOrDefault(v => v.RevitVersion == revitVersion);
@@ -91,7 +91,7 @@ namespace Selnotia.MsiAppInstaller.Models
                 session?.Log("TOOlS4BIM DOCK : App store could not be read");
                 return null;
             }
-            var result = new AvailableApps() { RevitVersion = revitVersion };
+            var result = new Services.AvailableApps() { RevitVersion = revitVersion };
             foreach (var app in shopApps.Apps.Where(a => string.Equals(a.AppShortName, key, StringComparison.OrdinalIgnoreCase) || string.Equals(a.AppName, key, StringComparison.OrdinalIgnoreCase)))
             {
                 if (app is Pack pack)

@@ -1,7 +1,7 @@
 using Selnotia.Dock.Api.Model;
 using Ac.Common;
 using Selnotia.MsiAppInstaller.Models;
-using Dalsara.plus4revitDock18.Views.Ribbon;
+using static Dalsara.plus4revitDock18.Views.Ribbon;
 
 namespace Dalsara.plus4revitDock18.Controllers
 {

@@ -10,7 +10,7 @@ using Ac.Common;
 using Selnotia.Dock.Api.Model;
 using Selnotia.Dock.IOLayer;
 using Selnotia.Utilities;
-using Dalsara.plus4revitDock18.Views.Ribbon;
+using static Dalsara.plus4revitDock18.Views.Ribbon;
 using Selnotia.MsiAppInstaller.Models;
 using Ac.Dock.Common.Util;
 using Selnotia.XPlorerBar.Library.Implementation;

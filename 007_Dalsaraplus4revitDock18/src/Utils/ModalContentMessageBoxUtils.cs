@@ -2,7 +2,7 @@ using Selnotia.Dock.Api.Model.Apps;
 using Selnotia.ModalContentPresenter;
 using Dalsara.plus4revitDock18.Controllers.AppStore;
 using Dalsara.plus4revitDock18.Models;
-using Dalsara.plus4revitDock18.Models.ClientInfo;
+using static Dalsara.plus4revitDock18.Models.ClientInfo;
 using Dalsara.plus4revitDock18.Views.WPF;
 using System;
 using System.Threading.Tasks;

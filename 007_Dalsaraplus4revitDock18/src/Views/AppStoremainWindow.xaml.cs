@@ -15,7 +15,6 @@ using Selnotia.Utilities;
 using System.Windows.Controls.Primitives;
 using Dalsara.plus4revitDock18.Controllers;
 using Dalsara.plus4revitDock18.Models.AppStore;
-using Dalsara.plus4revitDock18.Views.WPF.Extensions;
 using System.Windows;
 using Ac.AppApi.Models.Menu;
 using Dalsara.plus4revitDock18.Views.Controls;
@@ -32,11 +31,10 @@ using Autodesk.Revit.UI;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Media;
-using Selnotia.Dock.Api.Model.Apps.MenuEvents;
 using Microsoft.Win32;
 using System.Windows.Markup;
 using Dalsara.plus4revitDock18.Events;
-using Dalsara.plus4revitDock18.Models.ClientInfo;
+using static Dalsara.plus4revitDock18.Models.ClientInfo;
 
 namespace Dalsara.plus4revitDock18.Views
 {

@@ -23,7 +23,7 @@ using System;
 using System.Windows;
 using System.Windows.Input;
 using Dalsara.plus4revitDock18.Models.Activation;
-using Dalsara.plus4revitDock18.Models.ClientInfo;
+using static Dalsara.plus4revitDock18.Models.ClientInfo;
 using Dalsara.plus4revitDock18.Views.Activation;
 using Dalsara.plus4revitDock18.Views.Themes;
 using Selnotia.Dock.Api;
@@ -276,7 +276,7 @@ namespace Dalsara.plus4revitDock18.Views
             var shopApps = ApplicationControllers.MyApps.GetAvailableShopApps();
             // Uses the shop catalogue when available, otherwise the installed apps. HasFlag needs
             // every bit of groupFilter, and a zero group matches every app.
-            return (shopApps?.Apps ?? ApplicationControllers.MyApps.MyApps).Where(a=>a.AppGroups.HasFlag(groupFilter));
+            return (shopApps?.Apps ?? (IEnumerable<AppDescription>)ApplicationControllers.MyApps.MyApps).Where(a=>a.AppGroups.HasFlag(groupFilter));
         }
 
         public void FilterOrderChanged(FilterOrderChange orderChange)

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Selnotia.Dock.Api.Views;
 using Dalsara.plus4revitDock18.Controllers;
 using Dalsara.plus4revitDock18.Events;
 using Dalsara.plus4revitDock18.Models.Filters;

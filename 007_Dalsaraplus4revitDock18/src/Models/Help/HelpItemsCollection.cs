@@ -1,4 +1,5 @@
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 using Dalsara.plus4revitDock18.Views.Themes;
 using Dalsara.plus4revitDock18.Views.WPF;
 using System;

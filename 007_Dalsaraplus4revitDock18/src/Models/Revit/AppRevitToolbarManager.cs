@@ -13,8 +13,7 @@ namespace Dalsara.plus4revitDock18.Models.Revit
     using Selnotia.Dock.Api.Model.Apps;
     using Selnotia.Utilities;
     using Views.WPF;
-    using ClientInfo;
-    using Ac.AppApi.Models.Enums;
+    using static ClientInfo;
     using System.Windows;
 
     /// <summary>

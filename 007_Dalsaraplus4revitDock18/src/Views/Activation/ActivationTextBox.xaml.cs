@@ -1,9 +1,8 @@
 using System;
 using System.Windows.Controls;
 using System.Windows.Input;
-using Dalsara.plus4revitDock18.Extensions;
 using Dalsara.plus4revitDock18.Models.Activation;
-using Dalsara.plus4revitDock18.Models.ClientInfo;
+using static Dalsara.plus4revitDock18.Models.ClientInfo;
 using Dalsara.plus4revitDock18.Utils;
 using Sp.Agent;
 

@@ -1,4 +1,3 @@
-using Sp.Agent.Extensions;
 using System.Windows;
 using System.Windows.Controls;
 

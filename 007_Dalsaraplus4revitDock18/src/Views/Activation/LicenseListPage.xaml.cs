@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Interop;
 using System.Runtime.InteropServices;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 using Dalsara.plus4revitDock18.Utils;
 using System.Xml;
 using Sp.Agent;

@@ -69,7 +69,7 @@ namespace Selnotia.Dock.Api.Model.Apps
         /// <summary>
         /// The whole version, or its first two parts.
         /// </summary>
-        public string GetDisplayVersion(bool full)
+        public string GetDisplayVersion(bool full = false)
         {
             if (full || !System.Version.TryParse(Version, out Version v)) return Version;
             return v.ToString(2);
