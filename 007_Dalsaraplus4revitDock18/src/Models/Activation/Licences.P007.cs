@@ -104,13 +104,15 @@ namespace Dalsara.plus4revitDock18.Models.Activation
                 LastMessage = ex.Message;
                 try
                 {
-                    ModalContentMessageBoxUtils.ShowMessage(ex.Message);
+                    ShowRefusal(ex.Message);
                 }
                 catch
                 {
                 }
             }
         }
+
+        private static void ShowRefusal(string message) => ModalContentMessageBoxUtils.ShowMessage(message);
 
         /// <summary>
         /// Asks the vendor for a trial of the tool or tool group chosen for trial.

@@ -24,13 +24,12 @@ namespace Dalsara.plus4revitDock18.Views.Themes
         public static int GetValueInt(string key) => int.TryParse(GetValue(key), out int value) ? value : 0;
 
         /// <summary>
-        /// Gives the element the resource dictionary of the theme in use, when one is set.
+        /// Merges the theme's resource dictionary (the "ThemeSource" value) into the element's.
         /// </summary>
-        public static System.Windows.ResourceDictionary CurrentTheme { get; set; }
-
         public static void ApplyCurrentTheme(System.Windows.FrameworkElement element)
         {
-            if (CurrentTheme != null && !element.Resources.MergedDictionaries.Contains(CurrentTheme)) element.Resources.MergedDictionaries.Add(CurrentTheme);
+            string source = GetValue("ThemeSource");
+            if (!string.IsNullOrWhiteSpace(source)) element.Resources.MergedDictionaries.Add(new System.Windows.ResourceDictionary { Source = new System.Uri(source, System.UriKind.RelativeOrAbsolute) });
         }
     }
 }

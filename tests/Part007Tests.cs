@@ -1,0 +1,197 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Dalsara.plus4revitDock18.Controllers;
+using Dalsara.plus4revitDock18.Controllers.UninstallApp;
+using Dalsara.plus4revitDock18.Models;
+using Dalsara.plus4revitDock18.Models.Activation;
+using Dalsara.plus4revitDock18.Models.AppStore;
+using Dalsara.plus4revitDock18.Models.MyApps;
+using Dalsara.plus4revitDock18.Models.NLM;
+using Dalsara.plus4revitDock18.Utils;
+using Selnotia.Dock.Api.Model.Apps;
+using Selnotia.MsiAppInstaller;
+using Selnotia.MsiAppInstaller.Models;
+using Selnotia.MsiAppInstaller.Services;
+using Sp.Agent;
+using Xunit;
+
+namespace Tests
+{
+    [CollectionDefinition("Part007", DisableParallelization = true)]
+    public class Part007Collection
+    {
+    }
+
+    [Collection("Part007")]
+    public class Part007Tests
+    {
+        private static readonly string Root = Part001Package.Root;
+        private static string ToolsFolder => Path.Combine(AppInstallConstants.GetRooFolderForInstall(false), AppInstallConstants.FolderDockTools, AppInstallConstants.CurrentRevitVersion);
+
+        [Fact]
+        public void CatalogueMergesWithInstalledAppsIntoTheirStatuses()
+        {
+            string cut = "0a1b2c3d-0000-4000-8000-00000000000a", browser = "0a1b2c3d-0000-4000-8000-00000000000b";
+            Part001Package.Install(Path.Combine(Root, "installed", "cut"), Part001Package.Description(cut, "CutOpening", "Cut Opening", "1.0.0"));
+            Part001Package.Install(Path.Combine(Root, "installed", "browser"), Part001Package.Description(browser, "SmartBrowser", "Smart Browser", "1.0.0"));
+            SettingsModel.AppStoreUrl = new Uri(Path.Combine(Part001Package.Bin, "AppStore.xml")).AbsoluteUri;
+            SettingsModel.UpdateActionSetting = UpdateAction.InformingOnly;
+            try
+            {
+                // ReLoadMyApps cannot run under Mono: ApplicationControllers holds a WPF field. Its
+                // steps run here in its order: installed apps, shop source, then each shop app.
+                AppsController.ReloadInstalledApps();
+                var model = new MyAppsModel { AppSource = AppStoreSource.CreateDefaultAndInit() };
+                var shop = model.GetAvailableShopApps().Apps;
+                foreach (var step in new[] { "SetOnlyCommerceIfSpecific", "FillAppInstallStatus" })
+                {
+                    var method = typeof(MyAppsModel).GetMethod(step, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic, null, new[] { typeof(AppDescription) }, null);
+                    shop.ForEach(a => method.Invoke(model, new object[] { a }));
+                }
+                Assert.Equal(AppStoreStatus.Installed, shop.Single(a => a.AppGUID == cut).AppInstallStatus);
+                Assert.Equal(AppStoreStatus.UpdateAvailable, shop.Single(a => a.AppGUID == browser).AppInstallStatus);
+                var notInstalled = shop.Single(a => a.AppShortName == "FABWindow");
+                Assert.Equal(AppStoreStatus.NotInstalled, notInstalled.AppInstallStatus);
+                Assert.True(notInstalled.OnlyCommercial);
+                Assert.IsType<SmartRevitAppModel>(InstalledAppsModel.FindApp(cut));
+                Assert.Equal("1.5.0", model.GetLattestDockFromShop().Version);
+            }
+            finally
+            {
+                SettingsModel.AppStoreUrl = null;
+                Part001Package.Unregister(cut, browser);
+            }
+        }
+
+        [Fact]
+        public void DelayedUninstallQueueIsSavedReloadedAndProcessed()
+        {
+            string guid = Guid.NewGuid().ToString();
+            var app = Part001Package.Description(guid, "Removable", "Removable Tool", "1.0.0");
+            string appFolder = Path.Combine(ToolsFolder, app.AppName);
+            Part001Package.Install(Path.Combine(appFolder, "1.0.0"), app);
+            try
+            {
+                Assert.True(DelayedUninstallController.Load().MarkAppForUninstall(guid));
+                var queue = DelayedUninstallController.Load();
+                Assert.True(queue.IsAppMarkedForUninstall(guid));
+                queue.UninstallApps();
+                Assert.Null(Part001Package.AppKey(guid));
+                Assert.False(Directory.Exists(appFolder));
+                Assert.Empty(DelayedUninstallController.Load().AppsToUninstall);
+            }
+            finally
+            {
+                Part001Package.Unregister(guid);
+            }
+        }
+
+        [Fact]
+        public void DockUpdateIsFoundOnlyForANewerVersion()
+        {
+            Assert.True(new UpdateCheckController(new Dock { Version = "1.5.0" }).IsDockUpdateAvailable);
+            Assert.False(new UpdateCheckController(new Dock { Version = "0.0.0.0" }).IsDockUpdateAvailable);
+            Assert.False(new UpdateCheckController(new Dock { Version = "not a version" }).IsDockUpdateAvailable);
+        }
+
+        [Fact]
+        public void DockInstallerRegistersTheAddinAssemblyOfAPackedApp()
+        {
+            string guid = Guid.NewGuid().ToString();
+            var app = Part001Package.Description(guid, "Packed", "Packed Tool", "2.0.1");
+            string msi = Part001Package.Pack(Path.Combine(Root, "download"), app);
+            try
+            {
+                Assert.True(new DockMsiAppInstaller(msi).InstallApp(app, new ReadAppFromDtxController(), new RegisterAppToRegistryController()));
+                using (var key = Part001Package.AppKey(guid))
+                {
+                    Assert.Equal("Packed.dll", key.GetValue("AssemblyName"));
+                    Assert.Equal(Path.Combine(ToolsFolder, "Packed Tool", "2.0.1", "Tool"), Path.GetFullPath((string)key.GetValue("AppConfiguration")));
+                }
+            }
+            finally
+            {
+                Part001Package.Unregister(guid);
+            }
+        }
+
+        [Fact]
+        public void ActivationTakesOnlyWellFormedKeysAndTheLicenceClientRefuses()
+        {
+            Assert.True(SpAgent.Product.Activation.IsWellFormedKey("ABCDE-12345-FGHIJ-67890-KLMNO"));
+            Assert.False(SpAgent.Product.Activation.IsWellFormedKey("ABCDE-12345-FGHIJ"));
+            var model = new ActivationModel(new Prism.Events.EventAggregator()) { ActivationKey = "ABCDE-12345" };
+            Assert.False(model.ActivationCommand.CanExecute(null));
+            model.ActivationKey = "ABCDE-12345-FGHIJ-67890-KLMNO";
+            Assert.True(model.ActivationCommand.CanExecute(null));
+            model.ActivationCommand.Execute(null);
+            Assert.Contains("refused", model.LastMessage);
+            ActivatedAppsController.ValidLicencesSingleton.ReadLicences();
+            Assert.Equal(ActivationStatus.NotActivated, ActivatedAppsController.ValidLicencesSingleton.GetActivationStatus(new AppDescription { AppShortName = "CutOpening" }));
+            Assert.Empty(new LicenseListModel(null).Licenses);
+        }
+
+        [Fact]
+        public void NetworkLicenceServerIsRefusedAndAnInvalidAddressLeavesTheSetting()
+        {
+            var result = DistributorDiagnosticsHelper.GetDiagnosticsInformation(new Uri("http://licences.example/"));
+            Assert.False(result.AllVerificationsPassed);
+            DistributorConfigurationRepository.Save("http://licences.example/");
+            DistributorConfigurationRepository.Save("ftp:/broken");
+            Assert.Equal("http://licences.example/", DistributorConfigurationRepository.Load());
+            Assert.Throws<LicenseRefusedException>(() => new CurrentCheckoutModel().JustCheckin());
+        }
+
+        [Fact]
+        public void ClientInfoWithoutEmailIsRejected()
+        {
+            var info = new ClientInfo { Firstname = "Ana", Surname = "Novak", Company = "Studio", JobTitle = "Engineer", Phone = "1", Country = "Slovenia", Newsletter = false, SupressErrors = false };
+            foreach (var field in new[] { "Firstname", "Surname", "Company", "JobTitle", "Phone", "Country", "Newsletter" }) Assert.Null(info[field]);
+            Assert.Equal("Enter valid email", info["Email"]);
+            Assert.True(info.HasErrors());
+            info.Email = "ana@studio.example";
+            Assert.Null(info["Email"]);
+            Assert.False(info.HasErrors());
+        }
+
+        [Fact]
+        public void InstallArgumentsAreReadAsKeysWithTheirValues()
+        {
+            string file = Path.Combine(Root, InstallArgsParser.ArgsFileName);
+            File.WriteAllLines(file, new[] { "/DISTRIBUTOR", "http://licences.example/", "/QUIET", "/APPS", "CutOpening", "/APPS", "Other" });
+            var parameters = new InstallArgsParser(file).Parameters;
+            Assert.Equal("http://licences.example/", parameters["DISTRIBUTOR"]);
+            Assert.Equal("", parameters["QUIET"]);
+            Assert.Equal("CutOpening", parameters["APPS"]);
+            Assert.Empty(new InstallArgsParser(Path.Combine(Root, "missing.txt")).Parameters);
+        }
+
+        [Fact]
+        public void FolderPermissionsAreCheckedByWritingAFile()
+        {
+            string error = "";
+            Assert.True(PermissionsChecker.CheckPermissionsInFolder(Path.Combine(Root, "writable"), ref error));
+            string file = Path.Combine(Root, "plain.txt");
+            File.WriteAllText(file, "");
+            Assert.False(PermissionsChecker.CheckPermissionsInFolder(Path.Combine(file, "below"), ref error));
+            Assert.NotEmpty(error);
+        }
+
+        [Fact]
+        public void OptionsAndLanguageGoWhereTheDockReadsThem()
+        {
+            ConfigAppDomain.SetDesiredLanguage(null);
+            Assert.Equal("en", ConfigAppDomain.GetDesiredLanguage("de"));
+            var settings = new Dalsara.plus4revitDock18.Models.Filters.FilterSettings();
+            var repository = Dalsara.plus4revitDock18.Models.Filters.FilterSettings.ConstructFilterSettingsRepository();
+            var options = new Dalsara.plus4revitDock18.ViewModels.OptionViewModel(repository, new Prism.Events.EventAggregator());
+            options.AppFilters.First().IsVisible = false;
+            options.Save();
+            var reloaded = new Dalsara.plus4revitDock18.ViewModels.OptionViewModel(repository, new Prism.Events.EventAggregator());
+            Assert.False(reloaded.AppFilters.First().IsVisible);
+            Assert.True(reloaded.AppFilters.Skip(1).All(f => f.IsVisible));
+        }
+    }
+}
