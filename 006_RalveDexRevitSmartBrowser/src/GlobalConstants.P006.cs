@@ -53,7 +53,7 @@ namespace RalveDex.Revit.SmartBrowser
         public const string File_temporarySharedParametersFile = "TemporarySharedParameters.txt";
 
         public static string logFile => ApplicationData.GetFileName("SmartBrowserLog.txt");
-        public static string FilePath_RfaTemplate => Path.Combine(Path.GetDirectoryName(typeof(GlobalConstants).Assembly.Location), "Template.rfa");
+        public static string FilePath_RfaTemplate { get; set; } = Path.Combine(Path.GetDirectoryName(typeof(GlobalConstants).Assembly.Location), "Template.rfa");
         public static string fullPathTemplateToCopy => ApplicationData.GetFileName("TemplateCopy.rfa");
     }
 }

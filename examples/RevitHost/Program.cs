@@ -51,7 +51,9 @@ namespace RevitHost
         static int Start(IExternalApplication application, UIApplication uiApp)
         {
             var controlled = new UIControlledApplication(uiApp);
-            var result = application.OnStartup(controlled);
+            Result result;
+            try { result = application.OnStartup(controlled); }
+            catch (Exception e) { Console.WriteLine($"OnStartup failed: {e.GetType().Name}: {e.Message}"); return 1; }
             Console.WriteLine($"OnStartup: {result}");
             foreach (var panel in controlled.Panels)
                 Console.WriteLine($"  panel {panel.Name}: {string.Join(", ", panel.Items.Select(i => i.Name))}");
