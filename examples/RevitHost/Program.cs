@@ -51,10 +51,22 @@ namespace RevitHost
         static int Start(IExternalApplication application, UIApplication uiApp)
         {
             var controlled = new UIControlledApplication(uiApp);
-            var result = application.OnStartup(controlled);
-            Console.WriteLine($"OnStartup: {result}");
+            ExternalEvent.Application = uiApp;
+            var result = Result.Failed;
+            try
+            {
+                result = application.OnStartup(controlled);
+                Console.WriteLine($"OnStartup: {result}");
+            }
+            catch (Exception e)
+            {
+                // The host reports a failed start and keeps what the add-in made before it failed.
+                Console.WriteLine($"OnStartup threw {e.GetType().Name}: {e.Message}");
+            }
+            foreach (var tab in controlled.Tabs)
+                Console.WriteLine($"  tab {tab}");
             foreach (var panel in controlled.Panels)
-                Console.WriteLine($"  panel {panel.Name}: {string.Join(", ", panel.Items.Select(i => i.Name))}");
+                Console.WriteLine($"  panel {panel.Name}{(panel.Tab != null ? " (tab " + panel.Tab + ")" : "")}: {string.Join(", ", panel.Items.Select(i => i.Name))}");
             for (var tick = 0; tick < 3; tick++) uiApp.RaiseIdling();
             Console.WriteLine($"OnShutdown: {application.OnShutdown(controlled)}");
             return result == Result.Succeeded ? 0 : 1;

@@ -11,7 +11,14 @@ namespace Dalsara.plus4revitDock18.Controllers
     /// </summary>
     public static class DockController
     {
+        public static readonly DockablePaneId DockablePaneId = new DockablePaneId(new System.Guid("{6A1F3C52-8E1B-4C57-9D2E-3F4B5A6C7D81}"));
+
         public static SmartRevitDock SmartRevitDock { get; set; }
+
+        /// <summary>
+        /// The host's pane, once it has been created (after start).
+        /// </summary>
+        public static DockablePane DockablePane { get; set; }
 
         /// <summary>
         /// Selects the elements in the active document again.

@@ -1,5 +1,4 @@
 using Selnotia.Dock.Api.Model;
-using Ac.Common;
 using Selnotia.MsiAppInstaller.Models;
 using static Dalsara.plus4revitDock18.Views.Ribbon;
 

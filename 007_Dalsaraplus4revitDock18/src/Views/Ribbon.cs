@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Events;
 using Selnotia.MsiAppInstaller.Models;
-using Selnotia.MsiAppInstaller.Extension;
 using Dalsara.plus4revitDock18.Utils;
 using Dalsara.plus4revitDock18.Controllers;
 

@@ -117,7 +117,6 @@ namespace Autodesk.Revit.UI
     {
         public string Name { get; set; }
         public List<RibbonItemData> Items { get; } = new List<RibbonItemData>();
-        public RibbonItemData AddItem(RibbonItemData item) { Items.Add(item); return item; }
     }
 
     public abstract partial class RibbonItemData
@@ -154,7 +153,9 @@ namespace Autodesk.Revit.UI
 
     public partial class DockablePaneProviderData
     {
-        public FrameworkElement FrameworkElement { get; set; }
+        // Held as object so the class loads where WPF does not (Mono).
+        object _frameworkElement;
+        public FrameworkElement FrameworkElement { get => (FrameworkElement)_frameworkElement; set => _frameworkElement = value; }
         public DockablePaneState InitialState { get; set; }
     }
 

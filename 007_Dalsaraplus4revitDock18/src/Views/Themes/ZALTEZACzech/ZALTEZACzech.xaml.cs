@@ -11,6 +11,7 @@ using Dalsara.plus4revitDock18.Models.Activation;
 using Selnotia.Utilities;
 using System.Diagnostics;
 using Ac.Mui;
+using Localization = Ac.Mui.Localization;
 using System.Threading;
 
 namespace Dalsara.plus4revitDock18.Views.Themes.ZALTEZACzech
