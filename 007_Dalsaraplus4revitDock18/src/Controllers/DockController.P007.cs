@@ -13,7 +13,10 @@ namespace Dalsara.plus4revitDock18.Controllers
     {
         public static readonly DockablePaneId DockablePaneId = new DockablePaneId(new System.Guid("{6A1F3C52-8E1B-4C57-9D2E-3F4B5A6C7D81}"));
 
-        public static SmartRevitDock SmartRevitDock { get; set; }
+        // Held as object so the controller loads where WPF does not (Mono).
+        private static object _smartRevitDock;
+
+        public static SmartRevitDock SmartRevitDock { get => (SmartRevitDock)_smartRevitDock; set => _smartRevitDock = value; }
 
         /// <summary>
         /// The host's pane, once it has been created (after start).
