@@ -33,7 +33,6 @@ namespace Autodesk.Revit.UI
     public partial class RibbonPanel
     {
         public string Tab { get; set; }
-        public List<RibbonItem> Buttons { get; } = new List<RibbonItem>();
 
         /// <summary>Makes the item the data describes (a push button for push button data).</summary>
         public RibbonItem AddItem(RibbonItemData item)
@@ -42,7 +41,6 @@ namespace Autodesk.Revit.UI
             var created = item is PushButtonData data ? new PushButton(data) : new RibbonItem();
             created.Name = item.Name;
             created.ItemText = item.Text;
-            Buttons.Add(created);
             return created;
         }
     }
