@@ -8,5 +8,7 @@ namespace RalveDex.Revit.SmartBrowser.Applications
         public static bool Free;
         public static bool ITXMenu;
         public static bool OnFamilyLoadWriteToLog;
+        /// <summary>Started as an app of the dock: the language follows the current culture.</summary>
+        public static bool App;
     }
 }

@@ -6,7 +6,7 @@ namespace RalveDex.Revit.SmartBrowser.Forms
     public partial class DataLoadConfigurationFields
     {
         public string Path;
-        public List<string> Paths;
+        public List<string> Paths = new List<string>();
         public List<DataLoadPNGDWFXLocations> PngDwfxStorageLocations;
         public bool exportDWFX;
     }

@@ -260,7 +260,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                             List<string> userMessages = new List<string>();
                             // One timestamp is taken per action, so every log line from this
                             // command shows the same time.
-                            string timeStampSt = Functions.GetTimestampWithHoursAndMinutes(DateTime.Now, useSlash: false);
+                            string timeStampSt = Functions.GetTimestampWithHoursAndMinutes(DateTime.Now, false);
                             foreach (KeyValuePair<string, List<string>> familyPathTypes in familyPathsAndTypeNames)
                             {
                                 if (familyPathTypes.Value != null)
@@ -313,7 +313,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                                 // Rebuilding the browser from the copied XML information applies
                                 // the new log and the changed rows. Append is false because the
                                 // lines were already added above.
-                                ReininBrowserData(updateDataTypes: null, xmlInformation: newXMLInformation, appendModificationModificationDescription: false, checkmembersConnectivity: true, updateFourthRhowHeaders: true);
+                                ReininBrowserData(null, newXMLInformation, false, true, true);
                             }
                         }
                     }
@@ -346,7 +346,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                         XMLInformation newXMLInformation = XMLInformation.DublicateXMLInformation(this._xmlController.XmlInformation);
                         if (steps == 0) newXMLInformation.ModificationDescription = string.Empty;
                         List<string> userMessages = new List<string>();
-                        string timeStampSt = Functions.GetTimestampWithHoursAndMinutes(DateTime.Now, useSlash: false);
+                        string timeStampSt = Functions.GetTimestampWithHoursAndMinutes(DateTime.Now, false);
                         foreach (KeyValuePair<string, List<string>> familyPathTypes in familyPathsAndTypeNames)
                         {
                             if (familyPathTypes.Value != null)
@@ -426,7 +426,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                                     newXMLInformation.ModificationDescription += "\n\n" + userMessages[mi];
                                 }
                             }
-                            ReininBrowserData(updateDataTypes: null, xmlInformation: newXMLInformation, appendModificationModificationDescription: false, checkmembersConnectivity: true, updateFourthRhowHeaders: true);
+                            ReininBrowserData(null, newXMLInformation, false, true, true);
                         }
                     }
                 }
@@ -502,8 +502,8 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                             if (steps == 0) newXMLInformation.ModificationDescription = string.Empty;
                             // All changes from this action form a single log entry, with the lines
                             // joined by a comma and a newline.
-                            newXMLInformation.ModificationDescription += "\n\n" + string.Format(Localization.GetString("messageParametersValuesChanged"), Functions.GetTimestampWithHoursAndMinutes(DateTime.Now, useSlash: false), string.Join(",\n", changedFamTypes));
-                            ReininBrowserData(updateDataTypes: null, xmlInformation: newXMLInformation, appendModificationModificationDescription: false, checkmembersConnectivity: true, updateFourthRhowHeaders: true);
+                            newXMLInformation.ModificationDescription += "\n\n" + string.Format(Localization.GetString("messageParametersValuesChanged"), Functions.GetTimestampWithHoursAndMinutes(DateTime.Now, false), string.Join(",\n", changedFamTypes));
+                            ReininBrowserData(null, newXMLInformation, false, true, true);
                         }
                     }
                 }

@@ -32,5 +32,6 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
         public bool lockParameterValue;
         public List<string> oldParameterName;
         public string sharedParameterFile;
+        public SharedParametersSettings sharedParametersSettings;
     }
 }

@@ -24,19 +24,8 @@ using System.Windows.Forms;
 
 namespace RalveDex.Revit.SmartBrowser.ModifyManager
 {
-    public class SB_BidBrowser2 : BidBrowserModify2
+    public partial class SB_BidBrowser2 : BidBrowserModify2
     {
-        private List<ParameterInfo> _selectedParametersInfoList;
-        private ConfigController _configurationController;
-
-        public ConfigController ConfigurationController { get; set; }
-
-        public Families UserFamilies;
-
-        public Dictionary<string, ParameterInfo> allParameters;
-
-        public Dictionary<string, ParameterInfo> commonParameters;
-        private HashSet<string> _currentDataGridRows;
 
         public void CollectCurrentGridRowsGUIDS()
         {
@@ -111,7 +100,6 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
             AddSpecialColumns();
             Init(uiApp, dataTable, controler);
         }
-        private List<string> _hiddenColumns;
 
         private void SB_BidBrowser2_DataSourceChanged(object sender, EventArgs e)
         {
@@ -127,7 +115,6 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
         }
 
 
-        private Dictionary<string, TreeState> _treeStates;
         private void SelectParameters_Click(object sender, EventArgs e)
         {
             if (allParameters == null && commonParameters == null)

@@ -521,7 +521,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                         0 // gridHeight - autoSize
                     );
                     // The double-click handler lets a target be chosen directly from the list.
-                    form.ShowDataCellDoubleClick += SortMarkClasses.InstaceTextParametersGetter.FormShowData_CellDoubleClick;
+                    form.ShowDataCellDoubleClick += RalveDex.Revit.Extentions.Common.Controls.SortMarkClasses.InstaceTextParametersGetter.FormShowData_CellDoubleClick;
                     // Only one target column can be chosen per copy.
                     form.dataGrid.MultiSelect = false;
                     if (form.ShowDialog() == DialogResult.OK)

@@ -180,7 +180,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                 var p = ExtractParameterDataFromCell(dataGridView.SelectedCells[0], ref familyTypeInfo);
                 if (p != null)
                 {
-                    var valid = ParameterUtils.ValidateValue(_document, p.ParameterIsDouble, p.BuiltInStorageType, p.BuiltInParameterType, p.UnitTypeByDisplayUnitType, e.FormattedValue.ToString());
+                    var valid = RalveDex.ElementUtils.ParameterUtils.ValidateValue(_document, p.ParameterIsDouble, p.BuiltInStorageType, p.BuiltInParameterType, p.UnitTypeByDisplayUnitType, e.FormattedValue.ToString());
                     if (!valid)
                     {
                         // Cancelling keeps the cell in edit mode with the flag still set, so the

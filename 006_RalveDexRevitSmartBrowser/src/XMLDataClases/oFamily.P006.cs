@@ -10,6 +10,8 @@ namespace RalveDex.Revit.SmartBrowser.XMLDataClases
     [XmlRoot("Family")]
     public partial class oFamily
     {
+        /// <summary>Subcategories to create in the family when the job is run.</summary>
+        public ModifyManager.SubcategoryCollection SubCategoriesForCreation;
         [XmlElement("FolderName")] public string oFolderName;
         [XmlElement("ParentFolderName")] public string oFolderParentName;
         [XmlElement("RootFolder")] public string oRootFolder;
@@ -77,12 +79,19 @@ namespace RalveDex.Revit.SmartBrowser.XMLDataClases
             }
         }
 
-        /// <summary>One ParameterInfo per parameter name (per name and GUID when asked).</summary>
-        public static List<ParameterInfo> GetAllParameterAsParameterInfo(List<oFamily> families, bool addParamNameIfGuidIsDifferent)
+        /// <summary>One ParameterInfo per parameter name (per name and GUID when asked), by that name.</summary>
+        public static Dictionary<string, ParameterInfo> GetAllParameterAsParameterInfo(List<oFamily> families, bool addParamNameIfGuidIsDifferent)
         {
             var byName = new Dictionary<string, List<ParameterData>>();
             GetAllParameterNamesWithAllParameterDataForThem(families, ref byName, addParamNameIfGuidIsDifferent);
-            return ParameterData.ConvertParameterDataToParameterInfo(byName.Values.Select(list => list[0]).ToList()) ?? new List<ParameterInfo>();
+            var infos = new Dictionary<string, ParameterInfo>();
+            foreach (var entry in byName)
+            {
+                var info = ParameterData.ConvertParameterDataToParameterInfo(new List<ParameterData> { entry.Value[0] })[0];
+                info.Name = entry.Key;
+                infos.Add(entry.Key, info);
+            }
+            return infos;
         }
     }
 }

@@ -10,7 +10,7 @@ namespace RalveDex.Utilities.AppDomainUtils
     /// </summary>
     public static partial class ApplicationData
     {
-        public enum FileExistsAction { Add, Create, Overwrite, Move }
+        public enum FileExistsAction { Add, Create, Overwrite, Move, AlwaysOverwriteFile }
 
         public static string GetFolderPath() =>
             GetFolderPath(ConfigAppDomain.GetValue("ApplicationData_ProductLI", ""), ConfigAppDomain.GetValue("ApplicationData_SubProductLI", ""));

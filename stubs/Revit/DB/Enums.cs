@@ -20,6 +20,7 @@ namespace Autodesk.Revit.DB
         RBS_CALCULATED_SIZE = -1140247,
         IFC_GUID = -1019000,
         RBS_REFERENCE_INSULATION_THICKNESS = -1140334,
+        RBS_FAMILY_CONTENT_PART_ID = -1140430,
     }
 
     public enum BuiltInParameterGroup

@@ -16,7 +16,7 @@ namespace Autodesk.Revit.DB
             ParameterType = parameterType;
         }
 
-        public string Name { get; }
+        public string Name { get; internal set; }
         public ParameterType ParameterType { get; }
         public UnitType UnitType => ParameterType == ParameterType.Length ? UnitType.UT_Length
             : ParameterType == ParameterType.Area ? UnitType.UT_Area
