@@ -65,6 +65,7 @@ namespace RevitHost
             var message = "";
             var result = command.Execute(new ExternalCommandData { Application = uiApp }, ref message, new ElementSet());
             Console.WriteLine($"{command.GetType().Name}: {result} {message}".TrimEnd());
+            if (TaskDialog.LastMessage != null) Console.WriteLine("  message shown: " + TaskDialog.LastMessage);
             return result == Result.Failed ? 1 : 0;
         }
     }

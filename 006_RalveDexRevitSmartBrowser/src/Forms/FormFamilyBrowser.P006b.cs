@@ -38,10 +38,10 @@ namespace RalveDex.Revit.SmartBrowser.Forms
             {
                 if (_treeFamilies.TryGetValue(e.Node, out var list)) ImageManager.PopulateListView(ref _images, ref listViewFiles, list);
             };
-            listViewFiles.ItemActivate += (s, e) => Load(families);
+            listViewFiles.ItemActivate += (s, e) => LoadFamily(families);
         }
 
-        void Load(Families families)
+        void LoadFamily(Families families)
         {
             var family = families.OFamily.FirstOrDefault(f => f.oFamilyName == listViewFiles.SelectedItems[0].Text);
             var document = _uiApp.ActiveUIDocument.Document;

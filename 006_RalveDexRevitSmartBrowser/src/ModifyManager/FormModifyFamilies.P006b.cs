@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Autodesk.Revit.UI;
 using RalveDex.Revit.SmartBrowser.XMLDataClases;
@@ -27,7 +28,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
         public ConfigController ConfigController;
         public string OriginalFilePath;
         public XMLInformation XmlInformation;
-        readonly TableLayoutPanel _top = new TableLayoutPanel { Dock = DockStyle.Top, AutoSize = true, ColumnCount = 2, RowCount = 1 };
+        readonly TableLayoutPanel _top = new TableLayoutPanel { Dock = DockStyle.Top, Height = 95, ColumnCount = 2, RowCount = 1 };
         readonly Families _families;
 
         public FormModifyFamilies(UIApplication uiApp, string fileName, Families families)
@@ -39,7 +40,8 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
             OpendFileNameWithoutExtension = fileName;
             _families = families;
             bidBrowser._uiApp = uiApp;
-            bidBrowser._controler = new SB_CommonControlers();
+            // until parameters are selected, every parameter of the families is a column
+            bidBrowser._controler = new SB_CommonControlers { FormDefaultParameters = oFamily.GetAllParameterAsParameterInfo(families.OFamily, true).Values.ToList() };
             bidBrowser.UserFamilies = new Families { XmlInformation = families.XmlInformation, OFamily = new List<oFamily>() };
             bidBrowser.DataSourceChanged += (s, e) =>
             {

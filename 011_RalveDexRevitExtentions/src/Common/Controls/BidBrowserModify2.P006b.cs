@@ -94,13 +94,10 @@ namespace RalveDex.Revit.Extentions.Common.Controls
             };
             dataGridView.Sorted += (s, e) => { if (_view != null) _sort = _view.Sort; };
 
-            var tools = new FlowLayoutPanel { Dock = DockStyle.Fill, AutoSize = true };
+            var tools = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
             tools.Controls.AddRange(new Control[] { GenericButton, buttonConfigureGrouping, new Label { Text = Ac.Mui.Localization.GetString("labelFilter"), AutoSize = true }, textBoxFilter, buttonExport2Excel, buttonDrawTable });
-            var right = new TableLayoutPanel { Dock = DockStyle.Fill, RowCount = 2, ColumnCount = 1 };
-            right.RowStyles.Add(new RowStyle(SizeType.AutoSize));
-            right.RowStyles.Add(new RowStyle(SizeType.Percent, 100));
-            right.Controls.Add(tools, 0, 0);
-            right.Controls.Add(dataGridView, 0, 1);
+            var right = new Panel { Dock = DockStyle.Fill };
+            right.Controls.AddRange(new Control[] { dataGridView, tools });
             var split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 60 };
             split.Panel1.Controls.Add(treeView);
             split.Panel2.Controls.Add(right);
