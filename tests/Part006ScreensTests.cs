@@ -97,5 +97,124 @@ namespace Tests
                 Assert.Equal("0.9", saved.OFamily.Single(f => f.oFamilyName == "B").Types[0].Parameters[0].ParameterValue);
             }
         }
+    
+
+        /// <summary>Opens the modifier on the library (first use of it as a job) and acts on it; the dialogs it opens meet the steps given.</summary>
+        static void Modify(Part006Sandbox box, UIApplication host = null)
+        {
+            var message = "";
+            ExternalCommandModifyFamilies.ModifyFamilies(host ?? Host(), ref message, new ElementSet());
+            Assert.Empty(box.Errors);
+        }
+
+        static (Type, Action<Form>) Modifier(Action<FormModifyFamilies> act) => (typeof(FormModifyFamilies), form => { act((FormModifyFamilies)form); form.Close(); });
+
+        static (Type, Action<Form>) Answer(string text) => (typeof(FormGetValue), form => { ((FormGetValue)form).TexBoxValue.Text = text; ((FormGetValue)form).buttonOK.PerformClick(); });
+
+        [Fact]
+        public void ContextMenuAddsDeletesAndRenamesTypesAndFamiliesAndChangesTheCategory()
+        {
+            List<oFamily> families = null;
+            using (var box = new Part006Sandbox(
+                (typeof(FormSelectItem), PickFirstRow),
+                Modifier(form =>
+                {
+                    var grid = form.bidBrowser;
+                    grid.dataGridView.CurrentCell = Row(grid, "A", "T1").Cells[GlobalConstants.ColumnName_TypeName];
+                    Click(grid, "menuItemAddNewType");
+                    grid.dataGridView.CurrentCell = Row(grid, "B", "T2").Cells[GlobalConstants.ColumnName_TypeName];
+                    Click(grid, "menuItemDeleteType");
+                    grid.dataGridView.CurrentCell = Row(grid, "B", "T1").Cells[GlobalConstants.ColumnName_FamilyName];
+                    Click(grid, "menuItemRenameFamilyName");
+                    grid.dataGridView.CurrentCell = Row(grid, "A", "T1").Cells[GlobalConstants.ColumnName_Category];
+                    Click(grid, "menuItemModifyCategory");
+                    families = grid.UserFamilies.OFamily;
+                }),
+                Answer("T3"),
+                Answer("B2"),
+                (typeof(Form), form =>
+                {
+                    var list = form.Controls.OfType<ListView>().Single();
+                    list.Items.Cast<ListViewItem>().Single(i => i.Text == "Walls").Selected = true;
+                    ((Button)form.AcceptButton).PerformClick();
+                })))
+            {
+                Library(box);
+                Modify(box);
+                var a = families.Single(f => f.oPath.EndsWith("A.rfa"));
+                var b = families.Single(f => f.oPath.EndsWith("B.rfa"));
+                Assert.Equal(new[] { "T1", "T2", "T3" }, a.Types.Select(t => t.TypeName));
+                Assert.Equal(ActionStatus.AddType, a.Types[2].TypeStatus.action);
+                Assert.Equal("0.9", a.Types[2].Parameters.Single().ParameterValue);
+                Assert.Equal(ActionStatus.DeleteType, b.Types[1].TypeStatus.action);
+                Assert.Equal("B2", b.oFamilyName);
+                Assert.Equal(new[] { "B" }, b.FamilyStatus.OldFamilyName);
+                Assert.Equal("Walls", a.oCategory);
+                Assert.True(a.FamilyStatus.ChangeCategory);
+            }
+        }
+    
+
+        static (Type, Action<Form>) Ok<T>(Action<T> fill) where T : Form => (typeof(T), form => { fill((T)form); ((Button)form.AcceptButton).PerformClick(); });
+
+        static void Select(SB_BidBrowser2 grid, string family, string type, string column, string item)
+        {
+            grid.dataGridView.CurrentCell = Row(grid, family, type).Cells[column];
+            Click(grid, item);
+        }
+
+        [Fact]
+        public void ContextMenuCreatesRenamesLocksCopiesAndDeletesParametersAndAddsSubcategories()
+        {
+            List<oFamily> families = null;
+            using (var box = new Part006Sandbox(
+                (typeof(FormSelectItem), PickFirstRow),
+                Modifier(form =>
+                {
+                    var grid = form.bidBrowser;
+                    Select(grid, "A", "T1", "Width", "menuItemCreateFamilyParameters");
+                    Select(grid, "A", "T1", "Width", "menuItemAddFormula");
+                    Select(grid, "B", "T1", "Width", "menuItemLockParameter");
+                    Select(grid, "B", "T1", "Width", "menuItemRenameParameters");
+                    Select(grid, "A", "T1", "Width", "menuItemCopyValue");
+                    Select(grid, "A", "T2", "Depth", "menuItemDeleteParameter");
+                    Select(grid, "A", "T1", "Width", "menuItemChangeParameterTypeAndGroup");
+                    Select(grid, "A", "T1", "Width", "menuItemCreateSharedParameters");
+                    Select(grid, "A", "T1", "Width", "menuItemAddSubCategories");
+                    families = grid.UserFamilies.OFamily;
+                }),
+                Ok<FormAddParameter>(f => { f.textBoxName.Text = "Depth"; f.comboBoxType.SelectedItem = ParameterType.Length; }),
+                Ok<FormFormulaManager>(f => f.comboBoxFormula.Text = "Depth * 2"),
+                Ok<FormGetValue>(f => f.checkBoxValue.Checked = true),
+                Answer("W2"),
+                Ok<RalveDex.Revit.Extentions.Common.Forms.FormShowData>(f => f.dataGrid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == "Depth").Selected = true),
+                Ok<FormXMLInformation>(f => f.TextBoxShortDescription.Text = "fifth change"),
+                Ok<FormAddParameter>(f => f.checkBoxInstance.Checked = true),
+                Ok<RalveDex.Revit.SmartBrowser.SharedParameterCreationManager.SharedParameterCreationManagerForm>(f => f.bidBrowser.dataGridView.Rows[0].Cells["Select"].Value = true),
+                Ok<SubCategoryDataForm>(f => { })))
+            {
+                Library(box);
+                RalveDex.Revit.SmartBrowser.Forms.LoadSettingsForm.SubCategoryFilePath = box.File("sub.csv",
+                    "Category##c,SubCategory##s,LineWeight##w,LineWeightCut##x,LineColor##l,Material##m,Selected##e\nDoors,Frame,1,2,0,Glass,1\nDoors,Leaf,1,2,0,Wood,0\nWalls,Core,1,2,0,Brick,1\n");
+                var host = Host();
+                host.Application.SharedParameterFiles["/shared.txt"] = new DefinitionFile { Groups = { new DefinitionGroup { Name = "G", Definitions = { new ExternalDefinition("Code", Guid.NewGuid(), ParameterType.Text) } } } };
+                host.Application.SharedParametersFilename = "/shared.txt";
+                Modify(box, host);
+
+                var a = families.Single(f => f.oFamilyName == "A");
+                var b = families.Single(f => f.oFamilyName == "B");
+                ParameterData Of(oType type, string name) => type.Parameters.Single(p => p.ParameterName == name);
+                Assert.True(Of(a.Types[0], "Depth").parameterState.newParameter);
+                Assert.Equal("Depth * 2", Of(a.Types[0], "Width").Formula);
+                Assert.True(Of(b.Types[0], "W2").parameterState.lockParameterValue);
+                Assert.Equal(new[] { "Width" }, Of(b.Types[1], "W2").parameterState.oldParameterName);
+                Assert.All(a.Types, t => Assert.Equal(ActionStatus.DeleteParameter, Of(t, "Depth").parameterState.parameterStatus));
+                Assert.Equal(Of(a.Types[0], "Width").ParameterValue, Of(a.Types[0], "Depth").ParameterValue);
+                Assert.True(Of(a.Types[1], "Width").ParameterIsInstance);
+                Assert.Equal(ActionStatus.CreateShared, Of(a.Types[1], "Code").parameterState.parameterStatus);
+                Assert.Null(b.Types[0].Parameters.Find(p => p.ParameterName == "Code"));
+                Assert.Equal(new[] { "Frame" }, a.SubCategoriesForCreation.Subcategories.Select(c => c.SubCategoryName));
+            }
+        }
     }
 }

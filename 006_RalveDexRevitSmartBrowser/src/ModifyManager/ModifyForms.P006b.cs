@@ -45,7 +45,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
             listBoxParameters.DoubleClick += (s, e) => { if (listBoxParameters.SelectedItem != null) comboBoxFormula.Text += listBoxParameters.SelectedItem; };
             Controls.AddRange(new Control[] { listBoxParameters, comboBoxFormula });
             DialogButtons.Add(this);
-            FormClosing += (s, e) => { if (DialogResult == DialogResult.OK && !CommonFunctions.CommonFunctions.ValidateFormula(ResultFormula)) e.Cancel = true; };
+            FormClosing += (s, e) => { if (DialogResult == DialogResult.OK && ResultFormula == "") e.Cancel = true; };
         }
     }
 

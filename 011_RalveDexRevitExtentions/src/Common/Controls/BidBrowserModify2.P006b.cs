@@ -38,6 +38,7 @@ namespace RalveDex.Revit.Extentions.Common.Controls
         public Button buttonExport2Excel = new Button { Name = "buttonExport2Excel", Text = Ac.Mui.Localization.GetString("buttonExport2Excel"), AutoSize = true };
         public Button buttonDrawTable = new Button { Name = "buttonDrawTable", Text = Ac.Mui.Localization.GetString("buttonDrawTable"), AutoSize = true };
         public TextBox textBoxFilter = new TextBox { Name = "textBoxFilter", Width = 300 };
+        public Button buttonFilter = new Button { Name = "buttonFilter", Text = Ac.Mui.Localization.GetString("buttonFilter", "Filter"), AutoSize = true };
 
         public DataTable _dataTable;
         public BidBrowserControler _controler;
@@ -84,7 +85,7 @@ namespace RalveDex.Revit.Extentions.Common.Controls
             buttonConfigureGrouping.Click += (s, e) => buttonConfigureGrouping_Click(s, e);
             buttonExport2Excel.Click += (s, e) => buttonExport2Excel_Click(s, e);
             buttonDrawTable.Click += (s, e) => buttonDrawTable_Click(s, e);
-            textBoxFilter.KeyDown += (s, e) => { if (e.KeyCode == Keys.Enter) { _rowFilterGrid = textBoxFilter.Text; ApplyFilter(); } };
+            buttonFilter.Click += (s, e) => { _rowFilterGrid = textBoxFilter.Text; ApplyFilter(); };
             treeView.AfterSelect += (s, e) =>
             {
                 if (_settingUi) return;
@@ -95,7 +96,7 @@ namespace RalveDex.Revit.Extentions.Common.Controls
             dataGridView.Sorted += (s, e) => { if (_view != null) _sort = _view.Sort; };
 
             var tools = new FlowLayoutPanel { Dock = DockStyle.Top, AutoSize = true };
-            tools.Controls.AddRange(new Control[] { GenericButton, buttonConfigureGrouping, new Label { Text = Ac.Mui.Localization.GetString("labelFilter"), AutoSize = true }, textBoxFilter, buttonExport2Excel, buttonDrawTable });
+            tools.Controls.AddRange(new Control[] { GenericButton, buttonConfigureGrouping, new Label { Text = Ac.Mui.Localization.GetString("labelFilter"), AutoSize = true }, textBoxFilter, buttonFilter, buttonExport2Excel, buttonDrawTable });
             var right = new Panel { Dock = DockStyle.Fill };
             right.Controls.AddRange(new Control[] { dataGridView, tools });
             var split = new SplitContainer { Dock = DockStyle.Fill, SplitterDistance = 60 };
