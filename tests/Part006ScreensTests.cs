@@ -216,5 +216,90 @@ namespace Tests
                 Assert.Equal(new[] { "Frame" }, a.SubCategoriesForCreation.Subcategories.Select(c => c.SubCategoryName));
             }
         }
+    
+
+        static void WaitFor(Func<bool> condition)
+        {
+            var until = DateTime.Now.AddSeconds(5);
+            while (!condition() && DateTime.Now < until) { Application.DoEvents(); System.Threading.Thread.Sleep(50); }
+        }
+
+        [Fact]
+        public void SaveReplacesTheBackupAndTheJobsFilesAreOpenedAndDeleted()
+        {
+            string[] afterSave = null, afterDelete = null;
+            string saved = null, original = null, backup = null;
+            using (var box = new Part006Sandbox(
+                (typeof(FormSelectItem), PickFirstRow),
+                Modifier(form =>
+                {
+                    var grid = form.bidBrowser;
+                    var files = form.XmlController;
+                    Type(grid.dataGridView, Row(grid, "A", "T1").Cells["Width"], "1.5");
+                    files.ButtonSaveAs.PerformClick();
+                    WaitFor(() => files.ButtonSave.Enabled);
+                    Type(grid.dataGridView, Row(grid, "A", "T1").Cells["Width"], "1.7");
+                    files.ButtonSave.PerformClick();
+                    afterSave = SavedJobsData.GetAllBackUpFiles(FormModifyFamilies.JobDirectory).ToArray();
+                    saved = Families.OpenFamiliesLibraryFromPath(afterSave.Single()).OFamily[0].Types[0].Parameters[0].ParameterValue;
+                    files.ComboBoxSaved.SelectedIndex = 0;
+                    original = (string)Row(grid, "A", "T1").Cells["Width"].Value;
+                    files.ComboBoxSaved.SelectedIndex = 1;
+                    backup = (string)Row(grid, "A", "T1").Cells["Width"].Value;
+                    files.ButtonDelete.PerformClick();
+                    afterDelete = SavedJobsData.GetAllBackUpFiles(FormModifyFamilies.JobDirectory).ToArray();
+                }),
+                Ok<FormXMLInformation>(f => f.TextBoxShortDescription.Text = "first")))
+            {
+                Library(box);
+                Modify(box);
+                Assert.Single(afterSave);
+                Assert.Equal("1.7", saved);
+                Assert.Equal("0.9", original);
+                Assert.Equal("1.7", backup);
+                Assert.Empty(afterDelete);
+            }
+        }
+
+        [Fact]
+        public void ASavedConfigurationBringsBackItsColumnsSortAndFilter()
+        {
+            int shown = 0, shownAgain = 0;
+            bool widthHidden = false, widthAgain = false;
+            string firstType = null;
+            using (var box = new Part006Sandbox(
+                (typeof(FormSelectItem), PickFirstRow),
+                Modifier(form =>
+                {
+                    var grid = form.bidBrowser;
+                    var configurations = form.ConfigController;
+                    int Shown() => grid.dataGridView.Rows.Cast<DataGridViewRow>().Count(r => r.Visible);
+                    grid.dataGridView.Sort(grid.dataGridView.Columns[GlobalConstants.ColumnName_TypeName], System.ComponentModel.ListSortDirection.Descending);
+                    grid.textBoxFilter.Text = "[Family Name] = 'B'";
+                    grid.buttonFilter.PerformClick();
+                    shown = Shown();
+                    configurations.ButtonSaveAs.PerformClick();
+                    configurations.ComboBoxSavedConfiguration.SelectedIndex = 0;
+                    grid.textBoxFilter.Text = "";
+                    grid.buttonFilter.PerformClick();
+                    grid.GenericButton.PerformClick();
+                    widthHidden = !grid.dataGridView.Columns.Contains("Width");
+                    configurations.ComboBoxSavedConfiguration.SelectedIndex = 1;
+                    shownAgain = Shown();
+                    widthAgain = grid.dataGridView.Columns.Contains("Width");
+                    firstType = (string)grid.dataGridView.Rows[0].Cells[GlobalConstants.ColumnName_TypeName].Value;
+                }),
+                Answer("mine"),
+                Ok<SelectElementsForm>(f => { foreach (DataGridViewRow row in f.dataGridViewParameters.Rows) row.Cells[0].Value = false; })))
+            {
+                Library(box);
+                Modify(box);
+                Assert.Equal(2, shown);
+                Assert.True(widthHidden);
+                Assert.Equal(2, shownAgain);
+                Assert.True(widthAgain);
+                Assert.Equal("T2", firstType);
+            }
+        }
     }
 }

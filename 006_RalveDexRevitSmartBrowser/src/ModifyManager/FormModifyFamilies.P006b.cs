@@ -40,8 +40,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
             OpendFileNameWithoutExtension = fileName;
             _families = families;
             bidBrowser._uiApp = uiApp;
-            // until parameters are selected, every parameter of the families is a column
-            bidBrowser._controler = new SB_CommonControlers { FormDefaultParameters = oFamily.GetAllParameterAsParameterInfo(families.OFamily, true).Values.ToList() };
+            bidBrowser._controler = new SB_CommonControlers();
             bidBrowser.UserFamilies = new Families { XmlInformation = families.XmlInformation, OFamily = new List<oFamily>() };
             bidBrowser.DataSourceChanged += (s, e) =>
             {
@@ -57,6 +56,9 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
         {
             SB_CommonControlers.selectedParametersFileName = GlobalConstants.Prefix__sp + OpendFileNameWithoutExtension + ".xml";
             SB_CommonControlers.groupingFileName = GlobalConstants.Prefix__sg + OpendFileNameWithoutExtension + ".xml";
+            // until parameters are selected for the job, every parameter of its families is a column
+            if (!File.Exists(RalveDex.Utilities.AppDomainUtils.ApplicationData.GetFileName(SB_CommonControlers.selectedParametersFileName)))
+                RalveDex.Utilities.AppDomainUtils.ApplicationData.SerializeXml(oFamily.GetAllParameterAsParameterInfo(_families.OFamily, true).Values.ToList(), SB_CommonControlers.selectedParametersFileName);
             FamilyTypesAndParameters = Families.GetFamilyTypesParameterInfoForModify(Families.OpenFamiliesLibraryFromPath(OriginalFilePath, false));
 
             ConfigController = new ConfigController(bidBrowser) { InsertIntoGroupBox = true, GroupBoxHeaderText = Ac.Mui.Localization.GetString("groupBoxConfiguration", "Configuration") };

@@ -24,10 +24,12 @@ namespace RalveDex.Utilities.AppDomainUtils
 
         public static string GetFileName(string fileName) => GetFileName(fileName, FileExistsAction.Add);
 
-        /// <summary>Create makes an empty file when none is there; Overwrite deletes the one there; Move renames it to .bak.</summary>
+        /// <summary>Create makes an empty file when none is there; Overwrite deletes the one there; Move renames it to .bak; AlwaysOverwriteFile leaves it to be overwritten.</summary>
         public static string GetFileName(string fileName, FileExistsAction action)
         {
-            var path = Path.Combine(GetFolderPath(), fileName);
+            // names may hold subfolders (Windows separators too); their folders are made
+            var path = Path.Combine(GetFolderPath(), fileName.Replace('\\', Path.DirectorySeparatorChar));
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
             if (action == FileExistsAction.Create && !File.Exists(path)) File.Create(path).Dispose();
             else if (action == FileExistsAction.Overwrite && File.Exists(path)) File.Delete(path);
             else if (action == FileExistsAction.Move && File.Exists(path)) { File.Delete(path + ".bak"); File.Move(path, path + ".bak"); }
