@@ -115,7 +115,10 @@ namespace RalveDex.Revit.SmartBrowser.ExternalCommands
             var document = uiApp.ActiveUIDocument.Document;
             if (!document.IsFamilyDocument || string.IsNullOrEmpty(document.PathName)) return Result.Cancelled;
             using (var image = CommonFunctions.CommonFunctions.ExportImageWithApi(document, 1024))
+            {
+                if (image == null) return Result.Failed;
                 image.Save(Path.ChangeExtension(document.PathName, ".png"), System.Drawing.Imaging.ImageFormat.Png);
+            }
             return Result.Succeeded;
         }
     }
