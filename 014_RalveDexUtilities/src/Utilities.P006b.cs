@@ -96,13 +96,7 @@ namespace RalveDex.Revit.UnitUtilities
             if (!hasConverted) return 0;
             return unitType == UnitType.UT_Length ? CovertToAPI(value, document.GetUnits().GetFormatOptions(unitType).DisplayUnits) : value;
         }
-    }
-}
 
-namespace RalveDex.Revit.UnitUtilities
-{
-    public static partial class MyUnit
-    {
         /// <summary>An internal value as the number the project shows (its display unit, no symbol).</summary>
         public static string ConvertFromApiToVisibleStringValue(double apiValue, Document document, UnitType unitType) =>
             ConvertFromApiToVisibleStringValue(apiValue, document, unitType, out _, false, null);

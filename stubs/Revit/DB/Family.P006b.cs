@@ -88,22 +88,12 @@ namespace Autodesk.Revit.DB
     {
         public Category Parent { get; internal set; }
         public List<Category> SubCategories { get; } = new List<Category>();
-        public Color LineColor { get; set; }
-        public Material Material { get; set; }
         readonly Dictionary<GraphicsStyleType, int> _weights = new Dictionary<GraphicsStyleType, int>();
         public int? GetLineWeight(GraphicsStyleType type) => _weights.TryGetValue(type, out var w) ? w : (int?)null;
         public void SetLineWeight(int weight, GraphicsStyleType type) => _weights[type] = weight;
     }
 
     public enum GraphicsStyleType { Projection = 1, Cut = 2 }
-
-    public partial class Color
-    {
-        public Color(byte red, byte green, byte blue) { Red = red; Green = green; Blue = blue; }
-        public byte Red { get; }
-        public byte Green { get; }
-        public byte Blue { get; }
-    }
 
     /// <summary>A connector placed on a face of a family.</summary>
     public partial class ConnectorElement : Element
