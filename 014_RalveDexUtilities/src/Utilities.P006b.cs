@@ -21,12 +21,6 @@ namespace RalveDex.Utilities
         public static string GetCurrentCultureInfoTwoLettersForLanguageSet() => CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
     }
 
-    public static partial class MessageBoxUtilities
-    {
-        public static DialogResult ShowText(string text, MessageBoxIcon icon) =>
-            MessageBox.Show(text, AppDomainUtils.ConfigAppDomain.GetComponentDisplayName(), MessageBoxButtons.OK, icon);
-    }
-
     /// <summary>Rows of a data grid view.</summary>
     public static partial class DgvUtils
     {

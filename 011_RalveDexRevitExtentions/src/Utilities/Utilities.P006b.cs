@@ -56,7 +56,7 @@ namespace RalveDex.Revit.Extentions.Utilities
             string message = null;
             if (string.IsNullOrWhiteSpace(name)) message = messageEmpty;
             else if (name.IndexOfAny(Prohibited.ToCharArray()) >= 0) message = messageSymbols + " " + Prohibited;
-            if (message != null && showMessage) RalveDex.Utilities.MessageBoxUtilities.ShowText(message, MessageBoxIcon.Exclamation);
+            if (message != null && showMessage) MessageBoxUtilities.ShowText(message, MessageBoxIcon.Exclamation);
             return message == null;
         }
     }

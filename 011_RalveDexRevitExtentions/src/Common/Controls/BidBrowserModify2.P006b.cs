@@ -201,7 +201,7 @@ namespace RalveDex.Revit.Extentions.Common.Controls
             if (_view == null) return;
             var filters = new[] { _rowFilter, _rowFilterGrid }.Where(f => !string.IsNullOrWhiteSpace(f)).Select(f => "(" + f + ")");
             try { _view.RowFilter = string.Join(" AND ", filters); }
-            catch (Exception e) when (e is EvaluateException || e is SyntaxErrorException) { RalveDex.Utilities.MessageBoxUtilities.ShowText(e.Message, MessageBoxIcon.Exclamation); }
+            catch (Exception e) when (e is EvaluateException || e is SyntaxErrorException) { MessageBoxUtilities.ShowText(e.Message, MessageBoxIcon.Exclamation); }
         }
 
         /// <summary>Keeps the tree's expanded nodes, to be shown again by SetUiData.</summary>
