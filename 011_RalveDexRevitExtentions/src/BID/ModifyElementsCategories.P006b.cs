@@ -22,7 +22,8 @@ namespace RalveDex.Revit.Extentions.BID
 
         /// <summary>
         /// Lists the categories (those of CategoryIds when given; else the model categories, only
-        /// those holding elements unless DoNotCheckForElementsInModel); true when the user chose some.
+        /// those holding elements unless DoNotCheckForElementsInModel; model categories all take
+        /// parameter bindings); true when the user chose some.
         /// </summary>
         public bool PromptSelectCategoryWithCategoryGroupingTabs(string caption)
         {

@@ -33,7 +33,7 @@ namespace RalveDex.Revit.Extentions.Nlm
         public static bool CheckLicence(Package package, InstalledPackageBase installedPackage, Component component, string componentId) =>
             Ac.Products.Licence.Manager.CheckLicence(package, installedPackage, componentId);
 
-        /// <summary>Restarts the licence's idle timer after a use.</summary>
+        /// <summary>Restarts the licence's idle timer after a use (no licence is held here, so there is none).</summary>
         public static void ResetTimer(Package package) { }
     }
 }
