@@ -237,8 +237,6 @@ namespace Tests
                 Assert.Equal(Result.Succeeded, ExternalCommandCreateSubCategory.ZALTEZAExecute(host, ref message, new ElementSet()));
                 Assert.Equal(new[] { "Frame" }, doc.OwnerFamily.FamilyCategory.SubCategories.Select(c => c.Name));
 
-                Assert.Equal(Result.Cancelled, ExternalCommandPurgeFamily.ZALTEZAExecute(host, ref message, new ElementSet()));
-                Assert.Contains("PurgeFamily", TaskDialog.LastMessage);
                 Assert.Empty(box.Errors);
             }
         }

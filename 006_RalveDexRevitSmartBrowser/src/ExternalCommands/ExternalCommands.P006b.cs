@@ -6,6 +6,7 @@ using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using RalveDex.Revit.SmartBrowser.Forms;
+using RalveDex.Revit.SmartBrowser.LoggerUtilities;
 using RalveDex.Revit.SmartBrowser.ModifyManager;
 using RalveDex.Revit.SmartBrowser.ParameterUtils;
 using RalveDex.Revit.SmartBrowser.XMLDataClases;
@@ -142,28 +143,105 @@ namespace RalveDex.Revit.SmartBrowser.ExternalCommands
         }
     }
 
-    /// <summary>Named by the dispatcher only: the first commit holds no code for these jobs, so they tell the user so.</summary>
-    public static class AbsentJob
+    /// <summary>Gives every file of the pattern in a folder the user picks the active document's units: each is opened, changed, saved and closed.</summary>
+    public class ExternalCommandTransferUnits
     {
-        internal static Result Tell(string job)
+        public static Result ZALTEZAExecute(UIApplication uiApp, ref string message, ElementSet elements, string pattern)
         {
-            TaskDialog.Show(ConfigAppDomain.GetComponentDisplayName(), string.Format(Ac.Mui.Localization.GetString("messageJobNotAvailable", "{0} is not available."), job));
-            return Result.Cancelled;
+            var units = uiApp.ActiveUIDocument?.Document.GetUnits();
+            if (units == null) return Result.Cancelled;
+            using (var dialog = new FolderBrowserDialog())
+            {
+                if (dialog.ShowDialog() != DialogResult.OK) return Result.Cancelled;
+                var changed = 0;
+                foreach (var file in Directory.GetFiles(dialog.SelectedPath, pattern, SearchOption.AllDirectories).Where(f => !CommonFunctions.CommonFunctions.CheckIfFileIsBackupFile(f)))
+                {
+                    try
+                    {
+                        var document = uiApp.Application.OpenDocumentFile(file);
+                        using (var transaction = new Transaction(document, Ac.Mui.Localization.GetString("CommandTransferUnits")))
+                        {
+                            transaction.Start();
+                            document.SetUnits(units);
+                            transaction.Commit();
+                        }
+                        document.Close(true);
+                        changed++;
+                    }
+                    catch (Exception ex)
+                    {
+                        LoggingUtilities.WriteToLogFileMessage(ex.Message, file);
+                    }
+                }
+                TaskDialog.Show(ConfigAppDomain.GetComponentDisplayName(), string.Format(Ac.Mui.Localization.GetString("messageUnitsTransferred", "{0} families were given the project's units."), changed));
+                return changed > 0 ? Result.Succeeded : Result.Cancelled;
+            }
         }
     }
 
-    public class ExternalCommandTransferUnits
-    {
-        public static Result ZALTEZAExecute(UIApplication uiApp, ref string message, ElementSet elements, string pattern) => AbsentJob.Tell("CommandTransferUnits");
-    }
-
+    /// <summary>Purges the active family: the nested family types placed nowhere in it, then the nested families left without types.</summary>
     public class ExternalCommandPurgeFamily
     {
-        public static Result ZALTEZAExecute(UIApplication uiApp, ref string message, ElementSet elements) => AbsentJob.Tell("PurgeFamily");
+        public static Result ZALTEZAExecute(UIApplication uiApp, ref string message, ElementSet elements)
+        {
+            var document = uiApp.ActiveUIDocument.Document;
+            if (!document.IsFamilyDocument)
+            {
+                MessageBox.Show(Ac.Mui.Localization.GetString("message002"), ConfigAppDomain.GetComponentDisplayName(), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return Result.Cancelled;
+            }
+            var placed = new HashSet<int>(new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Select(i => i.GetTypeId().IntegerValue));
+            var removed = 0;
+            using (var transaction = new Transaction(document, Ac.Mui.Localization.GetString("PurgeFamily")))
+            {
+                transaction.Start();
+                foreach (var symbol in new FilteredElementCollector(document).OfClass(typeof(FamilySymbol)).Where(s => !placed.Contains(s.Id.IntegerValue)).ToList())
+                    removed += document.Delete(symbol.Id).Count;
+                foreach (var family in new FilteredElementCollector(document).OfClass(typeof(Family)).Cast<Family>().Where(f => f != document.OwnerFamily && f.GetFamilySymbolIds().Count == 0).ToList())
+                    removed += document.Delete(family.Id).Count;
+                transaction.Commit();
+            }
+            TaskDialog.Show(ConfigAppDomain.GetComponentDisplayName(), string.Format(Ac.Mui.Localization.GetString("messagePurged", "{0} unused items were removed."), removed));
+            return Result.Succeeded;
+        }
     }
 
+    /// <summary>
+    /// Writes the active family's type catalog beside it (its name, .txt): a header of its type
+    /// parameters with their kinds and units, then a row per type. Numbers stay in internal units
+    /// (feet), angles in degrees.
+    /// </summary>
     public class ExternalCommandExportFamilyToTypeCatalog
     {
-        public static Result ZALTEZAExecute(UIApplication uiApp, ref string message, ElementSet elements) => AbsentJob.Tell("CommandExportFamilyToTypeCatalog");
+        public static Result ZALTEZAExecute(UIApplication uiApp, ref string message, ElementSet elements)
+        {
+            var document = uiApp.ActiveUIDocument.Document;
+            if (!document.IsFamilyDocument || string.IsNullOrEmpty(document.PathName))
+            {
+                MessageBox.Show(Ac.Mui.Localization.GetString("message002"), ConfigAppDomain.GetComponentDisplayName(), MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return Result.Cancelled;
+            }
+            var manager = document.FamilyManager;
+            var parameters = manager.Parameters.Cast<FamilyParameter>().Where(p => !p.IsInstance).ToList();
+            var lines = new List<string> { "," + string.Join(",", parameters.Select(p => p.Definition.Name + "##" + CatalogUnits(p.Definition.ParameterType))) };
+            foreach (FamilyType type in manager.Types)
+                lines.Add(type.Name + "," + string.Join(",", parameters.Select(p => p.Definition.ParameterType == ParameterType.Angle && type.HasValue(p)
+                    ? (type.AsDouble(p).Value * 180 / Math.PI).ToString(System.Globalization.CultureInfo.InvariantCulture)
+                    : GetFamilyParameters.GetParameterValueAsString(document, type, p))));
+            File.WriteAllLines(Path.ChangeExtension(document.PathName, ".txt"), lines, System.Text.Encoding.Unicode);
+            return Result.Succeeded;
+        }
+
+        static string CatalogUnits(ParameterType type)
+        {
+            switch (type)
+            {
+                case ParameterType.Length: return "LENGTH##FEET";
+                case ParameterType.Area: return "AREA##SQUARE_FEET";
+                case ParameterType.Volume: return "VOLUME##CUBIC_FEET";
+                case ParameterType.Angle: return "ANGLE##DEGREES";
+                default: return "OTHER##";
+            }
+        }
     }
 }
