@@ -88,6 +88,21 @@ namespace Tests
             });
         }
 
+        /// <summary>A beam whose side profile (x, z pairs, counter-clockwise) runs through the full width: the profile on front and back, a face for each of its edges.</summary>
+        public static FamilyInstance Profiled(Document doc, params double[] xz)
+        {
+            double w = W / 2;
+            var p = Enumerable.Range(0, xz.Length / 2).Select(i => P(xz[2 * i], 0, xz[2 * i + 1])).ToList();
+            XYZ At(XYZ a, double y) => P(a.X, y, a.Z);
+            var faces = new List<Face> { F(Y.Negate(), Poly(p.Select(a => At(a, -w)).ToArray())), F(Y, Poly(p.Select(a => At(a, w)).ToArray())) };
+            for (int i = 0; i < p.Count; i++)
+            {
+                XYZ a = p[i], b = p[(i + 1) % p.Count];
+                faces.Add(F(Y.CrossProduct(b - a).Normalize(), Poly(At(a, -w), At(b, -w), At(b, w), At(a, w))));
+            }
+            return AlongX(doc, faces);
+        }
+
         /// <summary>A dovetail family instance (CNC Type "BVX", CNC Command "Dovetail Mortise") at the point.</summary>
         public static FamilyInstance Dovetail(Document doc, XYZ at, XYZ facing)
         {

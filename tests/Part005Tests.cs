@@ -9,6 +9,7 @@ using RalveDex.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations;
 using RalveDex.GeometryAnalyzer.GeometryParsers.BeamParsers.Interfaces;
 using RalveDex.GeometryAnalyzer.GeometryParsers.Cuts;
 using RalveDex.GeometryAnalyzer.GeometryParsers.Cuts.CutsParser;
+using RalveDex.GeometryAnalyzer.GeometryParsers.Cuts.CutsRecognizer;
 using RalveDex.GeometryAnalyzer.GeometryParsers.Cuts.CutTypes;
 using RalveDex.GeometryAnalyzer.GeometryParsers.Cuts.FrontSlotCut;
 using RalveDex.GeometryAnalyzer.Models;
@@ -159,6 +160,20 @@ namespace Tests
             Assert.Equal(CutPosition.Right, tenon.Position);
             Assert.Equal(L, tenon.DistanceFromStart, 9);
             Assert.Equal(0.1, tenon.CrossMeas, 9);
+        }
+
+        [Fact]
+        public void AVNotchInTheUndersideIsABirdsMouthReadFromTheBottom()
+        {
+            var beam = new BeamParserHundeggerProvider().Construct().Parse(Profiled(new Document(), 0, 0, 1.85, 0, 2, 0.15, 2.15, 0, L, 0, L, H, 0, H));
+            var op = (MachineOperation)Assert.Single(HundeggerCutsParser.CreateHundeggerCutsParser().AnalyzeBeamForCuts(beam));
+            Assert.Equal(CutType.BirdMouth, op.Type);
+            Assert.Same(beam.BP.Bottom, op.CutPositionPlane);
+            Assert.Equal(0.15, op.Depth, 9);
+            Assert.Equal(0.3, op.Length, 9);
+            Assert.Equal(2, op.DistanceFromStart, 9);
+            var front = beam.BF.AllBoundingFaces.First(f => f.Normal.IsAlmostEqualTo(XYZ.BasisY.Negate()));
+            Assert.False(CutsRecognizeUtils.IsPossibleBirdMouthOnEdge(beam, new CutInfo { MainFace = front, CutFaces = op.Cut.CutFaces }));
         }
 
         [Fact]

@@ -70,7 +70,9 @@ namespace RalveDex.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations
 
     /// <summary>
     /// Groups the faces that are no bounding faces into cuts (faces sharing an edge are one cut). The main
-    /// face is the bounding face sharing most edges with the cut, and gives the position. The first type:
+    /// face, giving the position, is the face the cut is made from: of the bounding faces sharing edges with
+    /// the cut, the one turned most as the cut faces together turn (the side the cut opens to), then the one
+    /// sharing most edges (as for a drilling through, whose faces turn no way). The first type:
     /// a dovetail element's cut is a tenon where it reaches an end, else a mortise; a single plane square
     /// to the sides is an along-side cut, any other single plane a start or end cut.
     /// </summary>
@@ -98,8 +100,10 @@ namespace RalveDex.GeometryAnalyzer.GeometryParsers.BeamParsers.Implementations
         static CutInfo CreateCut(IParsedBeam beam, List<FaceInfo> group)
         {
             var cut = new CutInfo { CutFaces = group };
+            var opening = group.Where(f => f.Normal != null).Aggregate(XYZ.Zero, (s, f) => s + f.Normal);
             cut.MainFace = beam.BF.AllBoundingFaces.Select(b => new { b, n = FaceInfo.ExtractEagesOnFace(b, group).Count })
-                .Where(x => x.n > 0).OrderByDescending(x => x.n).FirstOrDefault()?.b;
+                .Where(x => x.n > 0).OrderBy(x => opening.IsZeroLength() ? 0 : Math.Round(x.b.Normal.AngleTo(opening), 6))
+                .ThenByDescending(x => x.n).FirstOrDefault()?.b;
             var centre = EdgeUtils.GetPoints(group.SelectMany(f => f.Edges).ToList()).GetMeanPoint();
             cut.Position = beam.BP.FindPositionByNormal(cut.MainFace?.Normal ?? beam.BP.FindNearestPlaneToPoint(centre).Normal);
             cut.CuttingElement = group.SelectMany(f => beam.Beam.GetGeneratingElementIds(f.F)).Where(id => id != beam.Beam.Id)

@@ -62,7 +62,7 @@ namespace RalveDex.GeometryAnalyzer.GeometryParsers.Cuts.CutsRecognizer
 
         /// <summary>Two planes whose ridge is square to the axis but runs across the section aslant: a notch on an arris.</summary>
         public static bool IsPossibleBirdMouthOnEdge(IParsedBeam beam, CutInfo cut) =>
-            TwoWithRidge(beam, cut) && Square(Ridges(cut)[0], Axis(beam)) && !Square(Ridges(cut)[0], cut.MainFace.Normal);
+            TwoWithRidge(beam, cut) && Square(Ridges(cut)[0], Axis(beam)) && Skewed(Ridges(cut)[0], cut.MainFace.Normal);
 
         public static bool IsPossibleTwoBirdCuts(IParsedBeam beam, CutInfo cut) =>
             (cut.CutFaces.Count == 3 || cut.CutFaces.Count == 4) && SeveralBirdCuts(beam, cut);
