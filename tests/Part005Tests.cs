@@ -177,10 +177,18 @@ namespace Tests
         }
 
         [Fact]
-        public void ACutNoLinkTakesGivesNoOperation()
+        public void ACrossLapFromTheTopIsAHousingInHundeggerAndBtlx()
         {
-            Assert.Empty(Analyze(HundeggerCutsParser.CreateHundeggerCutsParser(), Notched(new Document())));
-            Assert.Empty(Analyze(BTLXCutsParser.CreateBTLXCutsParser(), Notched(new Document())));
+            foreach (var chain in new[] { HundeggerCutsParser.CreateHundeggerCutsParser(), BTLXCutsParser.CreateBTLXCutsParser() })
+            {
+                var op = (MachineOperation)Assert.Single(Analyze(chain, Profiled(new Document(), 0, 0, L, 0, L, H, 2, H, 2, 0.7, 1.5, 0.7, 1.5, H, 0, H)));
+                Assert.Equal(CutType.Housing, op.Type);
+                Assert.Equal(CutPosition.Top, op.Cut.Position);
+                Assert.Equal(0.3, op.Depth, 9);
+                Assert.Equal(0.5, op.Length, 9);
+                Assert.Equal(W, op.Width, 9);
+                Assert.Equal(1.75, op.DistanceFromStart, 9);
+            }
         }
 
         [Fact]

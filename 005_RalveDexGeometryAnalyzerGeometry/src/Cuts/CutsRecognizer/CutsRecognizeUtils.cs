@@ -22,9 +22,9 @@ namespace RalveDex.GeometryAnalyzer.GeometryParsers.Cuts.CutsRecognizer
         public static bool IsPosibleRectangularOpening(IParsedBeam beam, CutInfo cut) =>
             !End(beam, cut) && CutInfo.DefinePosibleOpeningCutTypeByFaces(cut) == CutType.RectangularOpening && Closed(cut) && !HasBottom(cut);
 
-        /// <summary>A pocket with a bottom and at least three walls, open on a side.</summary>
+        /// <summary>A pocket with a bottom and at least two walls, open on a side or, as a cross lap, on two.</summary>
         public static bool IsPosibleHousingCutTypeByFaces(IParsedBeam beam, CutInfo cut) =>
-            !End(beam, cut) && Planar(cut) && HasBottom(cut) && !Closed(cut) && cut.CutFaces.Count >= 4;
+            !End(beam, cut) && Planar(cut) && HasBottom(cut) && !Closed(cut) && cut.CutFaces.Count >= 3;
 
         /// <summary>A closed pocket with a bottom.</summary>
         public static bool IsPosibleMortise(IParsedBeam beam, CutInfo cut) =>
