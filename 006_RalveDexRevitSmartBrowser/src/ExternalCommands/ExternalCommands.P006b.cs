@@ -87,7 +87,7 @@ namespace RalveDex.Revit.SmartBrowser.ExternalCommands
                 if (dialog.ShowDialog() != DialogResult.OK) return Result.Cancelled;
                 var files = new HashSet<string>(Directory.GetFiles(dialog.SelectedPath, pattern, SearchOption.AllDirectories).Where(f => !CommonFunctions.CommonFunctions.CheckIfFileIsBackupFile(f)));
                 if (files.Count == 0) return Result.Cancelled;
-                new UpdateFamilyManager(uiApp, files, true, dialog.SelectedPath);
+                new UpdateFamilyManager(uiApp, files, true, dialog.SelectedPath, pattern);
                 return Result.Succeeded;
             }
         }
@@ -179,7 +179,7 @@ namespace RalveDex.Revit.SmartBrowser.ExternalCommands
         }
     }
 
-    /// <summary>Purges the active family: the nested family types placed nowhere in it, then the nested families left without types.</summary>
+    /// <summary>Purges the active family: the nested family types placed nowhere in it and named by no family type's parameter, then the nested families left without types.</summary>
     public class ExternalCommandPurgeFamily
     {
         public static Result ZALTEZAExecute(UIApplication uiApp, ref string message, ElementSet elements)
@@ -191,13 +191,17 @@ namespace RalveDex.Revit.SmartBrowser.ExternalCommands
                 return Result.Cancelled;
             }
             var placed = new HashSet<int>(new FilteredElementCollector(document).OfClass(typeof(FamilyInstance)).Select(i => i.GetTypeId().IntegerValue));
+            // a type chosen by a family-type parameter of any type is used too
+            foreach (FamilyType type in document.FamilyManager.Types)
+                foreach (FamilyParameter parameter in document.FamilyManager.Parameters)
+                    if (parameter.StorageType == StorageType.ElementId && type.AsElementId(parameter) != null) placed.Add(type.AsElementId(parameter).IntegerValue);
             var removed = 0;
             using (var transaction = new Transaction(document, Ac.Mui.Localization.GetString("PurgeFamily")))
             {
                 transaction.Start();
                 foreach (var symbol in new FilteredElementCollector(document).OfClass(typeof(FamilySymbol)).Where(s => !placed.Contains(s.Id.IntegerValue)).ToList())
                     removed += document.Delete(symbol.Id).Count;
-                foreach (var family in new FilteredElementCollector(document).OfClass(typeof(Family)).Cast<Family>().Where(f => f != document.OwnerFamily && f.GetFamilySymbolIds().Count == 0).ToList())
+                foreach (var family in new FilteredElementCollector(document).OfClass(typeof(Family)).Cast<Family>().Where(f => f.Id != document.OwnerFamily.Id && f.GetFamilySymbolIds().Count == 0).ToList())
                     removed += document.Delete(family.Id).Count;
                 transaction.Commit();
             }
@@ -209,7 +213,7 @@ namespace RalveDex.Revit.SmartBrowser.ExternalCommands
     /// <summary>
     /// Writes the active family's type catalog beside it (its name, .txt): a header of its type
     /// parameters with their kinds and units, then a row per type. Numbers stay in internal units
-    /// (feet), angles in degrees.
+    /// (feet), angles in degrees, materials by name.
     /// </summary>
     public class ExternalCommandExportFamilyToTypeCatalog
     {
@@ -227,6 +231,7 @@ namespace RalveDex.Revit.SmartBrowser.ExternalCommands
             foreach (FamilyType type in manager.Types)
                 lines.Add(type.Name + "," + string.Join(",", parameters.Select(p => p.Definition.ParameterType == ParameterType.Angle && type.HasValue(p)
                     ? (type.AsDouble(p).Value * 180 / Math.PI).ToString(System.Globalization.CultureInfo.InvariantCulture)
+                    : p.Definition.ParameterType == ParameterType.Material && type.HasValue(p) ? document.GetElement(type.AsElementId(p))?.Name ?? ""
                     : GetFamilyParameters.GetParameterValueAsString(document, type, p))));
             File.WriteAllLines(Path.ChangeExtension(document.PathName, ".txt"), lines, System.Text.Encoding.Unicode);
             return Result.Succeeded;

@@ -120,7 +120,6 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
             {
                 var newPath = Path.Combine(Path.GetDirectoryName(family.oPath), family.oFamilyName + Path.GetExtension(family.oPath));
                 document.SaveAs(newPath);
-                File.Copy(family.oPath, newPath, true);
                 File.Delete(family.oPath);
                 document.Close(false);
             }

@@ -69,7 +69,8 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
         /// <param name="rfaFilePaths"></param>
         /// <param name="deleteBuckupFiles"></param>
         /// <param name="rootPath"></param>
-        internal UpdateFamilyManager(UIApplication uiApp, HashSet<string> rfaFilePaths, bool deleteBuckupFiles, string rootPath)
+        /// <param name="pattern">the files swept for backups under the root path</param>
+        internal UpdateFamilyManager(UIApplication uiApp, HashSet<string> rfaFilePaths, bool deleteBuckupFiles, string rootPath, string pattern = "*.rfa")
         {
             _uiDocument = uiApp.ActiveUIDocument;
             int famliesCount = rfaFilePaths.Count;
@@ -117,9 +118,9 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
                 {
                     HashSet<string> allProjectRfaFilesToDelete = new HashSet<string>();
                     // rootPath must be an existing directory, because Directory.GetFiles throws
-                    // otherwise. Every .rfa file is listed, including the files just resaved;
+                    // otherwise. Every file of the pattern is listed, including the files just resaved;
                     // DeleteFiles keeps only names that match the backup pattern.
-                    string[] allProjectRfasToDelete = Directory.GetFiles(rootPath, "*.rfa", SearchOption.AllDirectories);
+                    string[] allProjectRfasToDelete = Directory.GetFiles(rootPath, pattern, SearchOption.AllDirectories);
                     foreach (string familyPath in allProjectRfasToDelete)
                     {
                         allProjectRfaFilesToDelete.Add(familyPath);
@@ -445,12 +446,17 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
 
         /// <summary>
         /// Adds a family parameter named parameterName and sets it on every type. Returns false
-        /// when the family has no types or the parameter cannot be added. Returns true without
+        /// when the document is a project, the family has no types or the parameter cannot be added. Returns true without
         /// changing anything when a parameter with that name exists, and also when setting a value
         /// fails, since that failure is only logged.
         /// </summary>
         private bool CreateVersionParameters(Autodesk.Revit.DB.Document familyDocument, string parameterName, object parameterValue)
         {
+            // a project has no family types to hold the parameters
+            if (!familyDocument.IsFamilyDocument)
+            {
+                return false;
+            }
             try
             {
                 FamilyManager fManager = familyDocument.FamilyManager;

@@ -32,11 +32,13 @@ namespace Autodesk.Revit.DB
 
         public void Save() { if (Application != null && !string.IsNullOrEmpty(PathName)) Application.Files[PathName] = this; }
 
+        /// <summary>Holds the document for the new path and writes its file there: its title, then its type names (no file format).</summary>
         public void SaveAs(string path)
         {
             PathName = path;
             Title = System.IO.Path.GetFileNameWithoutExtension(path);
             Save();
+            System.IO.File.WriteAllLines(path, new[] { Title }.Concat(FamilyManager?.Types.Cast<FamilyType>().Select(t => t.Name) ?? new string[0]));
         }
     }
 

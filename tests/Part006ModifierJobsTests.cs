@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using RalveDex.Revit.SmartBrowser;
+using RalveDex.Revit.SmartBrowser.ExternalCommands;
+using RalveDex.Revit.SmartBrowser.ModifyManager;
+using RalveDex.Revit.SmartBrowser.ParameterUtils;
+using RalveDex.Revit.SmartBrowser.XMLDataClases;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>006's modifier jobs: a renamed family, purge, type catalog materials, project backups, locked and replaced parameters.</summary>
+    [Collection("WinForms")]
+    public class Part006ModifierJobsTests
+    {
+        /// <summary>A family file on disk, held by the host, with a type T1 and a length Width.</summary>
+        static (UIApplication host, Document doc) Family(Part006Sandbox box, string name, BuiltInCategory category = BuiltInCategory.OST_Doors)
+        {
+            var app = new Autodesk.Revit.ApplicationServices.Application();
+            var path = box.File(name, "old");
+            var doc = new Document { IsFamilyDocument = true, PathName = path, OwnerFamily = new Family { FamilyCategory = new Category(category, "C") } };
+            using (var t = new Transaction(doc, "make"))
+            {
+                t.Start();
+                var width = doc.FamilyManager.AddParameter("Width", BuiltInParameterGroup.INVALID, ParameterType.Length, false);
+                doc.FamilyManager.NewType("T1");
+                doc.FamilyManager.Set(width, 0.9);
+                t.Commit();
+            }
+            app.Files[path] = doc;
+            return (new UIApplication(app) { ActiveUIDocument = new UIDocument(doc) }, doc);
+        }
+
+        static Families Job(oFamily family) => new Families { OFamily = new List<oFamily> { family } };
+
+        [Fact]
+        public void ARenamedFamilyIsSavedWithItsChangesUnderTheNewNameOnly()
+        {
+            using (var box = new Part006Sandbox())
+            {
+                var (host, doc) = Family(box, "A.rfa");
+                var family = new oFamily
+                {
+                    oPath = doc.PathName, oFamilyName = "B", FamilyStatus = new FamilyAndTypeInfo { action = ActionStatus.RenameFamily, OldFamilyName = new List<string> { "A" } },
+                    Types = new List<oType> { new oType { TypeName = "T1b", TypeStatus = new FamilyAndTypeInfo { action = ActionStatus.RenameType, OldTypeName = new List<string> { "T1" } }, Parameters = new List<ParameterData>() } },
+                };
+                FamilyUtility.OpenAndModifyFamilies(Job(family), null, host, null, null);
+                Assert.False(File.Exists(Path.Combine(box.Folder, "A.rfa")));
+                Assert.Equal(new[] { "B", "T1b" }, File.ReadAllLines(Path.Combine(box.Folder, "B.rfa")));
+            }
+        }
+
+        [Fact]
+        public void PurgeFamilyKeepsTheTypesThatFamilyTypeParametersNameAndTheOwnerFamily()
+        {
+            using (var box = new Part006Sandbox())
+            {
+                var message = "";
+                var app = new Autodesk.Revit.ApplicationServices.Application();
+                var doc = new Document { IsFamilyDocument = true, PathName = box.File("Door.rfa") };
+                doc.Add(new Family { Name = "Door" });
+                // the host hands out a new object for the owner family each call: the same id, another object
+                doc.OwnerFamily = new Document().Add(new Family { Name = "Door" });
+                var panels = doc.Add(new Family { Name = "Panel" });
+                var chosen = doc.Add(new FamilySymbol { Name = "P1", Family = panels });
+                doc.Add(new FamilySymbol { Name = "P2", Family = panels });
+                using (var t = new Transaction(doc, "make"))
+                {
+                    t.Start();
+                    var panel = doc.FamilyManager.AddParameter("Door Panel", BuiltInParameterGroup.INVALID, ParameterType.FamilyType, false);
+                    doc.FamilyManager.NewType("T1");
+                    doc.FamilyManager.Set(panel, chosen.Id);
+                    t.Commit();
+                }
+                Assert.Equal(Result.Succeeded, ExternalCommandPurgeFamily.ZALTEZAExecute(new UIApplication(app) { ActiveUIDocument = new UIDocument(doc) }, ref message, new ElementSet()));
+                Assert.Equal(new[] { "P1" }, new FilteredElementCollector(doc).OfClass(typeof(FamilySymbol)).Select(e => e.Name));
+                Assert.Equal(new[] { "Door", "Panel" }, new FilteredElementCollector(doc).OfClass(typeof(Family)).Select(e => e.Name));
+            }
+        }
+
+        [Fact]
+        public void TheTypeCatalogNamesTheMaterials()
+        {
+            using (var box = new Part006Sandbox())
+            {
+                var message = "";
+                var (host, doc) = Family(box, "Door.rfa");
+                var oak = doc.Add(new Material { Name = "Oak" });
+                using (var t = new Transaction(doc, "make"))
+                {
+                    t.Start();
+                    doc.FamilyManager.Set(doc.FamilyManager.AddParameter("Finish", BuiltInParameterGroup.INVALID, ParameterType.Material, false), oak.Id);
+                    t.Commit();
+                }
+                Assert.Equal(Result.Succeeded, ExternalCommandExportFamilyToTypeCatalog.ZALTEZAExecute(host, ref message, new ElementSet()));
+                Assert.Equal("T1,0.9,Oak", File.ReadAllLines(Path.Combine(box.Folder, "Door.txt"))[1]);
+            }
+        }
+
+        [Fact]
+        public void UpgradingProjectsDeletesTheProjectBackupsAndLogsNoFamilyTypes()
+        {
+            string folder = null;
+            using (var box = new Part006Sandbox((typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic), form =>
+            {
+                var dialog = typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic).GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                typeof(FolderBrowserDialog).GetField("selectedPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dialog, folder);
+                form.DialogResult = DialogResult.OK;
+            })))
+            {
+                folder = box.Folder;
+                var message = "";
+                var app = new Autodesk.Revit.ApplicationServices.Application();
+                var project = box.File("P.rvt");
+                app.Files[project] = new Document { PathName = project };
+                var (backup, familyBackup) = (box.File("P.0001.rvt"), box.File("A.0001.rfa"));
+                var host = new UIApplication(app) { ActiveUIDocument = new UIDocument(new Document()) };
+                Assert.Equal(Result.Succeeded, ExternalCommandUpgradeFamilies.ZALTEZAExecute(host, ref message, new ElementSet(), "*.rvt"));
+                Assert.Equal(new[] { true, false, true }, new[] { project, backup, familyBackup }.Select(File.Exists));
+                Assert.DoesNotContain("any type", File.Exists(GlobalConstants.logFile) ? File.ReadAllText(GlobalConstants.logFile) : "");
+            }
+        }
+    }
+}
