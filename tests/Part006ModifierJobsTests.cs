@@ -126,5 +126,38 @@ namespace Tests
                 Assert.DoesNotContain("any type", File.Exists(GlobalConstants.logFile) ? File.ReadAllText(GlobalConstants.logFile) : "");
             }
         }
+
+        [Fact]
+        public void LockedAndReplacedParametersAreAppliedToTheFamily()
+        {
+            using (var box = new Part006Sandbox())
+            {
+                var (host, doc) = Family(box, "M.rfa", BuiltInCategory.OST_Mass);
+                var manager = doc.FamilyManager;
+                var markDefinition = new ExternalDefinition("Mark", Guid.NewGuid(), ParameterType.Text);
+                host.Application.SharedParameterFiles["/shared.txt"] = new DefinitionFile { Groups = { new DefinitionGroup { Name = "G", Definitions = { markDefinition } } } };
+                using (var t = new Transaction(doc, "make"))
+                {
+                    t.Start();
+                    manager.Set(manager.AddParameter("Mark", BuiltInParameterGroup.INVALID, ParameterType.Text, false), "m1");
+                    manager.Set(manager.AddParameter(new ExternalDefinition("Code", Guid.NewGuid(), ParameterType.Text), BuiltInParameterGroup.INVALID, false), "c1");
+                    t.Commit();
+                }
+                ParameterData Changed(string name, ParamInfoForModifyState state) => new ParameterData(name, "", false, true) { parameterState = state };
+                var family = new oFamily
+                {
+                    oPath = doc.PathName, oFamilyName = "M",
+                    Types = new List<oType> { new oType { TypeName = "T1", Parameters = new List<ParameterData> {
+                        Changed("Width", new ParamInfoForModifyState { lockParameter = true, lockParameterValue = true }),
+                        Changed("Mark", new ParamInfoForModifyState { replaceParam = true, parameterStatus = ActionStatus.ReplaceWithShared, sharedParametersSettings = new SharedParametersSettings { FromExistingFile = true, SharedParameterFile = "/shared.txt" } }),
+                        Changed("Code", new ParamInfoForModifyState { replaceParam = true, parameterStatus = ActionStatus.ReplaceWithFamily }) } } },
+                };
+                FamilyUtility.OpenAndModifyFamilies(Job(family), null, host, null, null);
+                var type = manager.Types.Cast<FamilyType>().Single();
+                Assert.True(manager.IsParameterLocked(manager.get_Parameter("Width")));
+                Assert.Equal((markDefinition.GUID, "m1"), (manager.get_Parameter("Mark").GUID, type.AsString(manager.get_Parameter("Mark"))));
+                Assert.Equal((false, "c1"), (manager.get_Parameter("Code").IsShared, type.AsString(manager.get_Parameter("Code"))));
+            }
+        }
     }
 }

@@ -30,7 +30,7 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
         /// <summary>
         /// Applies a job to the family files: for each family with pending changes it opens the
         /// file and, in one transaction, changes its category, adds, renames and deletes types,
-        /// creates, renames, regroups and deletes parameters, sets formulas and the values changed,
+        /// creates, replaces, renames, regroups, locks and deletes parameters, sets formulas and the values changed,
         /// creates the subcategories; then saves it (under the new name when renamed). Families set
         /// to be deleted lose their file. Failures are logged per family and the others go on.
         /// </summary>
@@ -142,7 +142,7 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
             }
         }
 
-        /// <summary>Applies a parameter's pending change to the family (its value to the current type).</summary>
+        /// <summary>Applies a parameter's pending change to the family: created, replaced, renamed, locked, its formula or its value to the current type.</summary>
         static void ModifyParameter(UIApplication uiApp, Document document, ParameterData data)
         {
             var manager = document.FamilyManager;
@@ -156,19 +156,32 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
             }
             if (parameter == null && state.parameterStatus == ActionStatus.CreateFamilyParameter)
                 parameter = manager.AddParameter(data.ParameterName, data.BuiltInParamGroup, data.BuiltInParameterType, data.ParameterIsInstance);
+            ExternalDefinition SharedDefinition(string file)
+            {
+                uiApp.Application.SharedParametersFilename = file;
+                return uiApp.Application.OpenSharedParameterFile()?.Groups.SelectMany(g => g.Definitions).OfType<ExternalDefinition>().FirstOrDefault(d => d.Name == data.ParameterName);
+            }
             if (parameter == null && state.parameterStatus == ActionStatus.CreateShared)
             {
-                uiApp.Application.SharedParametersFilename = state.sharedParameterFile;
-                var definition = uiApp.Application.OpenSharedParameterFile()?.Groups.SelectMany(g => g.Definitions).FirstOrDefault(d => d.Name == data.ParameterName);
+                var definition = SharedDefinition(state.sharedParameterFile);
                 if (definition != null) parameter = manager.AddParameter(definition, data.BuiltInParamGroup, data.ParameterIsInstance);
             }
             if (parameter == null) return;
+            if (state.parameterStatus == ActionStatus.ReplaceWithShared && !parameter.IsShared)
+            {
+                var definition = SharedDefinition(state.sharedParametersSettings?.SharedParameterFile ?? uiApp.Application.SharedParametersFilename);
+                if (definition != null) parameter = manager.ReplaceParameter(parameter, definition, data.BuiltInParamGroup, data.ParameterIsInstance);
+            }
+            // the family parameter takes a free name, and its own below once the shared one is gone
+            if (state.parameterStatus == ActionStatus.ReplaceWithFamily && parameter.IsShared)
+                parameter = manager.ReplaceParameter(parameter, data.ParameterName + "_", data.BuiltInParamGroup, data.ParameterIsInstance);
             if (parameter.Definition.Name != data.ParameterName) manager.RenameParameter(parameter, data.ParameterName);
             if (state.modified)
             {
                 if (parameter.IsInstance != data.ParameterIsInstance) { if (data.ParameterIsInstance) manager.MakeInstance(parameter); else manager.MakeType(parameter); }
                 parameter.Definition.ParameterGroup = data.BuiltInParamGroup;
             }
+            if (state.lockParameter && manager.IsParameterLockable(parameter)) manager.SetParameterLocked(parameter, state.lockParameterValue);
             if (state.parameterStatus == ActionStatus.DeleteFormula || (!data.IsDeterminedByFormula && parameter.IsDeterminedByFormula))
                 manager.SetFormula(parameter, null);
             if (data.IsDeterminedByFormula && !string.IsNullOrWhiteSpace(data.Formula))
