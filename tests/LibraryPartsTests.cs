@@ -26,7 +26,7 @@ namespace Tests
 
         [Fact]
         public void WriteLineSwallowsAFaultyToString() =>
-            DebugUtils.WriteLine("source", new Exception(), new Faulty());
+            Assert.Null(Record.Exception(() => DebugUtils.WriteLine("source", new Exception(), new Faulty())));
     }
 
     public class GeometryTests

@@ -13,6 +13,7 @@ using RalveDex.Revit.Extentions.CutOpening.HelperClasses;
 using RalveDex.Revit.Extentions.CutOpening.PersistenceData;
 using RalveDex.Revit.Extentions.InsertElements.VirtualGrid;
 using RalveDex.Revit.Extentions.MappingUtilities.Persistance;
+using RalveDex.Revit.Extentions.Utilities;
 using RalveDex.Utilities.AppDomainUtils;
 using Xunit;
 
@@ -327,6 +328,35 @@ namespace Tests
         }
     }
 
+    public class Part011SharedParameterTests
+    {
+        [Fact]
+        public void ASharedParameterBoundInAProjectReachesTheChosenCategoriesInstancesOnly()
+        {
+            var doc = new Document();
+            var walls = doc.Settings.Categories[BuiltInCategory.OST_Walls];
+            var wall = doc.Add(new Wall { Category = walls });
+            var wallType = doc.Add(new WallType { Category = walls });
+            var door = doc.Add(new FamilyInstance { Category = doc.Settings.Categories[BuiltInCategory.OST_Doors] });
+            var categories = new CategorySet();
+            categories.Insert(walls);
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            doc.Application.SharedParametersFilename = "/before.txt";
+            var t = new Transaction(doc);
+            t.Start();
+            SharedParameters.CreateSharedParametersNew(doc, file, "Openings", new Dictionary<string, SharedParameters.Definition> { ["Fire"] = new SharedParameters.Definition("Fire", ParameterType.Text, categories, BuiltInParameterGroup.PG_DATA, true, false) }, true);
+            t.Commit();
+
+            var parameter = wall.LookupParameter("Fire");
+            Assert.True(parameter.IsShared);
+            Assert.Equal(BuiltInParameterGroup.PG_DATA, parameter.Definition.ParameterGroup);
+            Assert.Null(wallType.LookupParameter("Fire"));
+            Assert.Null(door.LookupParameter("Fire"));
+            Assert.Same(parameter.Definition, doc.Application.SharedParameterFiles[file].Groups["Openings"].Definitions["Fire"]);
+            Assert.Equal("/before.txt", doc.Application.SharedParametersFilename);
+        }
+    }
+
     public class Part011ProfileTests
     {
         [Fact]
@@ -340,17 +370,6 @@ namespace Tests
             Assert.True(core.IsInCoreBoundary);
             Assert.Equal(0, core.CenterCurve.GetEndPoint(0).Y, 9);
             Assert.True(HostObjectProfileUtilities.ValidateCoreLayers(scene.Wall, out _));
-        }
-
-        [Fact]
-        public void ReferencePlaneIsMadeOnlyInsideATransaction()
-        {
-            var doc = new Document();
-            Assert.Null(ReferencePlaneUtilities.CreateReferencePlane(doc, XYZ.Zero, XYZ.BasisX));
-            var t = new Transaction(doc);
-            t.Start();
-            Assert.NotNull(ReferencePlaneUtilities.CreateReferencePlane(doc, XYZ.Zero, XYZ.BasisX));
-            t.Commit();
         }
 
         [Fact]

@@ -17,12 +17,18 @@ namespace RalveDex.ElementExtentions
         public BuiltInParameterGroup ParameterGroup { get; set; } = BuiltInParameterGroup.INVALID;
         public string Group { get; set; } = "";
 
-        /// <summary>A shared parameter definition under this name, typed by the storage type. The stand-in host
-        /// has no shared parameter file, so the definition gets a new GUID.</summary>
+        /// <summary>The definition of this parameter in the host's shared parameter file (by GUID when one is set, else
+        /// by name), else a new one in the file's group Group, typed by the storage type; null without a shared parameter file.</summary>
         public Definition CreateSharedParameterDefinition(UIApplication uiApp, bool visible)
         {
+            var file = uiApp.Application.OpenSharedParameterFile();
+            if (file == null) return null;
+            var found = file.Groups.SelectMany(g => g.Definitions).OfType<ExternalDefinition>().FirstOrDefault(d => Guid == Guid.Empty ? d.Name == Name : d.GUID == Guid);
+            if (found != null) return found;
             var type = StorageType == StorageType.Double ? ParameterType.Number : StorageType == StorageType.Integer ? ParameterType.Integer : ParameterType.Text;
-            return new ExternalDefinition(Name, Guid == Guid.Empty ? Guid.NewGuid() : Guid, type) { ParameterGroup = ParameterGroup };
+            var options = new ExternalDefinitionCreationOptions(Name, type) { Visible = visible };
+            if (Guid != Guid.Empty) options.GUID = Guid;
+            return (file.Groups[Group] ?? file.Groups.Create(Group)).Definitions.Create(options);
         }
     }
 

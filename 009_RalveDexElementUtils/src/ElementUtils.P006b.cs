@@ -23,7 +23,7 @@ namespace RalveDex.ElementUtils
         /// <summary>The document already open at the path, else the file opened (newlyOpened set).</summary>
         public static Document FindOrOpenDocument(string path, Autodesk.Revit.ApplicationServices.Application application, out bool newlyOpened)
         {
-            var open = application.Files.TryGetValue(path, out var doc) && !doc.IsClosed && doc.PathName == path ? doc : null;
+            var open = application.Documents.Cast<Document>().FirstOrDefault(d => d.PathName == path);
             newlyOpened = open == null;
             return open ?? application.OpenDocumentFile(path);
         }

@@ -160,7 +160,7 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
             if (parameter == null && state.parameterStatus == ActionStatus.CreateShared)
             {
                 uiApp.Application.SharedParametersFilename = state.sharedParameterFile;
-                var definition = uiApp.Application.OpenSharedParameterFile()?.Groups.SelectMany(g => g.Definitions).FirstOrDefault(d => d.Name == data.ParameterName);
+                var definition = uiApp.Application.OpenSharedParameterFile()?.Groups.SelectMany(g => g.Definitions).OfType<ExternalDefinition>().FirstOrDefault(d => d.Name == data.ParameterName);
                 if (definition != null) parameter = manager.AddParameter(definition, data.BuiltInParamGroup, data.ParameterIsInstance);
             }
             if (parameter == null) return;

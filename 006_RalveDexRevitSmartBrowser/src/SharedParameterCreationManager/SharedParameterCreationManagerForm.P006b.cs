@@ -57,7 +57,7 @@ namespace RalveDex.Revit.SmartBrowser.SharedParameterCreationManager
             _table.Columns.Add(SharedCreationManagerConstants.column_BuiltInStorageType, typeof(object));
             _table.Columns.Add(SharedCreationManagerConstants.column_BuiltInUnits, typeof(object));
             var file = uiApp.Application.OpenSharedParameterFile();
-            foreach (var group in file?.Groups ?? new List<DefinitionGroup>())
+            foreach (var group in file?.Groups ?? Enumerable.Empty<DefinitionGroup>())
                 foreach (var definition in group.Definitions)
                 {
                     var unitType = RalveDex.ElementUtils.RevitUnitUtils.UnitTypeEnumerator.GetUnitType(definition.ParameterType);

@@ -24,19 +24,30 @@ namespace RalveDex.Revit.Extentions.Utilities
         }
 
         /// <summary>
-        /// Creates each definition as a shared parameter (new GUID, in the group named) and binds it
-        /// to the elements of its categories. The options (file handling and messages of the
-        /// shared parameter file) are not read: the definitions are bound directly.
+        /// Creates each definition in the group groupName of the shared parameter file fileName (in the
+        /// application data folder; made when missing), or takes the one there, and binds it to its categories
+        /// in its parameter group. With the first option set, the host's shared parameter file is set back to
+        /// the one it had before.
         /// </summary>
         public static void CreateSharedParametersNew(Document document, string fileName, string groupName, Dictionary<string, Definition> definitions, params bool[] options)
         {
-            if (!document.IsModifiable) throw new Autodesk.Revit.Exceptions.ModificationOutsideTransactionException();
-            foreach (var d in definitions.Values)
+            var application = document.Application;
+            var previousFile = application.SharedParametersFilename;
+            application.SharedParametersFilename = RalveDex.Utilities.AppDomainUtils.ApplicationData.GetFileName(fileName, RalveDex.Utilities.AppDomainUtils.ApplicationData.FileExistsAction.Create);
+            try
             {
-                var external = new ExternalDefinition(d.Name, Guid.NewGuid(), d.ParameterType) { ParameterGroup = d.Group };
-                var categories = d.Categories.Cast<Category>().Select(c => c.Id).ToList();
-                foreach (var element in new FilteredElementCollector(document).ToElements().Where(e => e.Category != null && categories.Contains(e.Category.Id)))
-                    element.AddParameter(new Parameter(external, null));
+                var groups = application.OpenSharedParameterFile().Groups;
+                var group = groups[groupName] ?? groups.Create(groupName);
+                foreach (var d in definitions.Values)
+                {
+                    var external = group.Definitions[d.Name] ?? group.Definitions.Create(new ExternalDefinitionCreationOptions(d.Name, d.ParameterType) { Visible = !d.IsHidden });
+                    Binding binding = d.IsInstance ? (Binding)new InstanceBinding(d.Categories) : new TypeBinding(d.Categories);
+                    document.ParameterBindings.Insert(external, binding, d.Group);
+                }
+            }
+            finally
+            {
+                if (options.Length > 0 && options[0]) application.SharedParametersFilename = previousFile;
             }
         }
     }

@@ -6,14 +6,13 @@ namespace RalveDex.Revit.Extentions.Utilities
 {
     public static partial class SharedParameters
     {
-        /// <summary>Binds the shared parameter to the categories. The stand-in host keeps no bindings, so the
-        /// parameter is given to every element of those categories that lacks it.</summary>
+        /// <summary>Binds the shared parameter to the categories, to their instances or to their types.</summary>
         public static void CreateSharedParameter(Document doc, Autodesk.Revit.DB.Definition definition, bool isInstance, List<Category> categories)
         {
-            var ids = new HashSet<int>(categories.Where(c => c != null).Select(c => c.Id.IntegerValue));
-            foreach (var element in new FilteredElementCollector(doc).Where(e => e.Category != null && ids.Contains(e.Category.Id.IntegerValue) && (e is ElementType) != isInstance))
-                if (element.LookupParameter(definition.Name) == null)
-                    element.AddParameter(new Parameter(definition, null));
+            var categorySet = new CategorySet();
+            foreach (var category in categories.Where(c => c != null))
+                categorySet.Insert(category);
+            doc.ParameterBindings.Insert(definition, isInstance ? (Binding)new InstanceBinding(categorySet) : new TypeBinding(categorySet));
         }
     }
 }

@@ -62,14 +62,14 @@ namespace Autodesk.Revit.DB
     public partial class DefinitionGroup
     {
         public string Name { get; set; }
-        public List<ExternalDefinition> Definitions { get; } = new List<ExternalDefinition>();
+        public Definitions Definitions { get; } = new Definitions();
     }
 
     /// <summary>A shared parameter file: its groups of definitions.</summary>
     public partial class DefinitionFile
     {
         public string Filename { get; set; }
-        public List<DefinitionGroup> Groups { get; } = new List<DefinitionGroup>();
+        public DefinitionGroups Groups { get; } = new DefinitionGroups();
     }
 
     public partial class Categories
@@ -130,9 +130,10 @@ namespace Autodesk.Revit.ApplicationServices
         public Dictionary<string, DefinitionFile> SharedParameterFiles { get; } = new Dictionary<string, DefinitionFile>();
         public string SharedParametersFilename { get; set; } = "";
 
-        /// <summary>The file at SharedParametersFilename; null when none is set or known.</summary>
+        /// <summary>The file at SharedParametersFilename; a file on disk not yet held opens empty; null when none is set or found.</summary>
         public DefinitionFile OpenSharedParameterFile() =>
-            SharedParameterFiles.TryGetValue(SharedParametersFilename ?? "", out var file) ? file : null;
+            SharedParameterFiles.TryGetValue(SharedParametersFilename ?? "", out var file) ? file
+            : System.IO.File.Exists(SharedParametersFilename) ? SharedParameterFiles[SharedParametersFilename] = new DefinitionFile { Filename = SharedParametersFilename } : null;
     }
 }
 
