@@ -19,7 +19,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>A wall 0.5 ft thick along X with its two faces, a duct crossing it and the rectangular opening family.</summary>
+    /// <summary>A wall 10 ft long, 0.5 ft thick and 3 ft high along X with its faces, a duct crossing it and the rectangular opening family.</summary>
     class OpeningScene
     {
         public readonly Document Doc = new Document();
@@ -35,10 +35,9 @@ namespace Tests
                 new CompoundStructureLayer(0.1, MaterialFunctionAssignment.Finish2, ElementId.InvalidElementId) }) { FirstCoreLayerIndex = 1, LastCoreLayerIndex = 1 };
             var wallType = Doc.Add(new WallType { Name = "Basic 500", Width = 0.5, CompoundStructure = layers });
             Wall = Doc.Add(new Wall { TypeId = wallType.Id, Category = new Category(BuiltInCategory.OST_Walls, "Walls"), Location = new LocationCurve { Curve = Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)) } });
-            var solid = new Solid();
-            solid.FaceList.Add(new PlanarFace(new XYZ(0, 0.25, 0), XYZ.BasisY) { Reference = new Reference { ElementId = Wall.Id } });
-            solid.FaceList.Add(new PlanarFace(new XYZ(0, -0.25, 0), XYZ.BasisY.Negate()) { Reference = new Reference { ElementId = Wall.Id } });
-            Wall.Solids.Add(solid);
+            var faces = Part005Beams.Box(new XYZ(0, -0.25, 0), new XYZ(10, 0.25, 3));
+            faces.ForEach(f => f.Reference = new Reference { ElementId = Wall.Id });
+            Wall.Geometry = new GeometryElement(new[] { new Solid(faces) });
             Duct = Doc.Add(new Duct { Width = 0.4, Height = 0.3, Category = new Category(BuiltInCategory.OST_DuctCurves, "Ducts"), Location = new LocationCurve { Curve = Line.CreateBound(new XYZ(5, -3, 1), new XYZ(5, 3, 1)) } });
             var family = Doc.Add(new Family { Name = Constants.Rectangular_Face_Opening_RFA });
             Opening = Doc.Add(new FamilySymbol { Name = Constants.Rectangular_Face_Opening_SymbolName, Family = family, Category = new Category(BuiltInCategory.OST_GenericModel, "Generic Models") });
@@ -85,6 +84,21 @@ namespace Tests
             Assert.True(opening.LookupParameter(GlobalParametersOpenings.b_ParameterName).AsDouble() > 0.3);
             Assert.Equal(1, opening.LookupParameter(GlobalParametersOpenings.ParameterName_Approved).AsInteger());
             Assert.Equal(ElementChangeType.None, pair.PairStateType);
+        }
+
+        [Fact]
+        public void ADuctPassingBeyondTheWallsEndGetsNoOpening()
+        {
+            var scene = new OpeningScene();
+            ((LocationCurve)scene.Duct.Location).Curve = Line.CreateBound(new XYZ(12, -3, 1), new XYZ(12, 3, 1));
+            var pair = new ElementPair(scene.Duct, scene.Wall) { CutOffset = 0.1 };
+            pair.Dimentions = DimensionsInfo.GetDimmensions(pair.CuttingElement);
+            var result = ElementChangeTypeResult.Updated;
+            var t = new Transaction(scene.Doc, "insert");
+            t.Start();
+            pair.InsertUpdatePair(scene.Manager, false, ref result, false);
+            t.Commit();
+            Assert.Empty(new FilteredElementCollector(scene.Doc).OfClass(typeof(FamilyInstance)));
         }
 
         [Fact]
@@ -370,6 +384,21 @@ namespace Tests
             Assert.True(core.IsInCoreBoundary);
             Assert.Equal(0, core.CenterCurve.GetEndPoint(0).Y, 9);
             Assert.True(HostObjectProfileUtilities.ValidateCoreLayers(scene.Wall, out _));
+        }
+
+        [Fact]
+        public void PartsOnCurvedLayersGoToTheLayerWhoseArcTheirEdgesCross()
+        {
+            var doc = new Document();
+            Part Box(double x, double y) => doc.Add(new Part { Geometry = new GeometryElement(new[] { new Solid(Part005Beams.Box(new XYZ(x, y, 0), new XYZ(x + 0.2, y + 0.5, 3))) }) });
+            var inner = Box(4.9, 0.5);
+            var outer = Box(5.4, 0.5);
+            var beyondTheArcs = Box(4.9, -1);
+            var layers = new[] { 5.0, 5.5 }.Select(r => new CompoundStructureLayerInfo(new CompoundStructureLayer(0.5, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId), Arc.Create(XYZ.Zero, r, 0, Math.PI / 2, XYZ.BasisX, XYZ.BasisY), 1, 0, true, false)).ToList();
+
+            var bound = HostObjectProfileUtilities.BindLayersWithParts(doc, layers, new List<Part> { inner, outer, beyondTheArcs }, XYZ.BasisZ);
+            Assert.Equal(new[] { inner }, bound[0].Item2);
+            Assert.Equal(new[] { outer }, bound[1].Item2);
         }
 
         [Fact]

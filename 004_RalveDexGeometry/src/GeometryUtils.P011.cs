@@ -50,12 +50,27 @@ namespace RalveDex.Geometry
             (a.GetEndPoint(0).IsAlmostEqualTo(b.GetEndPoint(0), tolerance) && a.GetEndPoint(1).IsAlmostEqualTo(b.GetEndPoint(1), tolerance)) ||
             (a.GetEndPoint(0).IsAlmostEqualTo(b.GetEndPoint(1), tolerance) && a.GetEndPoint(1).IsAlmostEqualTo(b.GetEndPoint(0), tolerance));
 
-        /// <summary>Where the curve crosses the face. With no geometry kernel nothing is found.</summary>
-        public static List<XYZ> GetIntersections(this Curve curve, Face face) => new List<XYZ>();
+        /// <summary>Where the curve crosses the face; none when they are disjoint.</summary>
+        public static List<XYZ> GetIntersections(this Curve curve, Face face)
+        {
+            face.Intersect(curve, out IntersectionResultArray results);
+            return results?.Cast<IntersectionResult>().Select(r => r.XYZPoint).ToList() ?? new List<XYZ>();
+        }
 
         public static XYZ GetArcTangetVectorAtPoint(this Arc arc, XYZ point) => arc.Normal.CrossProduct(point - arc.Center).Normalize();
 
-        public static CylindricalFace GetCylindricalFaceOnArc(this Arc arc) => new CylindricalFace { Origin = arc.Center, Axis = arc.Normal };
+        /// <summary>How far the cylinder on an arc reaches each way along the arc's normal.</summary>
+        const double CylinderHalfHeight = 1000;
+
+        /// <summary>The cylindrical face through the arc over its angles, reaching CylinderHalfHeight each way
+        /// along its normal: the side of the extruded sector of the arc.</summary>
+        public static CylindricalFace GetCylindricalFaceOnArc(this Arc arc)
+        {
+            var arcBelow = arc.CreateTransformed(Transform.CreateTranslation(arc.Normal * -CylinderHalfHeight));
+            var sector = CurveLoop.Create(new List<Curve> { arcBelow, Line.CreateBound(arcBelow.GetEndPoint(1), arc.Center - arc.Normal * CylinderHalfHeight), Line.CreateBound(arc.Center - arc.Normal * CylinderHalfHeight, arcBelow.GetEndPoint(0)) });
+            var solid = GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { sector }, arc.Normal, 2 * CylinderHalfHeight);
+            return solid.Faces.OfType<CylindricalFace>().FirstOrDefault();
+        }
     }
 
     public static partial class PlaneUtils
@@ -90,22 +105,17 @@ namespace RalveDex.Geometry
 
     public static partial class IntersectionUtils
     {
-        /// <summary>Where the bound line crosses the planar faces of the host's solids; the faces crossed are
-        /// put in faces. Faces are unbounded planes in the stand-in.</summary>
+        /// <summary>Where the bound line crosses the faces of the host's solids; the faces crossed are put in faces.</summary>
         public static List<XYZ> FindIntersectionsMethod(Line line, Element host, ref List<Face> faces, UIApplication uiApp)
         {
             var points = new List<XYZ>();
             faces = faces ?? new List<Face>();
-            XYZ start = line.GetEndPoint(0), d = line.GetEndPoint(1) - start;
-            foreach (var face in host.Solids.SelectMany(s => s.FaceList).OfType<PlanarFace>())
-            {
-                var denominator = face.FaceNormal.DotProduct(d);
-                if (Math.Abs(denominator) < 1e-9) continue;
-                var t = face.FaceNormal.DotProduct(face.Origin - start) / denominator;
-                if (t < -1e-9 || t > 1 + 1e-9) continue;
-                points.Add(start + d * t);
-                faces.Add(face);
-            }
+            foreach (var face in host.GetSolids(false).SelectMany(s => s.Faces.Cast<Face>()))
+                foreach (var point in line.GetIntersections(face))
+                {
+                    points.Add(point);
+                    faces.Add(face);
+                }
             return points;
         }
     }
@@ -147,9 +157,9 @@ namespace RalveDex.Geometry
             hostType.GetCompoundStructure()?.GetLayers().Sum(l => l.Width) ?? 0;
 
         public static List<Solid> GetSolids(this Element element, bool onlyWithVolume) =>
-            element.Solids.Where(s => !onlyWithVolume || s.Volume > 0).ToList();
+            element.get_Geometry(new Options())?.OfType<Solid>().Where(s => !onlyWithVolume || s.Volume > 0).ToList() ?? new List<Solid>();
 
         public static List<Curve> GetEdgesAsCurves(this Element element) =>
-            element.Solids.SelectMany(s => s.EdgeList).Select(e => e.AsCurve()).ToList();
+            element.GetSolids(false).SelectMany(s => s.Edges.Cast<Edge>()).Select(e => e.AsCurve()).ToList();
     }
 }

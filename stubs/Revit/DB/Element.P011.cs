@@ -14,9 +14,6 @@ namespace Autodesk.Revit.DB
         public BoundingBoxXYZ BoundingBox { get; set; }
         public BoundingBoxXYZ get_BoundingBox(View view) => BoundingBox;
 
-        /// <summary>The element's solids; set by callers, since there is no geometry kernel.</summary>
-        public List<Solid> Solids { get; } = new List<Solid>();
-
         public ExtensibleStorage.Entity GetEntity(ExtensibleStorage.Schema schema) =>
             schema != null && _entities.TryGetValue(schema.GUID, out var e) ? e : new ExtensibleStorage.Entity();
 
