@@ -14,8 +14,8 @@ namespace RalveDex.Revit.Extentions.MEP.DuctAccesories
                 ElementTransformUtils.MoveElement(doc, accessory.Id, location - current);
         }
 
-        /// <summary>Turns the accessory about the vertical through location so its hand points along the duct
-        /// and its facing along the duct's height vector.</summary>
+        /// <summary>Turns the accessory about the vertical through location so its hand points along the duct,
+        /// then about its hand so its facing points along the duct's height vector.</summary>
         public static void RotateAccesoryByMepCurveVectors(Document doc, FamilyInstance accessory, XYZ location, MepCurveWHVectors vectors, XYZ direction)
         {
             var flat = new XYZ(direction.X, direction.Y, 0);
@@ -24,7 +24,11 @@ namespace RalveDex.Revit.Extentions.MEP.DuctAccesories
                 var angle = accessory.HandOrientation.AngleOnPlaneTo(flat.Normalize(), XYZ.BasisZ);
                 if (angle > 1e-9) ElementTransformUtils.RotateElement(doc, accessory.Id, Line.CreateUnbound(location, XYZ.BasisZ), angle);
             }
-            if (vectors?.HeightVector != null) accessory.FacingOrientation = vectors.HeightVector;
+            if (vectors?.HeightVector != null)
+            {
+                var turn = accessory.FacingOrientation.AngleOnPlaneTo(vectors.HeightVector, accessory.HandOrientation);
+                if (turn > 1e-9) ElementTransformUtils.RotateElement(doc, accessory.Id, Line.CreateUnbound(location, accessory.HandOrientation), turn);
+            }
         }
 
         /// <summary>True when the accessory, its half length either side of the point, still lies inside the curve.</summary>
