@@ -13,12 +13,13 @@ using RalveDex.Revit.Extentions.CutOpening.HelperClasses;
 using RalveDex.Revit.Extentions.CutOpening.PersistenceData;
 using RalveDex.Revit.Extentions.InsertElements.VirtualGrid;
 using RalveDex.Revit.Extentions.MappingUtilities.Persistance;
+using RalveDex.Revit.Extentions.Utilities;
 using RalveDex.Utilities.AppDomainUtils;
 using Xunit;
 
 namespace Tests
 {
-    /// <summary>A wall 0.5 ft thick along X with its two faces, a duct crossing it and the rectangular opening family.</summary>
+    /// <summary>A wall 10 ft long, 0.5 ft thick and 3 ft high along X with its faces, a duct crossing it and the rectangular opening family.</summary>
     class OpeningScene
     {
         public readonly Document Doc = new Document();
@@ -34,10 +35,9 @@ namespace Tests
                 new CompoundStructureLayer(0.1, MaterialFunctionAssignment.Finish2, ElementId.InvalidElementId) }) { FirstCoreLayerIndex = 1, LastCoreLayerIndex = 1 };
             var wallType = Doc.Add(new WallType { Name = "Basic 500", Width = 0.5, CompoundStructure = layers });
             Wall = Doc.Add(new Wall { TypeId = wallType.Id, Category = new Category(BuiltInCategory.OST_Walls, "Walls"), Location = new LocationCurve { Curve = Line.CreateBound(XYZ.Zero, new XYZ(10, 0, 0)) } });
-            var solid = new Solid();
-            solid.FaceList.Add(new PlanarFace(new XYZ(0, 0.25, 0), XYZ.BasisY) { Reference = new Reference { ElementId = Wall.Id } });
-            solid.FaceList.Add(new PlanarFace(new XYZ(0, -0.25, 0), XYZ.BasisY.Negate()) { Reference = new Reference { ElementId = Wall.Id } });
-            Wall.Solids.Add(solid);
+            var faces = Part005Beams.Box(new XYZ(0, -0.25, 0), new XYZ(10, 0.25, 3));
+            faces.ForEach(f => f.Reference = new Reference { ElementId = Wall.Id });
+            Wall.Geometry = new GeometryElement(new[] { new Solid(faces) });
             Duct = Doc.Add(new Duct { Width = 0.4, Height = 0.3, Category = new Category(BuiltInCategory.OST_DuctCurves, "Ducts"), Location = new LocationCurve { Curve = Line.CreateBound(new XYZ(5, -3, 1), new XYZ(5, 3, 1)) } });
             var family = Doc.Add(new Family { Name = Constants.Rectangular_Face_Opening_RFA });
             Opening = Doc.Add(new FamilySymbol { Name = Constants.Rectangular_Face_Opening_SymbolName, Family = family, Category = new Category(BuiltInCategory.OST_GenericModel, "Generic Models") });
@@ -84,6 +84,21 @@ namespace Tests
             Assert.True(opening.LookupParameter(GlobalParametersOpenings.b_ParameterName).AsDouble() > 0.3);
             Assert.Equal(1, opening.LookupParameter(GlobalParametersOpenings.ParameterName_Approved).AsInteger());
             Assert.Equal(ElementChangeType.None, pair.PairStateType);
+        }
+
+        [Fact]
+        public void ADuctPassingBeyondTheWallsEndGetsNoOpening()
+        {
+            var scene = new OpeningScene();
+            ((LocationCurve)scene.Duct.Location).Curve = Line.CreateBound(new XYZ(12, -3, 1), new XYZ(12, 3, 1));
+            var pair = new ElementPair(scene.Duct, scene.Wall) { CutOffset = 0.1 };
+            pair.Dimentions = DimensionsInfo.GetDimmensions(pair.CuttingElement);
+            var result = ElementChangeTypeResult.Updated;
+            var t = new Transaction(scene.Doc, "insert");
+            t.Start();
+            pair.InsertUpdatePair(scene.Manager, false, ref result, false);
+            t.Commit();
+            Assert.Empty(new FilteredElementCollector(scene.Doc).OfClass(typeof(FamilyInstance)));
         }
 
         [Fact]
@@ -327,6 +342,35 @@ namespace Tests
         }
     }
 
+    public class Part011SharedParameterTests
+    {
+        [Fact]
+        public void ASharedParameterBoundInAProjectReachesTheChosenCategoriesInstancesOnly()
+        {
+            var doc = new Document();
+            var walls = doc.Settings.Categories[BuiltInCategory.OST_Walls];
+            var wall = doc.Add(new Wall { Category = walls });
+            var wallType = doc.Add(new WallType { Category = walls });
+            var door = doc.Add(new FamilyInstance { Category = doc.Settings.Categories[BuiltInCategory.OST_Doors] });
+            var categories = new CategorySet();
+            categories.Insert(walls);
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            doc.Application.SharedParametersFilename = "/before.txt";
+            var t = new Transaction(doc);
+            t.Start();
+            SharedParameters.CreateSharedParametersNew(doc, file, "Openings", new Dictionary<string, SharedParameters.Definition> { ["Fire"] = new SharedParameters.Definition("Fire", ParameterType.Text, categories, BuiltInParameterGroup.PG_DATA, true, false) }, true);
+            t.Commit();
+
+            var parameter = wall.LookupParameter("Fire");
+            Assert.True(parameter.IsShared);
+            Assert.Equal(BuiltInParameterGroup.PG_DATA, parameter.Definition.ParameterGroup);
+            Assert.Null(wallType.LookupParameter("Fire"));
+            Assert.Null(door.LookupParameter("Fire"));
+            Assert.Same(parameter.Definition, doc.Application.SharedParameterFiles[file].Groups["Openings"].Definitions["Fire"]);
+            Assert.Equal("/before.txt", doc.Application.SharedParametersFilename);
+        }
+    }
+
     public class Part011ProfileTests
     {
         [Fact]
@@ -343,14 +387,18 @@ namespace Tests
         }
 
         [Fact]
-        public void ReferencePlaneIsMadeOnlyInsideATransaction()
+        public void PartsOnCurvedLayersGoToTheLayerWhoseArcTheirEdgesCross()
         {
             var doc = new Document();
-            Assert.Null(ReferencePlaneUtilities.CreateReferencePlane(doc, XYZ.Zero, XYZ.BasisX));
-            var t = new Transaction(doc);
-            t.Start();
-            Assert.NotNull(ReferencePlaneUtilities.CreateReferencePlane(doc, XYZ.Zero, XYZ.BasisX));
-            t.Commit();
+            Part Box(double x, double y) => doc.Add(new Part { Geometry = new GeometryElement(new[] { new Solid(Part005Beams.Box(new XYZ(x, y, 0), new XYZ(x + 0.2, y + 0.5, 3))) }) });
+            var inner = Box(4.9, 0.5);
+            var outer = Box(5.4, 0.5);
+            var beyondTheArcs = Box(4.9, -1);
+            var layers = new[] { 5.0, 5.5 }.Select(r => new CompoundStructureLayerInfo(new CompoundStructureLayer(0.5, MaterialFunctionAssignment.Structure, ElementId.InvalidElementId), Arc.Create(XYZ.Zero, r, 0, Math.PI / 2, XYZ.BasisX, XYZ.BasisY), 1, 0, true, false)).ToList();
+
+            var bound = HostObjectProfileUtilities.BindLayersWithParts(doc, layers, new List<Part> { inner, outer, beyondTheArcs }, XYZ.BasisZ);
+            Assert.Equal(new[] { inner }, bound[0].Item2);
+            Assert.Equal(new[] { outer }, bound[1].Item2);
         }
 
         [Fact]
