@@ -8,6 +8,7 @@ using Autodesk.Revit.UI;
 using Prism.Events;
 using RalveDex.Repository.Data.Xml.Implemantations;
 using RalveDex.Repository.Repositories.Interfaces;
+using RalveDex.Revit.SmartBrowser.XMLDataClases;
 using RalveDex.Revit.SmartBrowserDock.BusinessLogic.Managers;
 using RalveDex.Revit.SmartBrowserDock.BusinessLogic.Model.Data;
 using RalveDex.Revit.SmartBrowserDock.BusinessLogic.Searching.Factory;
@@ -23,7 +24,10 @@ using RalveDex.Revit.SmartBrowserDock.UI.Factories;
 using RalveDex.Revit.SmartBrowserDock.UI.Mapping.DisplayMapping;
 using RalveDex.Revit.SmartBrowserDock.UI.ViewModels;
 using RalveDex.Revit.SmartBrowserDock.UI.Wrappers;
+using RalveDex.Utilities.AppDomainUtils;
 using Xunit;
+using Families006 = RalveDex.Revit.SmartBrowser.XMLDataClases.Families;
+using Families = RalveDex.Revit.SmartBrowserDock.BusinessLogic.Model.Data.Families;
 
 namespace Tests
 {
@@ -45,20 +49,19 @@ namespace Tests
             public bool ShowYesNoMessage(string question) { Shown.Add(question); return Answer; }
         }
 
-        // One family: "type:Param=value;Param=value|type:..." as 006's reader writes it.
-        string Family(string name, string path, int category, string version, string types) =>
-            $"<Family><FolderName/><RootFolder>{Path.Combine(_dir, "lib")}</RootFolder><UnitType>Metric</UnitType>" +
-            $"<FamilyName>{name}</FamilyName><Version>{version}</Version><CategoryID>{category}</CategoryID><HostType/><Path>{path}</Path><PNGPath/><Types>" +
-            string.Concat(types.Split('|').Select(t => t.Split(':')).Select(t => $"<oType><Name>{t[0]}</Name>" +
-                string.Concat(t[1].Split(';').Select(p => p.Split('=')).Select(p => $"<Parameters ParameterName=\"{p[0]}\" ParameterValue=\"{p[1]}\" />")) + "</oType>")) +
-            "</Types></Family>";
+        // One family: "type:Param=value;Param=value|type:...", written by 006's catalogue classes.
+        oFamily Family(string name, string path, int category, string version, string types) => new oFamily
+        {
+            oRootFolder = Path.Combine(_dir, "lib"), oUnitType = "Metric", oFamilyName = name, oVersion = version, oCategoryID = category, oPath = path,
+            Types = types.Split('|').Select(t => t.Split(':')).Select(t => new oType { TypeName = t[0],
+                Parameters = t[1].Split(';').Select(p => p.Split('=')).Select(p => new ParameterData(p[0], p[1], false, false)).ToList() }).ToList(),
+        };
 
-        FamiliesLibraryLocation Library(string name, params string[] families)
+        FamiliesLibraryLocation Library(string name, params oFamily[] families)
         {
             var path = Path.Combine(_dir, name + ".xml");
-            File.WriteAllText(path, "<?xml version=\"1.0\"?>\n<Families>\n<XmlInformation><Version>4.0</Version><CompanyName>RalveDex</CompanyName>" +
-                "<PersonCreated>Ana</PersonCreated><PersonModified>Ana</PersonModified><DateCreated>2020-01-01</DateCreated><DateModified>2020-01-01</DateModified>" +
-                "<ModificationDescription>First</ModificationDescription><ShortDescription>Doors</ShortDescription></XmlInformation>\n" + string.Concat(families) + "</Families>");
+            ApplicationData.SerializeXmlWithPath(new Families006 { OFamily = families.ToList(), XmlInformation = new XMLInformation { Version = "4.0", CompanyName = "RalveDex",
+                PersonCreated = "Ana", PersonModified = "Ana", DateCreated = "2020-01-01", DateModified = "2020-01-01", ModificationDescription = "First", ShortDescription = "Doors" } }, path);
             return new FamiliesLibraryLocation(path);
         }
 

@@ -28,6 +28,8 @@ namespace RalveDex.Revit.SmartBrowserDock.BusinessLogic.Model.Data
         public string FamilyName { get; set; }
         public string OmniclassTitle { get; set; }
         public string Version { get; set; }
+
+        [XmlElement("oCategoryID")]
         public int CategoryID { get; set; }
         public string HostType { get; set; }
         public string Path { get; set; }
