@@ -235,6 +235,20 @@ namespace Tests
             Assert.Equal("1000x2100", Assert.Single(types.Types).Name);
         }
 
+        [Fact]
+        public void FamilyChosenFromTheResultsShowsOnlyTheTypesOfTheLastTypeSearch()
+        {
+            var list = new FamilyListMultiViewModel(_events, new FamilyModelDisplayMapper());
+            var types = new FamilyTypesViewModel(_events);
+            var repository = SelectLibrary(StandardLibrary());
+            _events.GetEvent<FamilyCollectionChangedEvent>().Publish(repository.Get());
+
+            Run(NewSearch(), "Family Type", "Ends with", "1000x2100");
+            list.Selected = Assert.Single(list.FilteredFamilies);
+
+            Assert.Equal("1000x2100", Assert.Single(types.Types).Name);
+        }
+
         FileInformationMultiViewModel FileInformation(FamiliesLibraryLocation library, Messenger messenger) =>
             new FileInformationMultiViewModel(
                 new QuickFactory<IRepositoryWithMaybe<XmlInformation>, string>(p => new XmlFileRepositoryWithMaybe<XmlInformation>(p, new XmlPartialReader<XmlInformation>(nameof(XmlInformation)))),

@@ -3,6 +3,7 @@ using System.Linq;
 using Prism.Events;
 using RalveDex.Revit.SmartBrowserDock.BusinessLogic.Model.Data;
 using RalveDex.Revit.SmartBrowserDock.BusinessLogic.Searching.DTOs;
+using RalveDex.Revit.SmartBrowserDock.Common.Searching;
 using RalveDex.Revit.SmartBrowserDock.UI.Base;
 using RalveDex.Revit.SmartBrowserDock.UI.Events;
 using RalveDex.Revit.SmartBrowserDock.UI.Wrappers;
@@ -17,6 +18,7 @@ namespace RalveDex.Revit.SmartBrowserDock.UI.ViewModels
     {
         private readonly IEventAggregator _eventAggregator;
         private FamilyModel _family;
+        private ISearcher<FamilyTypeModel> _searcher = new EmptySearcher<FamilyTypeModel>();
         private IEnumerable<TypeModelWrapper> _types = Enumerable.Empty<TypeModelWrapper>();
         private TypeModelWrapper _selectedType;
 
@@ -47,12 +49,13 @@ namespace RalveDex.Revit.SmartBrowserDock.UI.ViewModels
         private void ChangeFamily(FamilyModel family)
         {
             _family = family;
-            ShowTypes(family?.Types ?? Enumerable.Empty<FamilyTypeModel>());
+            ShowTypes(_searcher.Search(family?.Types ?? Enumerable.Empty<FamilyTypeModel>()));
         }
 
         private void SearchTypes(SearchData<FamilyTypeModel> searchData)
         {
-            ShowTypes(searchData.Searcher.Search(_family?.Types ?? Enumerable.Empty<FamilyTypeModel>()));
+            _searcher = searchData.Searcher;
+            ShowTypes(_searcher.Search(_family?.Types ?? Enumerable.Empty<FamilyTypeModel>()));
         }
 
         private void ShowTypes(IEnumerable<FamilyTypeModel> types)
