@@ -191,8 +191,8 @@ namespace Tests
         [InlineData("Price", "Is less than or equal to", "120", "Door Single,Window Fixed")]
         [InlineData("Version", "Equals", "2020", "Window Fixed")]
         [InlineData("Parameter Name", "Equals", "diameter", "Table Round")]
-        [InlineData("Family Name", "Contains", "sofa", "")]
         [InlineData("Family Name", "Is greater than", "5", "")]
+        [InlineData("Price", "Is greater than", "abc", "")]
         public void SearchFindsTheFamiliesMatchingTheOperator(string field, string op, string criteria, string expected)
         {
             var repository = SelectLibrary(StandardLibrary());

@@ -91,7 +91,8 @@ namespace RalveDex.Revit.SmartBrowserDock.BusinessLogic.Searching.Factory
                 return number;
             }
 
-            return search.SearchCriteria ?? "";
+            // A number operator gets a number: a text that is no number gives NaN, which no value passes.
+            return search.SearchFilterFactory.Type == SearchFilterFactory.FilterType.NumericType ? double.NaN : (object)(search.SearchCriteria ?? "");
         }
     }
 }
