@@ -249,17 +249,17 @@ namespace Tests
             Assert.Equal("1000x2100", Assert.Single(types.Types).Name);
         }
 
-        FileInformationMultiViewModel FileInformation(FamiliesLibraryLocation library, Messenger messenger) =>
+        FileInformationMultiViewModel FileInformation(IRepository<BrowseSettingsv2> settings, Messenger messenger) =>
             new FileInformationMultiViewModel(
                 new QuickFactory<IRepositoryWithMaybe<XmlInformation>, string>(p => new XmlFileRepositoryWithMaybe<XmlInformation>(p, new XmlPartialReader<XmlInformation>(nameof(XmlInformation)))),
-                Settings(library), messenger);
+                settings, messenger);
 
         [Fact]
         public void FileInformationIsSavedInPlaceAndRefusedWithARequiredFieldEmpty()
         {
             var library = StandardLibrary();
             var messenger = new Messenger();
-            var viewModel = FileInformation(library, messenger);
+            var viewModel = FileInformation(Settings(library), messenger);
             Assert.Equal("RalveDex", viewModel.FileInformation.CompanyName);
 
             viewModel.FileInformation.CompanyName = " ";
@@ -274,6 +274,26 @@ namespace Tests
             Assert.Equal("First", saved.XmlInformation.ModificationDescription);
             Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), saved.XmlInformation.DateModified.Substring(0, 10));
             Assert.Equal(4, saved.Family.Count);
+        }
+
+        [Fact]
+        public void FileInformationOpensForTheLibraryActiveAtEachOpening()
+        {
+            // As on a first run: the default library's file does not exist yet.
+            var missing = new FamiliesLibraryLocation(Path.Combine(_dir, "LibraryNameExample.xml"));
+            var library = StandardLibrary();
+            var settings = Settings(missing, library);
+            var viewModel = FileInformation(settings, new Messenger());
+            Assert.Null(viewModel.FileInformation.CompanyName);
+            viewModel.CancelCommand.Execute(null);
+
+            var libraries = new FamilyRepositoriesMultiViewModel(_events, settings, new List<FamiliesLibraryLocation> { missing, library });
+            libraries.SelectedFamilyRepository = libraries.FamilyRepositories[1];
+            Assert.Equal("RalveDex", viewModel.FileInformation.CompanyName);
+            viewModel.FileInformation.CompanyName = "RalveDex AG";
+            viewModel.OkCommand.Execute(null);
+
+            Assert.Equal("RalveDex AG", new XmlFullReaderWithMaybe<Families>(library.StorageLocation).DeserializeItem(library.StorageLocation).Value.XmlInformation.CompanyName);
         }
 
         class Manager : IFamilyManager

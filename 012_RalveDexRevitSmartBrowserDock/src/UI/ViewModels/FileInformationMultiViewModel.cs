@@ -14,8 +14,8 @@ using RalveDex.Revit.SmartBrowserDock.Common.Messaging;
 namespace RalveDex.Revit.SmartBrowserDock.UI.ViewModels
 {
     /// <summary>
-    /// Edits the information file of the active library; the settings are read once at
-    /// construction, so a later change of active library is seen only by a new instance.
+    /// Edits the information file of the active library; the settings are read again each time the
+    /// information is loaded, so each opening shows the library active then.
     /// </summary>
     public class FileInformationMultiViewModel : ViewModelBase
     {
@@ -95,6 +95,7 @@ namespace RalveDex.Revit.SmartBrowserDock.UI.ViewModels
         {
             // Assumes an active library exists; with none, ActiveLibrary() returns null and this
             // throws.
+            LoadSettings();
             this._fileInfoRepository = this._fileInformationRepositoryFactory.Construct(Settings.ActiveLibrary().StorageLocation);
             XmlInformationWrapper fileInformation = _fileInfoRepository.Get()
                 .Select(m => new XmlInformationWrapper(m))
