@@ -8,6 +8,7 @@ using Autodesk.Revit.UI;
 using Prism.Events;
 using RalveDex.Repository.Data.Xml.Implemantations;
 using RalveDex.Repository.Repositories.Interfaces;
+using RalveDex.Revit.SmartBrowser.XMLDataClases;
 using RalveDex.Revit.SmartBrowserDock.BusinessLogic.Managers;
 using RalveDex.Revit.SmartBrowserDock.BusinessLogic.Model.Data;
 using RalveDex.Revit.SmartBrowserDock.BusinessLogic.Searching.Factory;
@@ -23,7 +24,10 @@ using RalveDex.Revit.SmartBrowserDock.UI.Factories;
 using RalveDex.Revit.SmartBrowserDock.UI.Mapping.DisplayMapping;
 using RalveDex.Revit.SmartBrowserDock.UI.ViewModels;
 using RalveDex.Revit.SmartBrowserDock.UI.Wrappers;
+using RalveDex.Utilities.AppDomainUtils;
 using Xunit;
+using Families006 = RalveDex.Revit.SmartBrowser.XMLDataClases.Families;
+using Families = RalveDex.Revit.SmartBrowserDock.BusinessLogic.Model.Data.Families;
 
 namespace Tests
 {
@@ -45,20 +49,19 @@ namespace Tests
             public bool ShowYesNoMessage(string question) { Shown.Add(question); return Answer; }
         }
 
-        // One family: "type:Param=value;Param=value|type:..." as 006's reader writes it.
-        string Family(string name, string path, int category, string version, string types) =>
-            $"<Family><FolderName/><RootFolder>{Path.Combine(_dir, "lib")}</RootFolder><UnitType>Metric</UnitType>" +
-            $"<FamilyName>{name}</FamilyName><Version>{version}</Version><CategoryID>{category}</CategoryID><HostType/><Path>{path}</Path><PNGPath/><Types>" +
-            string.Concat(types.Split('|').Select(t => t.Split(':')).Select(t => $"<oType><Name>{t[0]}</Name>" +
-                string.Concat(t[1].Split(';').Select(p => p.Split('=')).Select(p => $"<Parameters ParameterName=\"{p[0]}\" ParameterValue=\"{p[1]}\" />")) + "</oType>")) +
-            "</Types></Family>";
+        // One family: "type:Param=value;Param=value|type:...", written by 006's catalogue classes.
+        oFamily Family(string name, string path, int category, string version, string types) => new oFamily
+        {
+            oRootFolder = Path.Combine(_dir, "lib"), oUnitType = "Metric", oFamilyName = name, oVersion = version, oCategoryID = category, oPath = path,
+            Types = types.Split('|').Select(t => t.Split(':')).Select(t => new oType { TypeName = t[0],
+                Parameters = t[1].Split(';').Select(p => p.Split('=')).Select(p => new ParameterData(p[0], p[1], false, false)).ToList() }).ToList(),
+        };
 
-        FamiliesLibraryLocation Library(string name, params string[] families)
+        FamiliesLibraryLocation Library(string name, params oFamily[] families)
         {
             var path = Path.Combine(_dir, name + ".xml");
-            File.WriteAllText(path, "<?xml version=\"1.0\"?>\n<Families>\n<XmlInformation><Version>4.0</Version><CompanyName>RalveDex</CompanyName>" +
-                "<PersonCreated>Ana</PersonCreated><PersonModified>Ana</PersonModified><DateCreated>2020-01-01</DateCreated><DateModified>2020-01-01</DateModified>" +
-                "<ModificationDescription>First</ModificationDescription><ShortDescription>Doors</ShortDescription></XmlInformation>\n" + string.Concat(families) + "</Families>");
+            ApplicationData.SerializeXmlWithPath(new Families006 { OFamily = families.ToList(), XmlInformation = new XMLInformation { Version = "4.0", CompanyName = "RalveDex",
+                PersonCreated = "Ana", PersonModified = "Ana", DateCreated = "2020-01-01", DateModified = "2020-01-01", ModificationDescription = "First", ShortDescription = "Doors" } }, path);
             return new FamiliesLibraryLocation(path);
         }
 
@@ -188,8 +191,8 @@ namespace Tests
         [InlineData("Price", "Is less than or equal to", "120", "Door Single,Window Fixed")]
         [InlineData("Version", "Equals", "2020", "Window Fixed")]
         [InlineData("Parameter Name", "Equals", "diameter", "Table Round")]
-        [InlineData("Family Name", "Contains", "sofa", "")]
         [InlineData("Family Name", "Is greater than", "5", "")]
+        [InlineData("Price", "Is greater than", "abc", "")]
         public void SearchFindsTheFamiliesMatchingTheOperator(string field, string op, string criteria, string expected)
         {
             var repository = SelectLibrary(StandardLibrary());
@@ -232,17 +235,31 @@ namespace Tests
             Assert.Equal("1000x2100", Assert.Single(types.Types).Name);
         }
 
-        FileInformationMultiViewModel FileInformation(FamiliesLibraryLocation library, Messenger messenger) =>
+        [Fact]
+        public void FamilyChosenFromTheResultsShowsOnlyTheTypesOfTheLastTypeSearch()
+        {
+            var list = new FamilyListMultiViewModel(_events, new FamilyModelDisplayMapper());
+            var types = new FamilyTypesViewModel(_events);
+            var repository = SelectLibrary(StandardLibrary());
+            _events.GetEvent<FamilyCollectionChangedEvent>().Publish(repository.Get());
+
+            Run(NewSearch(), "Family Type", "Ends with", "1000x2100");
+            list.Selected = Assert.Single(list.FilteredFamilies);
+
+            Assert.Equal("1000x2100", Assert.Single(types.Types).Name);
+        }
+
+        FileInformationMultiViewModel FileInformation(IRepository<BrowseSettingsv2> settings, Messenger messenger) =>
             new FileInformationMultiViewModel(
                 new QuickFactory<IRepositoryWithMaybe<XmlInformation>, string>(p => new XmlFileRepositoryWithMaybe<XmlInformation>(p, new XmlPartialReader<XmlInformation>(nameof(XmlInformation)))),
-                Settings(library), messenger);
+                settings, messenger);
 
         [Fact]
         public void FileInformationIsSavedInPlaceAndRefusedWithARequiredFieldEmpty()
         {
             var library = StandardLibrary();
             var messenger = new Messenger();
-            var viewModel = FileInformation(library, messenger);
+            var viewModel = FileInformation(Settings(library), messenger);
             Assert.Equal("RalveDex", viewModel.FileInformation.CompanyName);
 
             viewModel.FileInformation.CompanyName = " ";
@@ -257,6 +274,26 @@ namespace Tests
             Assert.Equal("First", saved.XmlInformation.ModificationDescription);
             Assert.Equal(DateTime.Now.ToString("yyyy-MM-dd"), saved.XmlInformation.DateModified.Substring(0, 10));
             Assert.Equal(4, saved.Family.Count);
+        }
+
+        [Fact]
+        public void FileInformationOpensForTheLibraryActiveAtEachOpening()
+        {
+            // As on a first run: the default library's file does not exist yet.
+            var missing = new FamiliesLibraryLocation(Path.Combine(_dir, "LibraryNameExample.xml"));
+            var library = StandardLibrary();
+            var settings = Settings(missing, library);
+            var viewModel = FileInformation(settings, new Messenger());
+            Assert.Null(viewModel.FileInformation.CompanyName);
+            viewModel.CancelCommand.Execute(null);
+
+            var libraries = new FamilyRepositoriesMultiViewModel(_events, settings, new List<FamiliesLibraryLocation> { missing, library });
+            libraries.SelectedFamilyRepository = libraries.FamilyRepositories[1];
+            Assert.Equal("RalveDex", viewModel.FileInformation.CompanyName);
+            viewModel.FileInformation.CompanyName = "RalveDex AG";
+            viewModel.OkCommand.Execute(null);
+
+            Assert.Equal("RalveDex AG", new XmlFullReaderWithMaybe<Families>(library.StorageLocation).DeserializeItem(library.StorageLocation).Value.XmlInformation.CompanyName);
         }
 
         class Manager : IFamilyManager
