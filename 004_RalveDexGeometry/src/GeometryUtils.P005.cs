@@ -91,8 +91,7 @@ namespace RalveDex.Geometry
 
         public static List<XYZ> FindIntersectionMethod(Line line, Face face)
         {
-            face.Intersect(line, out IntersectionResultArray results);
-            return results.Cast<IntersectionResult>().Select(r => r.XYZPoint).ToList();
+            return line.GetIntersections(face);
         }
     }
 

@@ -90,9 +90,10 @@ namespace Autodesk.Revit.DB
 
         public SetComparisonResult Intersect(Curve curve, out IntersectionResultArray results)
         {
-            results = new IntersectionResultArray();
+            results = null;
             var p = CrossingPoint(curve);
             if (p == null) return SetComparisonResult.Disjoint;
+            results = new IntersectionResultArray();
             results.Items.Add(new IntersectionResult { XYZPoint = p });
             return SetComparisonResult.Overlap;
         }
