@@ -177,7 +177,12 @@ namespace Tests
             Assert.Empty(new FilteredElementCollector(document).OfClass(typeof(Family)));
             _host.RaiseIdling();
             Assert.Equal("Door", new FilteredElementCollector(document).OfClass(typeof(Family)).Single().Name);
+            Assert.Equal(new[] { "D900", "D1200" }, new FilteredElementCollector(document).OfClass(typeof(FamilySymbol)).Select(s => s.Name));
 
+            // the types one by one, into another project
+            _app.Files["/project2.rvt"] = new Document();
+            document = _app.OpenDocumentFile("/project2.rvt");
+            _host.ActiveUIDocument = new UIDocument(document);
             manager.LoadType(door, new TypeModelWrapper(door.Types[1]));
             _host.RaiseIdling();
             var chosen = Placed();

@@ -91,6 +91,16 @@ namespace Autodesk.Revit.DB
         readonly Dictionary<GraphicsStyleType, int> _weights = new Dictionary<GraphicsStyleType, int>();
         public int? GetLineWeight(GraphicsStyleType type) => _weights.TryGetValue(type, out var w) ? w : (int?)null;
         public void SetLineWeight(int weight, GraphicsStyleType type) => _weights[type] = weight;
+        public Color LineColor { get; set; }
+        public Material Material { get; set; }
+    }
+
+    public partial class Color
+    {
+        public Color(byte red, byte green, byte blue) { Red = red; Green = green; Blue = blue; }
+        public byte Red { get; }
+        public byte Green { get; }
+        public byte Blue { get; }
     }
 
     public enum GraphicsStyleType { Projection = 1, Cut = 2 }

@@ -1,5 +1,5 @@
 // Stand-in for the host program's API (Autodesk.Revit.DB): views, sketch planes, model curves and the
-// export calls. There is no renderer: an export writes an empty file where the host would write one.
+// export calls. There is no renderer: a DWFX export writes an empty file, an image export a blank image.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -79,7 +79,17 @@ namespace Autodesk.Revit.DB
             return true;
         }
 
-        public void ExportImage(ImageExportOptions options) => File.WriteAllBytes(options.FilePath, new byte[0]);
+        /// <summary>A blank (white) square image of the asked pixel size, in the asked format, at the file path.</summary>
+        public void ExportImage(ImageExportOptions options)
+        {
+            using (var image = new System.Drawing.Bitmap(options.PixelSize, options.PixelSize))
+            {
+                using (var graphics = System.Drawing.Graphics.FromImage(image)) graphics.Clear(System.Drawing.Color.White);
+                var type = options.HLRandWFViewsFileType;
+                image.Save(options.FilePath, type == ImageFileType.BMP ? System.Drawing.Imaging.ImageFormat.Bmp : type == ImageFileType.TIFF ? System.Drawing.Imaging.ImageFormat.Tiff
+                    : type == ImageFileType.PNG || type == ImageFileType.TARGA ? System.Drawing.Imaging.ImageFormat.Png : System.Drawing.Imaging.ImageFormat.Jpeg);
+            }
+        }
 
         public void SaveAs(string path, SaveAsOptions options)
         {
@@ -88,21 +98,36 @@ namespace Autodesk.Revit.DB
             DocumentSavedAs?.Invoke(this, new Events.DocumentSavedAsEventArgs { Document = this });
         }
 
-        /// <summary>Loads the family document the host holds at the path into this document.</summary>
+        /// <summary>Loads the family document the host holds at the path into this document, with its types;
+        /// true when the host holds it, with a null family when a family of that name is already loaded.</summary>
         bool LoadFamilyDocument(string path, out Family family)
         {
+            family = null;
             var source = Application.Files.ContainsKey(path) ? Application.OpenDocumentFile(path) : null;
-            family = source?.OwnerFamily == null ? null : Add(new Family { Name = Path.GetFileNameWithoutExtension(path), FamilyCategory = source.OwnerFamily.FamilyCategory });
-            if (family != null) LoadedFamilies[family.Id.IntegerValue] = source;
-            return family != null;
+            if (source?.OwnerFamily == null) return false;
+            if (FindFamily(path) != null) return true;
+            family = AddHeldFamily(path, source);
+            foreach (FamilyType type in source.FamilyManager.Types) Add(new FamilySymbol { Name = type.Name, Family = family, FamilyName = family.Name, Category = family.FamilyCategory });
+            return true;
         }
 
+        Family AddHeldFamily(string path, Document source)
+        {
+            var family = Add(new Family { Name = Path.GetFileNameWithoutExtension(path), FamilyCategory = source.OwnerFamily.FamilyCategory });
+            LoadedFamilies[family.Id.IntegerValue] = source;
+            return family;
+        }
+
+        /// <summary>Loads one type of the family document the host holds at the path; false when it has no
+        /// such type or the type is already loaded.</summary>
         public bool LoadFamilySymbol(string path, string typeName)
         {
             var source = Application?.OpenDocumentFile(path);
             if (source?.FamilyManager == null || !source.FamilyManager.Types.Cast<FamilyType>().Any(t => t.Name == typeName)) return false;
-            LoadFamily(path, out var family);
-            Add(new FamilySymbol { Name = typeName, Family = family, Category = family.FamilyCategory });
+            var family = FindFamily(path);
+            if (family != null && AllElements.OfType<FamilySymbol>().Any(s => s.Family == family && s.Name == typeName)) return false;
+            family = family ?? AddHeldFamily(path, source);
+            Add(new FamilySymbol { Name = typeName, Family = family, FamilyName = family.Name, Category = family.FamilyCategory });
             return true;
         }
 
