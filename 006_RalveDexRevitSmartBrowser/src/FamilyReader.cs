@@ -483,6 +483,7 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
                         // The update loop must index the shortened list.
                         count = families.OFamily.Count;                        
                         //Update the count value
+                        needToSave = true;
                     }
                     #endregion
                     for (int i = 0; i < count; i++)
@@ -638,7 +639,7 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
                         }
                     }
                     UIApp.DialogBoxShowing -= new EventHandler<DialogBoxShowingEventArgs>(UpdateFamilyManager.Application_DialogBoxShowing);
-                    // Skipped after Cancel at the permission question or when no entry changed.
+                    // Skipped after Cancel at the permission question or when no entry changed or was removed.
                     if (!needExit & needToSave && families != null && families.OFamily != null && families.OFamily.Count > 0)
                     {
                         // The version stamp is only written together with a save.

@@ -2015,9 +2015,9 @@ namespace RalveDex.Revit.SmartBrowser.CommonFunctions
 					return tempFoundNode;
 				}
 			}
-			// value.Equals(node.Text) is only true when value is a string with the same
-			// characters. A non-string value never matches an existing node.
-			if (value.Equals(node.Text) && mlCode.Equals(node.Tag))
+			// Equals(value, node.Text) is only true when value is a string with the same
+			// characters. A non-string or null value never matches an existing node.
+			if (Equals(value, node.Text) && mlCode.Equals(node.Tag))
 			{
 				if (mlCode.StartsWith("mlFolder"))
 				{

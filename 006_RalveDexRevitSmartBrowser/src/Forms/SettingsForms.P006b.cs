@@ -38,7 +38,7 @@ namespace RalveDex.Revit.SmartBrowser.Forms
         }
     }
 
-    /// <summary>The levels the family browser's tree groups the families by, ticked and in order.</summary>
+    /// <summary>The levels the family browser's tree groups the families by (built-in fields and the current library's type parameters), ticked and in order.</summary>
     public partial class GeneralConfigurationForm : Form
     {
         public ListView listViewFields = new ListView { Dock = DockStyle.Fill, View = View.List, CheckBoxes = true };
@@ -48,7 +48,8 @@ namespace RalveDex.Revit.SmartBrowser.Forms
             Text = Ac.Mui.Localization.GetString("CommandGeneralConfiguration");
             Width = 360;
             Height = 400;
-            foreach (var field in TreeViewFamiliesConfigurationManager.GetTreeViewFamiliesConfiguration().TreeConfigurationFields)
+            var library = Families.OpenFamiliesLibraryFromPath(CommonFunctions.CommonFunctions.GetCurrentXMLFilePath(), false);
+            foreach (var field in TreeViewFamiliesConfigurationManager.GetFieldsAndCombineWithTypeParameterNames(oFamily.ExtractAllTypeParameterNames(library?.OFamily ?? new System.Collections.Generic.List<oFamily>())))
                 listViewFields.Items.Add(new ListViewItem(field.FilterFieldCaption) { Tag = field, Checked = field.FilterFieldSelected });
             Controls.Add(listViewFields);
             ModifyManager.DialogButtons.Add(this);

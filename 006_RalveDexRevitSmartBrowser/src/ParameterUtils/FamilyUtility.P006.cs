@@ -123,13 +123,14 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
         }
 
         /// <summary>
-        /// Reads a catalogued family again when its file changed since (by day), it has no family
+        /// Reads a catalogued family again when its file changed since, it has no family
         /// parameters yet, the catalogue is of an older version or thumbnails are to be renewed;
         /// true when the entry was replaced.
         /// </summary>
         public bool UpdateFamily(ref oFamily family, bool exportDwfx, bool isXmlOldVersion, bool updateThumbnails)
         {
-            var changed = !DateTime.TryParse(family.oDateModified, out var stored) || File.GetLastWriteTime(family.oPath).Date != stored.Date;
+            // the stored time is kept to the second
+            var changed = !DateTime.TryParse(family.oDateModified, out var stored) || (File.GetLastWriteTime(family.oPath) - stored).Duration() >= TimeSpan.FromSeconds(1);
             if (!changed && !isXmlOldVersion && !updateThumbnails && family.FamilyParameters != null) return false;
             if (updateThumbnails) InputOutputUtilities.DeleteFile(family.oPathPng);
             bool failed = false;

@@ -14,15 +14,16 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
 {
     public partial class FamilyUtility
     {
-        /// <summary>Sets the current type's value of the parameter from its text (numbers in internal units).</summary>
-        internal static void SetValue(Document document, FamilyParameter parameter, string text)
+        /// <summary>Sets the current type's value of the parameter from its text (numbers in the display units
+        /// given, internal units when none are).</summary>
+        internal static void SetValue(Document document, FamilyParameter parameter, string text, DisplayUnitType units = DisplayUnitType.DUT_UNDEFINED)
         {
             var manager = document.FamilyManager;
             switch (parameter.StorageType)
             {
                 case StorageType.String: manager.Set(parameter, text ?? ""); break;
                 case StorageType.Integer: manager.Set(parameter, int.Parse(text, CultureInfo.InvariantCulture)); break;
-                case StorageType.Double: manager.Set(parameter, double.Parse(text, CultureInfo.InvariantCulture)); break;
+                case StorageType.Double: manager.Set(parameter, RalveDex.Revit.UnitUtilities.MyUnit.CovertToAPI(double.Parse(text, CultureInfo.InvariantCulture), units)); break;
                 case StorageType.ElementId: manager.Set(parameter, new ElementId(int.Parse(text, CultureInfo.InvariantCulture))); break;
             }
         }
@@ -130,7 +131,8 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
             }
         }
 
-        /// <summary>Creates the subcategories the family's category lacks, with their line weights (in an open transaction).</summary>
+        /// <summary>Creates the subcategories the family's category lacks, with their line weights, line colour (a
+        /// colour name or #RRGGBB) and material (one of the family's, by name), in an open transaction.</summary>
         internal static void CreateSubcategories(Document document, IEnumerable<SubcategoryInfo> subcategories)
         {
             var parent = document.OwnerFamily.FamilyCategory;
@@ -140,6 +142,22 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
                 var category = document.Settings.Categories.NewSubcategory(parent, sub.SubCategoryName);
                 if (int.TryParse(sub.LineWeight, out var weight)) category.SetLineWeight(weight, GraphicsStyleType.Projection);
                 if (int.TryParse(sub.LineWeightCut, out var cut)) category.SetLineWeight(cut, GraphicsStyleType.Cut);
+                var color = ParseColor(sub.LineColor);
+                if (color != null) category.LineColor = new Color(color.Value.R, color.Value.G, color.Value.B);
+                var material = new FilteredElementCollector(document).OfClass(typeof(Material)).Cast<Material>().FirstOrDefault(m => m.Name == sub.Material);
+                if (material != null) category.Material = material;
+            }
+        }
+
+        static System.Drawing.Color? ParseColor(string text)
+        {
+            try
+            {
+                return string.IsNullOrWhiteSpace(text) ? (System.Drawing.Color?)null : System.Drawing.ColorTranslator.FromHtml(text.Trim());
+            }
+            catch
+            {
+                return null;
             }
         }
 

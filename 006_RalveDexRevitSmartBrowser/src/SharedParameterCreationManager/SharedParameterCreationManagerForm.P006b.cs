@@ -73,8 +73,30 @@ namespace RalveDex.Revit.SmartBrowser.SharedParameterCreationManager
             FormClosing += (s, e) =>
             {
                 bidBrowser.dataGridView.EndEdit();
-                if (DialogResult == DialogResult.OK && !ReturnOnlySelectedRows) CreateParameters(document);
+                if (DialogResult != DialogResult.OK || ReturnOnlySelectedRows) return;
+                // a value that is no number keeps the list open, before anything is created
+                var wrong = GetSelectedRowsForCreation.FirstOrDefault(r => !ValueFits(r));
+                if (wrong != null)
+                {
+                    MessageBox.Show(string.Format(Ac.Mui.Localization.GetString("messageValueIsNotNumber", "The value of {0} is not a number."), wrong[SharedCreationManagerConstants.column_ParameterName]), Text, MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+                    e.Cancel = true;
+                    return;
+                }
+                CreateParameters(document);
             };
+        }
+
+        /// <summary>True unless the row gives a value (and no formula) that its numeric parameter can't take.</summary>
+        static bool ValueFits(DataRow row)
+        {
+            var value = row[SharedCreationManagerConstants.column_ParameterValue] as string;
+            if (string.IsNullOrEmpty(value) || !string.IsNullOrWhiteSpace(row[SharedCreationManagerConstants.column_ParameterFormula] as string)) return true;
+            switch (row[SharedCreationManagerConstants.column_BuiltInStorageType] as StorageType?)
+            {
+                case StorageType.Double: return double.TryParse(value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out _);
+                case StorageType.Integer: case StorageType.ElementId: return int.TryParse(value, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out _);
+                default: return true;
+            }
         }
 
         /// <summary>Adds the ticked definitions to the family (with value and formula) or binds them to the categories.</summary>
@@ -97,7 +119,7 @@ namespace RalveDex.Revit.SmartBrowser.SharedParameterCreationManager
                 var formula = row[SharedCreationManagerConstants.column_ParameterFormula] as string;
                 if (!string.IsNullOrWhiteSpace(formula)) manager.SetFormula(parameter, formula);
                 else if (row[SharedCreationManagerConstants.column_ParameterValue] is string value && value != "" && manager.CurrentType != null)
-                    ParameterUtils.FamilyUtility.SetValue(document, parameter, value);
+                    ParameterUtils.FamilyUtility.SetValue(document, parameter, value, (DisplayUnitType)row[SharedCreationManagerConstants.column_BuiltInUnits]);
             }
         }
     }
