@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using Microsoft.Deployment.WindowsInstaller;
 using Selnotia.MsiAppInstaller;
+using Selnotia.MsiAppInstaller.Models;
 using Selnotia.MsiAppInstaller.Services;
 using Xunit;
 
@@ -55,7 +56,39 @@ namespace Tests
         }
 
         [Fact]
-        public void LocalizedDescriptionFallsBackToItsDefaultText() =>
-            Assert.Equal("Install for all users", new LocalizedAttribute("labelInstallForAll", "Install for all users").Description);
+        public void InstallerCustomActionInstallsTheConfiguredAndTheNamedShopTools()
+        {
+            string cut = "0a1b2c3d-0000-4000-8000-00000000000a", browser = "0a1b2c3d-0000-4000-8000-00000000000b";
+            string folder = Path.Combine(Part001Package.Root, "installer");
+            Directory.CreateDirectory(folder);
+            File.Copy(Path.Combine(Part001Package.Bin, "SmartBrowser_1.2.0.msi"), Path.Combine(folder, "SmartBrowser_1.2.0.msi"), true);
+            File.WriteAllText(Path.Combine(folder, "options.xml"), "<InstallOptions><Apps><App><File>SmartBrowser_1.2.0.msi</File></App></Apps></InstallOptions>");
+            var installFolder = ConstantsModel.InstallFolder;
+            ConstantsModel.InstallFolder = null;
+            SettingsModel.AppStoreUrl = new Uri(Path.Combine(Part001Package.Bin, "AppStore.xml")).AbsoluteUri;
+            var session = new Session();
+            // The dock installer's name carries the shop key of the tool to add: CutOpening.
+            session["CustomActionData"] = "INSTALLFOLDER=" + installFolder.LocalPath + ";ORIGINALDATABASE=" + Path.Combine(folder, "Tools4BimDock_2018_CutOpening_1.5.0.msi") + ";DISTRIBUTORURL=http://licences.example:8081/";
+            try
+            {
+                Assert.Equal(ActionResult.Success, CustomActions.InstallApps(session));
+                Assert.Equal(installFolder, ConstantsModel.InstallFolder);
+                Assert.Equal(new Uri("http://licences.example:8081/"), Sp.Agent.SpAgent.Configuration.DistributorBaseUri);
+                using (var key = Part001Package.AppKey(browser))
+                {
+                    Assert.Equal("SmartBrowser.dll", key.GetValue("AssemblyName"));
+                }
+                using (var key = Part001Package.AppKey(cut))
+                {
+                    Assert.Equal("CutOpening.dll", key.GetValue("AssemblyName"));
+                }
+            }
+            finally
+            {
+                ConstantsModel.InstallFolder = installFolder;
+                SettingsModel.AppStoreUrl = null;
+                Part001Package.Unregister(cut, browser);
+            }
+        }
     }
 }

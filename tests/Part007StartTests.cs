@@ -45,10 +45,10 @@ namespace Tests
                 Record.Exception(() => new Start().OnStartup(new UIControlledApplication(uiApp)));
                 Assert.False(Start.IsApplicationInOnStartPhase);
                 Assert.Equal(typeof(Start).Assembly.Location, ConstantsModel.AssemblyPath.LocalPath);
+                // Queuing raises the event, which runs the task.
                 int ran = 0;
                 CommandQueueController.EnqueueTask(() => throw new InvalidOperationException("tool failed"));
                 CommandQueueController.EnqueueTask(() => ran++);
-                ExternalEventsController.RaiseSimplyEvent();
                 Assert.Equal(1, ran);
                 Assert.Empty(CommandQueueController.Tasks);
             }

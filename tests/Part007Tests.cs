@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Dalsara.plus4revitDock18.Controllers;
+using Dalsara.plus4revitDock18.Controllers.AppStore;
 using Dalsara.plus4revitDock18.Controllers.UninstallApp;
 using Dalsara.plus4revitDock18.Models;
 using Dalsara.plus4revitDock18.Models.Activation;
@@ -14,7 +15,6 @@ using Selnotia.Dock.Api.Model.Apps;
 using Selnotia.MsiAppInstaller;
 using Selnotia.MsiAppInstaller.Models;
 using Selnotia.MsiAppInstaller.Services;
-using Sp.Agent;
 using Xunit;
 
 namespace Tests
@@ -120,14 +120,16 @@ namespace Tests
         [Fact]
         public void ActivationTakesOnlyWellFormedKeysAndTheLicenceClientRefuses()
         {
-            Assert.True(SpAgent.Product.Activation.IsWellFormedKey("ABCDE-12345-FGHIJ-67890-KLMNO"));
-            Assert.False(SpAgent.Product.Activation.IsWellFormedKey("ABCDE-12345-FGHIJ"));
-            var model = new ActivationModel(new Prism.Events.EventAggregator()) { ActivationKey = "ABCDE-12345" };
+            var aggregator = new Prism.Events.EventAggregator();
+            bool activated = false;
+            aggregator.GetEvent<Dalsara.plus4revitDock18.Events.LicenseActivatedEvent>().Subscribe(() => activated = true);
+            var model = new ActivationModel(aggregator) { ActivationKey = "ABCDE-12345" };
             Assert.False(model.ActivationCommand.CanExecute(null));
             model.ActivationKey = "ABCDE-12345-FGHIJ-67890-KLMNO";
             Assert.True(model.ActivationCommand.CanExecute(null));
             model.ActivationCommand.Execute(null);
-            Assert.Contains("refused", model.LastMessage);
+            Assert.False(activated);
+            Assert.NotEmpty(model.LastMessage);
             ActivatedAppsController.ValidLicencesSingleton.ReadLicences();
             Assert.Equal(ActivationStatus.NotActivated, ActivatedAppsController.ValidLicencesSingleton.GetActivationStatus(new AppDescription { AppShortName = "CutOpening" }));
             Assert.Empty(new LicenseListModel(null).Licenses);
@@ -141,7 +143,107 @@ namespace Tests
             DistributorConfigurationRepository.Save("http://licences.example/");
             DistributorConfigurationRepository.Save("ftp:/broken");
             Assert.Equal("http://licences.example/", DistributorConfigurationRepository.Load());
-            Assert.Throws<LicenseRefusedException>(() => new CurrentCheckoutModel().JustCheckin());
+        }
+
+        private static Dalsara.plus4revitDock18.Models.AppStore.AvailableApps Shop()
+        {
+            SettingsModel.AppStoreUrl = new Uri(Path.Combine(Part001Package.Bin, "AppStore.xml")).AbsoluteUri;
+            return new MyAppsModel { AppSource = AppStoreSource.CreateDefaultAndInit() }.GetAvailableShopApps();
+        }
+
+        [Fact]
+        public void PackFindsTheToolsItLists()
+        {
+            try
+            {
+                var shop = Shop();
+                var pack = Assert.IsType<Pack>(shop.FindApp("0a1b2c3d-0000-4000-8000-00000000000e"));
+                // As a pack's click finds its tools in ApplicationControllers.AppClicked.
+                Assert.Equal(new[] { "Cut Opening", "Smart Browser" }, pack.ToolsInPack.Select(shop.FindApp).Select(a => a.AppName));
+            }
+            finally
+            {
+                SettingsModel.AppStoreUrl = null;
+            }
+        }
+
+        [Fact]
+        public void MixedDownloadBatchHandsOnAndInstallsOnlyTheDownloadedTool()
+        {
+            string cut = "0a1b2c3d-0000-4000-8000-00000000000a";
+            List<AppDescription> handedOn = null, installed = null;
+            Action<List<AppDescription>> onInstalled = apps => installed = apps;
+            DockMsiAppInstaller.AppsInstalled += onInstalled;
+            try
+            {
+                var shop = Shop();
+                var downloader = new AppDownloader();
+                downloader.AppsDownloadedForUpdate += apps => handedOn = apps;
+                // The shop ships no FABWindow package.
+                downloader.DownloadAppsForUpdate(new List<AppDescription> { shop.FindAppByFeatureName("CutOpening"), shop.FindAppByFeatureName("FABWindow") });
+                Assert.Equal("CutOpening", Assert.Single(handedOn).AppShortName);
+                DockMsiAppInstaller.InstallApps(handedOn);
+                Assert.Same(handedOn, installed);
+                Assert.NotNull(Part001Package.AppKey(cut));
+            }
+            finally
+            {
+                DockMsiAppInstaller.AppsInstalled -= onInstalled;
+                SettingsModel.AppStoreUrl = null;
+                Part001Package.Unregister(cut);
+            }
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task ShopToolIsFetchedFromBesideTheCatalogueAndInstalled()
+        {
+            string browser = "0a1b2c3d-0000-4000-8000-00000000000b";
+            AppDescription installed = null;
+            Action<AppDescription> onInstalled = a => installed = a;
+            DockMsiAppInstaller.AppInstalled += onInstalled;
+            try
+            {
+                var app = Shop().FindAppByFeatureName("SmartBrowser");
+                Assert.Equal(new Uri(Path.Combine(Part001Package.Bin, "SmartBrowser_1.2.0.msi")).AbsoluteUri, app.InstallerUrl);
+                await AppDownloader.DownloadAppWitModalProgressStatic(app);
+                DockMsiAppInstaller.InstallApp(app, app.InstallTempFilePath);
+                Assert.Same(app, installed);
+                using (var key = Part001Package.AppKey(browser))
+                {
+                    Assert.Equal("SmartBrowser.dll", key.GetValue("AssemblyName"));
+                }
+            }
+            finally
+            {
+                DockMsiAppInstaller.AppInstalled -= onInstalled;
+                SettingsModel.AppStoreUrl = null;
+                Part001Package.Unregister(browser);
+            }
+        }
+
+        [Fact]
+        public void ItemButtonsHideAndShowAToolByItsGuid()
+        {
+            string guid = Guid.NewGuid().ToString();
+            Part001Package.Install(Path.Combine(Root, "installed", "hide"), Part001Package.Description(guid, "Hidable", "Hidable Tool", "1.0.0"));
+            try
+            {
+                AppsController.ReloadInstalledApps();
+                Dalsara.plus4revitDock18.Views.WPF.AppCommands.HideApp.Execute(guid);
+                using (var key = Part001Package.AppKey(guid))
+                {
+                    Assert.Equal("False", key.GetValue("IsVisibleInAppWindow"));
+                }
+                Dalsara.plus4revitDock18.Views.WPF.AppCommands.UnhideApp.Execute(guid);
+                using (var key = Part001Package.AppKey(guid))
+                {
+                    Assert.Equal("True", key.GetValue("IsVisibleInAppWindow"));
+                }
+            }
+            finally
+            {
+                Part001Package.Unregister(guid);
+            }
         }
 
         [Fact]

@@ -1,7 +1,7 @@
 // Stands in for Windows Installer's managed API (Microsoft.Deployment.WindowsInstaller), which
 // needs msi.dll. A package here is a zip archive; its tables are IDT text files inside it
-// ("Property.idt": one "name<TAB>value" row a line). A session logs to a list and records the
-// messages it is sent.
+// ("Property.idt": one "name<TAB>value" row a line). A session logs to a list, records the
+// messages it is sent and holds the properties it is given (its custom action data among them).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -34,9 +34,50 @@ namespace Microsoft.Deployment.WindowsInstaller
         ReadOnly = 0
     }
 
+    public enum ActionResult
+    {
+        Success = 0,
+        UserExit = 1,
+        Failure = 2,
+        NotExecuted = 3
+    }
+
+    /// <summary>
+    /// Marks a method the installer calls as a custom action.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Method)]
+    public sealed class CustomActionAttribute : Attribute
+    {
+    }
+
+    /// <summary>
+    /// The data handed to a deferred custom action: "key=value" pairs parted by ';'.
+    /// </summary>
+    public class CustomActionData : Dictionary<string, string>
+    {
+        public CustomActionData(string keyValueList)
+        {
+            foreach (var pair in (keyValueList ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int equals = pair.IndexOf('=');
+                this[equals < 0 ? pair : pair.Substring(0, equals)] = equals < 0 ? "" : pair.Substring(equals + 1);
+            }
+        }
+    }
+
     public class Session
     {
+        private readonly Dictionary<string, string> _properties = new Dictionary<string, string>();
+
         public List<string> LogLines { get; } = new List<string>();
+
+        public string this[string property]
+        {
+            get => _properties.TryGetValue(property, out string value) ? value : "";
+            set => _properties[property] = value;
+        }
+
+        public CustomActionData CustomActionData => new CustomActionData(this["CustomActionData"]);
         public List<Tuple<InstallMessage, Record>> Messages { get; } = new List<Tuple<InstallMessage, Record>>();
 
         public void Log(string msg) => LogLines.Add(msg);

@@ -24,7 +24,7 @@ namespace Selnotia.MsiAppInstaller.Models
     }
 
     /// <summary>
-    /// Reads the shop catalogue from SettingsModel.AppStoreUrl.
+    /// Reads the shop catalogue from SettingsModel.AppStoreUrl (a web or file address).
     /// </summary>
     public class AppStoreSource
     {
@@ -61,7 +61,13 @@ namespace Selnotia.MsiAppInstaller.Models
                 }
                 using (var stream = new MemoryStream(client.DownloadData(url)))
                 {
-                    return (AppStoreCatalogue)new XmlSerializer(typeof(AppStoreCatalogue)).Deserialize(stream);
+                    var catalogue = (AppStoreCatalogue)new XmlSerializer(typeof(AppStoreCatalogue)).Deserialize(stream);
+                    // Packages are named relative to the catalogue's own address.
+                    catalogue.Versions.SelectMany(v => v.Apps).Where(a => !string.IsNullOrWhiteSpace(a.InstallerUrl)).ToList()
+                        .ForEach(a => a.InstallerUrl = new Uri(new Uri(url), a.InstallerUrl).AbsoluteUri);
+                    catalogue.Docks.Where(d => !string.IsNullOrWhiteSpace(d.InstallerUrl)).ToList()
+                        .ForEach(d => d.InstallerUrl = new Uri(new Uri(url), d.InstallerUrl).AbsoluteUri);
+                    return catalogue;
                 }
             }
         }

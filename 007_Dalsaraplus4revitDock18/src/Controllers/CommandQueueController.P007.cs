@@ -4,7 +4,8 @@ using System.Collections.Concurrent;
 namespace Dalsara.plus4revitDock18.Controllers
 {
     /// <summary>
-    /// Work for the host's API, run in order when the host calls the add-in's external event.
+    /// Work for the host's API, run in order when the host calls the add-in's external event,
+    /// which a queued task raises.
     /// </summary>
     public static class CommandQueueController
     {
@@ -13,6 +14,7 @@ namespace Dalsara.plus4revitDock18.Controllers
         public static void EnqueueTask(Action task)
         {
             Tasks.Enqueue(task);
+            ExternalEventsController.RaiseSimplyEvent();
         }
 
     }

@@ -47,8 +47,8 @@ namespace Dalsara.plus4revitDock18.Models.AppStore
         }
 
         /// <summary>
-        /// Exact, case-sensitive match. Returns the first hit in list order, or null if there is
-        /// none.
+        /// Exact, case-sensitive match. Returns the first hit in list order; else the app of that
+        /// short name, as a pack lists its tools; or null if there is none.
         /// </summary>
         public AppDescription FindApp(string appGuid)
         {
@@ -57,7 +57,7 @@ namespace Dalsara.plus4revitDock18.Models.AppStore
                 if (a.AppGUID == appGuid) return a;
             }
 
-            return null;
+            return FindAppByFeatureName(appGuid);
         }
 
         /// <summary>

@@ -112,7 +112,7 @@ namespace Dalsara.plus4revitDock18.Controllers.AppStore {
                             }
                             Utils.ModalContentMessageBoxUtils.ShowProgressWaiting();
                             if (!CollectionUtils.IsNullOrEmptyIList(downloadedSuccesfully)) {
-                                AppsDownloaded?.Invoke(apps);
+                                AppsDownloaded?.Invoke(downloadedSuccesfully);
                             }
                             else {
                                 Utils.ModalContentMessageBoxUtils.ShowMessage(Localization.GetString("messageAppsWereNotDownloaded", "Applications were not downloaded"));
@@ -250,7 +250,7 @@ namespace Dalsara.plus4revitDock18.Controllers.AppStore {
                                 }
                                 if (!CollectionUtils.IsNullOrEmptyIList(succesfullDownloaded)) {
                                     if (AppsDownloaded != null) {
-                                        AppsDownloaded(apps);
+                                        AppsDownloaded(succesfullDownloaded);
                                     }
                                 }
                             }
@@ -382,7 +382,7 @@ namespace Dalsara.plus4revitDock18.Controllers.AppStore {
                                     Progress.SetStatus(Localization.GetString("labelDownloadedAppsForUpdate", "Apps for update downloaded"));
                                 }
                                 if (AppsDownloadedForUpdate != null) {
-                                    AppsDownloadedForUpdate(apps);
+                                    AppsDownloadedForUpdate(succesfullDownloaded);
                                 }
                             }
                         }
