@@ -23,20 +23,8 @@ namespace Tests
     public class Part006BrowserTests
     {
         /// <summary>A family document (Doors, a Width per type) held by the host at a file in the sandbox.</summary>
-        static Document HeldFamily(Part006Sandbox box, Autodesk.Revit.ApplicationServices.Application app, string name, params string[] types)
-        {
-            var path = box.File(name + ".rfa");
-            var doc = new Document { IsFamilyDocument = true, PathName = path, OwnerFamily = new Family { FamilyCategory = new Category(BuiltInCategory.OST_Doors, "Doors") } };
-            using (var t = new Transaction(doc, "make"))
-            {
-                t.Start();
-                var width = doc.FamilyManager.AddParameter("Width", BuiltInParameterGroup.INVALID, ParameterType.Length, false);
-                foreach (var type in types) { doc.FamilyManager.NewType(type); doc.FamilyManager.Set(width, 1.0); }
-                t.Commit();
-            }
-            app.Files[path] = doc;
-            return doc;
-        }
+        static Document HeldFamily(Part006Sandbox box, Autodesk.Revit.ApplicationServices.Application app, string name, params string[] types) =>
+            RevitDocuments.HeldFamily(app, box.File(name + ".rfa"), BuiltInCategory.OST_Doors, types.Select(t => (t, 1.0)).ToArray());
 
         /// <summary>A project open in the host's session.</summary>
         static Document Project(Autodesk.Revit.ApplicationServices.Application app)

@@ -27,16 +27,7 @@ namespace Tests
         static (UIApplication host, Document family) Family(Part006Sandbox box, string name = "A")
         {
             var app = new Autodesk.Revit.ApplicationServices.Application();
-            var path = box.File(name + ".rfa");
-            var doc = new Document { IsFamilyDocument = true, PathName = path, OwnerFamily = new Family { FamilyCategory = new Category(BuiltInCategory.OST_Doors, "Doors") } };
-            using (var t = new Transaction(doc, "make"))
-            {
-                t.Start();
-                var width = doc.FamilyManager.AddParameter("Width", BuiltInParameterGroup.INVALID, ParameterType.Length, false);
-                foreach (var (type, value) in new[] { ("T1", 0.9), ("T2", 1.2) }) { doc.FamilyManager.NewType(type); doc.FamilyManager.Set(width, value); }
-                t.Commit();
-            }
-            app.Files[path] = doc;
+            var doc = RevitDocuments.HeldFamily(app, box.File(name + ".rfa"), BuiltInCategory.OST_Doors, ("T1", 0.9), ("T2", 1.2));
             return (new UIApplication(app) { ActiveUIDocument = new UIDocument(doc) }, doc);
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using RalveDex.Utilities.AppDomainUtils;
 
@@ -52,6 +53,19 @@ namespace Tests
                 Closed.Add(form.GetType().Name + ": " + form.Text);
                 form.Close();
             }
+        }
+
+        /// <summary>A sandbox whose folder dialog answers with the sandbox's own folder.</summary>
+        public static Part006Sandbox PickingItsFolder()
+        {
+            Part006Sandbox box = null;
+            box = new Part006Sandbox((typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic), form =>
+            {
+                var dialog = typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic).GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                typeof(FolderBrowserDialog).GetField("selectedPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dialog, box.Folder);
+                form.DialogResult = DialogResult.OK;
+            }));
+            return box;
         }
 
         public string File(string name, string text = "")

@@ -25,15 +25,8 @@ namespace Tests
         [Fact]
         public void TransferUnitsGivesTheProjectsUnitsToTheFamilyFilesOfThePickedFolder()
         {
-            string folder = null;
-            using (var box = new Part006Sandbox((typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic), form =>
+            using (var box = Part006Sandbox.PickingItsFolder())
             {
-                var dialog = typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic).GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-                typeof(FolderBrowserDialog).GetField("selectedPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dialog, folder);
-                form.DialogResult = DialogResult.OK;
-            })))
-            {
-                folder = box.Folder;
                 var message = "";
                 var app = new Autodesk.Revit.ApplicationServices.Application();
                 var project = new Document();

@@ -23,17 +23,7 @@ namespace Tests
         static (UIApplication host, Document doc) Family(Part006Sandbox box, string name, BuiltInCategory category = BuiltInCategory.OST_Doors)
         {
             var app = new Autodesk.Revit.ApplicationServices.Application();
-            var path = box.File(name, "old");
-            var doc = new Document { IsFamilyDocument = true, PathName = path, OwnerFamily = new Family { FamilyCategory = new Category(category, "C") } };
-            using (var t = new Transaction(doc, "make"))
-            {
-                t.Start();
-                var width = doc.FamilyManager.AddParameter("Width", BuiltInParameterGroup.INVALID, ParameterType.Length, false);
-                doc.FamilyManager.NewType("T1");
-                doc.FamilyManager.Set(width, 0.9);
-                t.Commit();
-            }
-            app.Files[path] = doc;
+            var doc = RevitDocuments.HeldFamily(app, box.File(name, "old"), category, ("T1", 0.9));
             return (new UIApplication(app) { ActiveUIDocument = new UIDocument(doc) }, doc);
         }
 
@@ -106,15 +96,8 @@ namespace Tests
         [Fact]
         public void UpgradingProjectsDeletesTheProjectBackupsAndLogsNoFamilyTypes()
         {
-            string folder = null;
-            using (var box = new Part006Sandbox((typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic), form =>
+            using (var box = Part006Sandbox.PickingItsFolder())
             {
-                var dialog = typeof(CommonDialog).GetNestedType("DialogForm", BindingFlags.NonPublic).GetField("owner", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-                typeof(FolderBrowserDialog).GetField("selectedPath", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dialog, folder);
-                form.DialogResult = DialogResult.OK;
-            })))
-            {
-                folder = box.Folder;
                 var message = "";
                 var app = new Autodesk.Revit.ApplicationServices.Application();
                 var project = box.File("P.rvt");

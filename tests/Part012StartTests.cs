@@ -76,15 +76,7 @@ namespace Tests
             var path = Path.Combine(_dir, "lib", relative);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             File.WriteAllText(path, "");
-            var doc = new Document { IsFamilyDocument = true, OwnerFamily = new Family { FamilyCategory = new Category(BuiltInCategory.OST_Doors, "Doors") } };
-            using (var t = new Transaction(doc, "make"))
-            {
-                t.Start();
-                var width = doc.FamilyManager.AddParameter("Width", BuiltInParameterGroup.INVALID, ParameterType.Length, false);
-                foreach (var type in types) { doc.FamilyManager.NewType(type); doc.FamilyManager.Set(width, 0.9); }
-                t.Commit();
-            }
-            _app.Files[path] = doc;
+            RevitDocuments.HeldFamily(_app, path, BuiltInCategory.OST_Doors, types.Select(t => (t, 0.9)).ToArray());
             return path;
         }
 
