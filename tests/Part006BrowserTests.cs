@@ -18,7 +18,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>006's family browser search and placement, configuration, shared-parameter values, subcategories, sale picture and library sync, from the commands as the dispatcher calls them.</summary>
+    /// <summary>006's family browser search and placement, configuration, shared-parameter values, sale picture and library sync, from the commands as the dispatcher calls them.</summary>
     [Collection("WinForms")]
     public class Part006BrowserTests
     {
@@ -193,24 +193,6 @@ namespace Tests
                 Assert.Single(box.Closed);
                 Assert.Equal(Result.Succeeded, ExternalCommandCreateSharedParameters.ZALTEZAExecute(host, ref message, new ElementSet()));
                 Assert.Equal(250 / 304.8, doc.FamilyManager.CurrentType.AsDouble(doc.FamilyManager.get_Parameter("Depth")).Value, 9);
-                Assert.Empty(box.Errors);
-            }
-        }
-
-        [Fact]
-        public void SubcategoriesTakeTheirLineColourAndMaterial()
-        {
-            using (var box = new Part006Sandbox((typeof(SubCategoryDataForm), form => ((Button)form.AcceptButton).PerformClick())))
-            {
-                var message = "";
-                var app = new Autodesk.Revit.ApplicationServices.Application();
-                var doc = HeldFamily(box, app, "A", "A-900");
-                var glass = doc.Add(new Material { Name = "Glass" });
-                LoadSettingsForm.SubCategoryFilePath = box.File("sub.csv", "Category##c,SubCategory##s,LineWeight##w,LineWeightCut##x,LineColor##l,Material##m,Selected##e\nDoors,Frame,1,2,#FF8000,Glass,1\n");
-                Assert.Equal(Result.Succeeded, ExternalCommandCreateSubCategory.ZALTEZAExecute(new UIApplication(app) { ActiveUIDocument = new UIDocument(doc) }, ref message, new ElementSet()));
-                var frame = doc.OwnerFamily.FamilyCategory.SubCategories.Single();
-                Assert.Equal((255, 128, 0), (frame.LineColor.Red, frame.LineColor.Green, frame.LineColor.Blue));
-                Assert.Same(glass, frame.Material);
                 Assert.Empty(box.Errors);
             }
         }

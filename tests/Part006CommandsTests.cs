@@ -224,9 +224,12 @@ namespace Tests
                 Assert.Equal(Result.Succeeded, ExternalCommandUpdateFamilyWithParameter.ZALTEZAExecute(host, ref message, new ElementSet()));
                 Assert.NotNull(doc.FamilyManager.get_Parameter(GlobalConstants.ParameterName_Version));
 
-                LoadSettingsForm.SubCategoryFilePath = box.File("sub.csv", "Category##c,SubCategory##s,LineWeight##w,LineWeightCut##x,LineColor##l,Material##m,Selected##e\nDoors,Frame,1,2,0,Glass,1\nDoors,Leaf,1,2,0,Wood,0\n");
+                var glass = doc.Add(new Material { Name = "Glass" });
+                LoadSettingsForm.SubCategoryFilePath = box.File("sub.csv", "Category##c,SubCategory##s,LineWeight##w,LineWeightCut##x,LineColor##l,Material##m,Selected##e\nDoors,Frame,1,2,#FF8000,Glass,1\nDoors,Leaf,1,2,0,Wood,0\n");
                 Assert.Equal(Result.Succeeded, ExternalCommandCreateSubCategory.ZALTEZAExecute(host, ref message, new ElementSet()));
-                Assert.Equal(new[] { "Frame" }, doc.OwnerFamily.FamilyCategory.SubCategories.Select(c => c.Name));
+                var frame = doc.OwnerFamily.FamilyCategory.SubCategories.Single();
+                Assert.Equal(("Frame", 255, 128, 0), (frame.Name, frame.LineColor.Red, frame.LineColor.Green, frame.LineColor.Blue));
+                Assert.Same(glass, frame.Material);
 
                 Assert.Empty(box.Errors);
             }
