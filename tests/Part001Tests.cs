@@ -68,7 +68,7 @@ namespace Tests
             SettingsModel.AppStoreUrl = new Uri(Path.Combine(Part001Package.Bin, "AppStore.xml")).AbsoluteUri;
             var session = new Session();
             // The dock installer's name carries the shop key of the tool to add: CutOpening.
-            session["CustomActionData"] = "INSTALLFOLDER=" + installFolder.LocalPath + ";ORIGINALDATABASE=" + Path.Combine(folder, "Tools4BimDock_2018_CutOpening_1.5.0.msi") + ";DISTRIBUTORURL=http://licences.example:8081/";
+            session["CustomActionData"] = "INSTALLFOLDER=" + installFolder.LocalPath + ";ORIGINALDATABASE=" + Path.Combine(folder, "Dock_2018_CutOpening_1.5.0.msi") + ";DISTRIBUTORURL=http://licences.example:8081/";
             try
             {
                 Assert.Equal(ActionResult.Success, CustomActions.InstallApps(session));
