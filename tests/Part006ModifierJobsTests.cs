@@ -123,6 +123,7 @@ namespace Tests
                 {
                     t.Start();
                     manager.Set(manager.AddParameter("Mark", BuiltInParameterGroup.INVALID, ParameterType.Text, false), "m1");
+                    manager.Set(manager.AddParameter("Note", BuiltInParameterGroup.INVALID, ParameterType.Text, false), "n1");
                     manager.Set(manager.AddParameter(new ExternalDefinition("Code", Guid.NewGuid(), ParameterType.Text), BuiltInParameterGroup.INVALID, false), "c1");
                     t.Commit();
                 }
@@ -133,12 +134,15 @@ namespace Tests
                     Types = new List<oType> { new oType { TypeName = "T1", Parameters = new List<ParameterData> {
                         Changed("Width", new ParamInfoForModifyState { lockParameter = true, lockParameterValue = true }),
                         Changed("Mark", new ParamInfoForModifyState { replaceParam = true, parameterStatus = ActionStatus.ReplaceWithShared, sharedParametersSettings = new SharedParametersSettings { FromExistingFile = true, SharedParameterFile = "/shared.txt" } }),
+                        Changed("Note", new ParamInfoForModifyState { replaceParam = true, parameterStatus = ActionStatus.ReplaceWithShared, sharedParametersSettings = new SharedParametersSettings { SharedParameterFile = "/shared.txt", GroupName = "New" } }),
                         Changed("Code", new ParamInfoForModifyState { replaceParam = true, parameterStatus = ActionStatus.ReplaceWithFamily }) } } },
                 };
                 FamilyUtility.OpenAndModifyFamilies(Job(family), null, host, null, null);
                 var type = manager.Types.Cast<FamilyType>().Single();
                 Assert.True(manager.IsParameterLocked(manager.get_Parameter("Width")));
                 Assert.Equal((markDefinition.GUID, "m1"), (manager.get_Parameter("Mark").GUID, type.AsString(manager.get_Parameter("Mark"))));
+                var note = host.Application.SharedParameterFiles["/shared.txt"].Groups["New"].Definitions["Note"];
+                Assert.Equal((((ExternalDefinition)note).GUID, "n1"), (manager.get_Parameter("Note").GUID, type.AsString(manager.get_Parameter("Note"))));
                 Assert.Equal((false, "c1"), (manager.get_Parameter("Code").IsShared, type.AsString(manager.get_Parameter("Code"))));
             }
         }

@@ -187,7 +187,15 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
             if (parameter == null) return;
             if (state.parameterStatus == ActionStatus.ReplaceWithShared && !parameter.IsShared)
             {
-                var definition = SharedDefinition(state.sharedParametersSettings?.SharedParameterFile ?? uiApp.Application.SharedParametersFilename);
+                var settings = state.sharedParametersSettings;
+                var definition = SharedDefinition(settings?.SharedParameterFile ?? uiApp.Application.SharedParametersFilename);
+                // unless one from the file was asked for, a new shared parameter is made in the file's group
+                if (definition == null && settings != null && !settings.FromExistingFile)
+                {
+                    var groups = uiApp.Application.OpenSharedParameterFile()?.Groups;
+                    var group = groups == null ? null : groups[settings.GroupName] ?? groups.Create(settings.GroupName);
+                    definition = group?.Definitions.Create(new ExternalDefinitionCreationOptions(data.ParameterName, parameter.Definition.ParameterType)) as ExternalDefinition;
+                }
                 if (definition != null) parameter = manager.ReplaceParameter(parameter, definition, data.BuiltInParamGroup, data.ParameterIsInstance);
             }
             // the family parameter takes a free name, and its own below once the shared one is gone
