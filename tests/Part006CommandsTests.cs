@@ -93,7 +93,7 @@ namespace Tests
                 Assert.Equal(new[] { "T1", "T2b", "T3" }, doc.FamilyManager.Types.Cast<FamilyType>().Select(t => t.Name));
                 Assert.Equal(1.5, Width(doc, "T1"));
                 Assert.Equal(0.3, doc.FamilyManager.Types.Cast<FamilyType>().First().AsDouble(doc.FamilyManager.get_Parameter("Depth")));
-                Assert.Equal(3, doc.OwnerFamily.FamilyCategory.SubCategories.Single(c => c.Name == "Frame").GetLineWeight(GraphicsStyleType.Projection));
+                Assert.Equal(3, doc.OwnerFamily.FamilyCategory.SubCategories.Cast<Category>().Single(c => c.Name == "Frame").GetLineWeight(GraphicsStyleType.Projection));
                 Assert.False(File.Exists(backup));
                 Assert.True(File.Exists(Path.Combine(jobFolder, GlobalConstants.Folder_History, "2024-01-02-03-04-05.xml")));
                 Assert.NotEmpty(SavedJobsData.GetExistingSavedJobs().SavedJobs.Single().ModificationRunDate);
@@ -227,7 +227,7 @@ namespace Tests
                 var glass = doc.Add(new Material { Name = "Glass" });
                 LoadSettingsForm.SubCategoryFilePath = box.File("sub.csv", "Category##c,SubCategory##s,LineWeight##w,LineWeightCut##x,LineColor##l,Material##m,Selected##e\nDoors,Frame,1,2,#FF8000,Glass,1\nDoors,Leaf,1,2,0,Wood,0\n");
                 Assert.Equal(Result.Succeeded, ExternalCommandCreateSubCategory.ZALTEZAExecute(host, ref message, new ElementSet()));
-                var frame = doc.OwnerFamily.FamilyCategory.SubCategories.Single();
+                var frame = doc.OwnerFamily.FamilyCategory.SubCategories.Cast<Category>().Single();
                 Assert.Equal(("Frame", 255, 128, 0), (frame.Name, frame.LineColor.Red, frame.LineColor.Green, frame.LineColor.Blue));
                 Assert.Same(glass, frame.Material);
 

@@ -12,7 +12,7 @@ namespace RalveDex.Geometry
         public static bool IsTwoPointsEqual(XYZ a, XYZ b) => EqualsXYZ(a, b);
 
         public static XYZ GetMostDistantPoint(List<XYZ> points, XYZ from) => points.OrderByDescending(p => p.DistanceTo(from)).FirstOrDefault();
-        public static XYZ GetNearestPoint(Line line, XYZ point) => line?.Project(point);
+        public static XYZ GetNearestPoint(Line line, XYZ point) => line?.Project(point)?.XYZPoint;
         public static XYZ OffsetPoint(XYZ point, double distance, XYZ direction) => point + direction.Normalize() * distance;
     }
 

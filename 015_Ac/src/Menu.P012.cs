@@ -18,7 +18,7 @@ namespace Ac.Revit.Menu
         /// <summary>Reuses a panel of the same name that another add-in already made.</summary>
         public static void Create(UIControlledApplication application, Panel panel, string panelName)
         {
-            panel.CreatedPanel = application.Panels.FirstOrDefault(p => p.Name == panelName) ?? application.CreateRibbonPanel(panelName);
+            panel.CreatedPanel = application.GetRibbonPanels().FirstOrDefault(p => p.Name == panelName) ?? application.CreateRibbonPanel(panelName);
         }
     }
 }

@@ -137,7 +137,7 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
             var parent = document.OwnerFamily.FamilyCategory;
             foreach (var sub in subcategories ?? new List<SubcategoryInfo>())
             {
-                if (parent.SubCategories.Any(c => c.Name == sub.SubCategoryName)) continue;
+                if (parent.SubCategories.Contains(sub.SubCategoryName)) continue;
                 var category = document.Settings.Categories.NewSubcategory(parent, sub.SubCategoryName);
                 if (int.TryParse(sub.LineWeight, out var weight)) category.SetLineWeight(weight, GraphicsStyleType.Projection);
                 if (int.TryParse(sub.LineWeightCut, out var cut)) category.SetLineWeight(cut, GraphicsStyleType.Cut);
@@ -197,7 +197,7 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
             if (state.modified)
             {
                 if (parameter.IsInstance != data.ParameterIsInstance) { if (data.ParameterIsInstance) manager.MakeInstance(parameter); else manager.MakeType(parameter); }
-                parameter.Definition.ParameterGroup = data.BuiltInParamGroup;
+                if (parameter.Definition is InternalDefinition definition) definition.ParameterGroup = data.BuiltInParamGroup;
             }
             if (state.lockParameter && manager.IsParameterLockable(parameter)) manager.SetParameterLocked(parameter, state.lockParameterValue);
             if (state.parameterStatus == ActionStatus.DeleteFormula || (!data.IsDeterminedByFormula && parameter.IsDeterminedByFormula))

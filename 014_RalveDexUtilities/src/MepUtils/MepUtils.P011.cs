@@ -58,7 +58,6 @@ namespace RalveDex.MepUtils
             var changed = false;
             foreach (var c in connectors.Where(c => !SameSize(c, mepCurveConnector)))
             {
-                c.Shape = mepCurveConnector.Shape;
                 c.Radius = mepCurveConnector.Radius;
                 c.Width = mepCurveConnector.Width;
                 c.Height = mepCurveConnector.Height;

@@ -51,11 +51,12 @@ namespace Autodesk.Revit.DB
         public override Curve CreateReversed() => new Line(_end, _start, IsBound);
         public override Curve CreateTransformed(Transform t) => new Line(t.OfPoint(_start), t.OfPoint(_end), IsBound);
 
-        public XYZ Project(XYZ point)
+        public override IntersectionResult Project(XYZ point)
         {
             var t = (point - _start).DotProduct(Direction);
             if (IsBound) t = Math.Max(0, Math.Min(_start.DistanceTo(_end), t));
-            return _start + Direction * t;
+            var p = _start + Direction * t;
+            return new IntersectionResult { XYZPoint = p, Distance = p.DistanceTo(point) };
         }
     }
 

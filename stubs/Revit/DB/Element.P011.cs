@@ -175,7 +175,7 @@ namespace Autodesk.Revit.DB
 
     public partial class FamilySymbol
     {
-        public FamilySymbol Duplicate(string name)
+        public ElementType Duplicate(string name)
         {
             var copy = new FamilySymbol { Name = name, Family = Family, Category = Category, FamilyName = FamilyName };
             foreach (Parameter p in Parameters) copy.AddParameter(new Parameter(p.Definition, p.HasValue ? ParameterValue(p) : null));

@@ -77,9 +77,9 @@ namespace Autodesk.Revit.DB
         /// <summary>A subcategory of the category, named; the stand-in keeps it on the parent.</summary>
         public Category NewSubcategory(Category parent, string name)
         {
-            if (parent.SubCategories.Any(c => c.Name == name)) throw new Exceptions.ArgumentException("The subcategory " + name + " already exists.");
+            if (parent.SubCategories.Contains(name)) throw new Exceptions.ArgumentException("The subcategory " + name + " already exists.");
             var sub = new Category(BuiltInCategory.INVALID, name) { Parent = parent };
-            parent.SubCategories.Add(sub);
+            parent.SubCategories.Items.Add(sub);
             return sub;
         }
     }
@@ -87,12 +87,20 @@ namespace Autodesk.Revit.DB
     public partial class Category
     {
         public Category Parent { get; internal set; }
-        public List<Category> SubCategories { get; } = new List<Category>();
+        public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
         readonly Dictionary<GraphicsStyleType, int> _weights = new Dictionary<GraphicsStyleType, int>();
         public int? GetLineWeight(GraphicsStyleType type) => _weights.TryGetValue(type, out var w) ? w : (int?)null;
         public void SetLineWeight(int weight, GraphicsStyleType type) => _weights[type] = weight;
         public Color LineColor { get; set; }
         public Material Material { get; set; }
+    }
+
+    /// <summary>Categories by name.</summary>
+    public partial class CategoryNameMap : IEnumerable
+    {
+        internal readonly List<Category> Items = new List<Category>();
+        public bool Contains(string key) => Items.Any(c => c.Name == key);
+        public IEnumerator GetEnumerator() => Items.GetEnumerator();
     }
 
     public partial class Color

@@ -245,14 +245,9 @@ namespace Autodesk.Revit.DB
 
     public abstract partial class Curve
     {
-        /// <summary>The nearest point of the curve, found by sampling for curves that are not lines.</summary>
+        /// <summary>The nearest point of the curve, found by sampling (lines compute it).</summary>
         public virtual IntersectionResult Project(XYZ point)
         {
-            if (this is Line line)
-            {
-                var p = line.Project(point);
-                return new IntersectionResult { XYZPoint = p, Distance = p.DistanceTo(point) };
-            }
             XYZ best = null;
             for (var i = 0; i <= 200; i++)
             {

@@ -24,7 +24,7 @@ namespace Autodesk.Revit.DB
             : ParameterType == ParameterType.Angle ? UnitType.UT_Angle
             : ParameterType == ParameterType.Number ? UnitType.UT_Number
             : UnitType.UT_Undefined;
-        public BuiltInParameterGroup ParameterGroup { get; set; } = BuiltInParameterGroup.INVALID;
+        public BuiltInParameterGroup ParameterGroup { get; internal set; } = BuiltInParameterGroup.INVALID;
     }
 
     public partial class InternalDefinition : Definition
@@ -33,6 +33,7 @@ namespace Autodesk.Revit.DB
             : base(name, parameterType) { BuiltInParameter = builtInParameter; }
 
         public BuiltInParameter BuiltInParameter { get; }
+        public new BuiltInParameterGroup ParameterGroup { get => base.ParameterGroup; set => base.ParameterGroup = value; }
     }
 
     public partial class ExternalDefinition : Definition

@@ -28,6 +28,9 @@ namespace Autodesk.Revit.UI
             panel.Tab = tabName;
             return panel;
         }
+
+        /// <summary>The panels of the Add-Ins tab.</summary>
+        public List<RibbonPanel> GetRibbonPanels() => Panels.FindAll(p => p.Tab == null);
     }
 
     public partial class RibbonPanel

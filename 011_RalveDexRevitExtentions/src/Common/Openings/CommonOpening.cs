@@ -61,7 +61,7 @@ namespace RalveDex.Revit.Extentions.Common.Openings
             try
             {
                 var name = Math.Round(width, 2) + " x " + Math.Round(height, 2);
-                newSymbol = symbol.Duplicate(name);
+                newSymbol = symbol.Duplicate(name) as FamilySymbol;
                 ParameterUtils.SetParameterValue(newSymbol, BuiltInParameter.FAMILY_WIDTH_PARAM, MyUnit.CovertToAPI(width, doc, UnitType.UT_Length));
                 ParameterUtils.SetParameterValue(newSymbol, BuiltInParameter.FAMILY_HEIGHT_PARAM, MyUnit.CovertToAPI(height, doc, UnitType.UT_Length));
                 lastSymbol = name;

@@ -39,7 +39,7 @@ namespace RalveDex.Revit.Extentions.CutOpening.ModelAnylyzerForElementPair
             {
                 var line = (Line)wall.GetLocationCurveCurve();
                 var flat = new XYZ(location.X, location.Y, line.GetEndPoint(0).Z);
-                var onLine = line.Project(flat);
+                var onLine = line.Project(flat).XYZPoint;
                 if (onLine.DistanceTo(flat) <= wall.Width / 2 + 1e-9)
                     result.Add(new ValidHostInfo { Element = wall, Point = onLine, AdditionalData = location });
             }
