@@ -77,10 +77,16 @@ namespace RalveDex.ElementUtils
             return GetFamilyName(element) + (spaced ? " : " : ":") + typeName;
         }
 
-        /// <summary>Gives the element the new type; changed tells whether it was done.</summary>
+        /// <summary>Gives the element the new type; changed tells whether it was done. Where the host makes a new
+        /// element for the type, element becomes that one.</summary>
         public static ElementId ChangeTypeId(ref Element element, ElementId typeId, ref bool changed)
         {
-            changed = element != null && element.GetTypeId() != typeId && element.ChangeTypeId(typeId);
+            changed = element != null && element.GetTypeId() != typeId;
+            if (changed)
+            {
+                var newId = element.ChangeTypeId(typeId);
+                if (newId != ElementId.InvalidElementId) element = element.Document.GetElement(newId);
+            }
             return element?.Id;
         }
     }

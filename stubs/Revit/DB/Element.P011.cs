@@ -25,11 +25,12 @@ namespace Autodesk.Revit.DB
 
         public bool DeleteEntity(ExtensibleStorage.Schema schema) => _entities.Remove(schema.GUID);
 
-        public bool ChangeTypeId(ElementId typeId)
+        /// <summary>The type changes in place: no new element, so the invalid id.</summary>
+        public ElementId ChangeTypeId(ElementId typeId)
         {
             if (this is FamilyInstance fi && Document?.GetElement(typeId) is FamilySymbol fs) fi.Symbol = fs;
             TypeId = typeId;
-            return true;
+            return ElementId.InvalidElementId;
         }
     }
 
