@@ -25,11 +25,12 @@ namespace Autodesk.Revit.DB
 
         public bool DeleteEntity(ExtensibleStorage.Schema schema) => _entities.Remove(schema.GUID);
 
-        public bool ChangeTypeId(ElementId typeId)
+        /// <summary>The type changes in place: no new element, so the invalid id.</summary>
+        public ElementId ChangeTypeId(ElementId typeId)
         {
             if (this is FamilyInstance fi && Document?.GetElement(typeId) is FamilySymbol fs) fi.Symbol = fs;
             TypeId = typeId;
-            return true;
+            return ElementId.InvalidElementId;
         }
     }
 
@@ -175,7 +176,7 @@ namespace Autodesk.Revit.DB
 
     public partial class FamilySymbol
     {
-        public FamilySymbol Duplicate(string name)
+        public ElementType Duplicate(string name)
         {
             var copy = new FamilySymbol { Name = name, Family = Family, Category = Category, FamilyName = FamilyName };
             foreach (Parameter p in Parameters) copy.AddParameter(new Parameter(p.Definition, p.HasValue ? ParameterValue(p) : null));
