@@ -40,9 +40,17 @@ namespace Tests
                     oPath = doc.PathName, oFamilyName = "B", FamilyStatus = new FamilyAndTypeInfo { action = ActionStatus.RenameFamily, OldFamilyName = new List<string> { "A" } },
                     Types = new List<oType> { new oType { TypeName = "T1b", TypeStatus = new FamilyAndTypeInfo { action = ActionStatus.RenameType, OldTypeName = new List<string> { "T1" } }, Parameters = new List<ParameterData>() } },
                 };
-                FamilyUtility.OpenAndModifyFamilies(Job(family), null, host, null, null);
+                // C renamed to X and back again keeps its file
+                var c = RevitDocuments.HeldFamily(host.Application, box.File("C.rfa", "old"), BuiltInCategory.OST_Doors, ("T1", 0.9));
+                var back = new oFamily
+                {
+                    oPath = c.PathName, oFamilyName = "C", FamilyStatus = new FamilyAndTypeInfo { action = ActionStatus.RenameFamily, OldFamilyName = new List<string> { "C", "X" } },
+                    Types = new List<oType> { new oType { TypeName = "T1c", TypeStatus = new FamilyAndTypeInfo { action = ActionStatus.RenameType, OldTypeName = new List<string> { "T1" } }, Parameters = new List<ParameterData>() } },
+                };
+                FamilyUtility.OpenAndModifyFamilies(new Families { OFamily = new List<oFamily> { family, back } }, null, host, null, null);
                 Assert.False(File.Exists(Path.Combine(box.Folder, "A.rfa")));
                 Assert.Equal(new[] { "B", "T1b" }, File.ReadAllLines(Path.Combine(box.Folder, "B.rfa")));
+                Assert.Equal(new[] { "C", "T1c" }, File.ReadAllLines(c.PathName));
             }
         }
 

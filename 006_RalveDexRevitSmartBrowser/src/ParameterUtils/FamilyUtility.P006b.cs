@@ -121,7 +121,8 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
             {
                 var newPath = Path.Combine(Path.GetDirectoryName(family.oPath), family.oFamilyName + Path.GetExtension(family.oPath));
                 document.SaveAs(newPath);
-                File.Delete(family.oPath);
+                // a family renamed back to its file's name is saved in place and keeps its file
+                if (!string.Equals(Path.GetFullPath(newPath), Path.GetFullPath(family.oPath), StringComparison.OrdinalIgnoreCase)) File.Delete(family.oPath);
                 document.Close(false);
             }
             else
