@@ -77,15 +77,19 @@ namespace RalveDex.ElementUtils
             return GetFamilyName(element) + (spaced ? " : " : ":") + typeName;
         }
 
-        /// <summary>Gives the element the new type; changed tells whether it was done. Where the host makes a new
+        /// <summary>Gives the element the new type; failed tells that it could not be given. Where the host makes a new
         /// element for the type, element becomes that one.</summary>
-        public static ElementId ChangeTypeId(ref Element element, ElementId typeId, ref bool changed)
+        public static ElementId ChangeTypeId(ref Element element, ElementId typeId, ref bool failed)
         {
-            changed = element != null && element.GetTypeId() != typeId;
-            if (changed)
+            try
             {
                 var newId = element.ChangeTypeId(typeId);
                 if (newId != ElementId.InvalidElementId) element = element.Document.GetElement(newId);
+                failed = false;
+            }
+            catch
+            {
+                failed = true;
             }
             return element?.Id;
         }
