@@ -152,6 +152,25 @@ namespace Tests
         }
 
         [Fact]
+        public void UnreadableShopIsReportedAndReadableShopIsNot()
+        {
+            var load = typeof(MyAppsModel).GetMethod("LoadMyApps", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+            try
+            {
+                SettingsModel.AppStoreUrl = new Uri(Path.Combine(Part001Package.Bin, "Missing.xml")).AbsoluteUri;
+                load.Invoke(new MyAppsModel(), null);
+                Assert.Equal("The store could not be reached. Please check your internet connection.", Dalsara.plus4revitDock18.ApplicationControllers.ErrorMessageOnConnection);
+                SettingsModel.AppStoreUrl = new Uri(Path.Combine(Part001Package.Bin, "AppStore.xml")).AbsoluteUri;
+                load.Invoke(new MyAppsModel(), null);
+                Assert.Equal("", Dalsara.plus4revitDock18.ApplicationControllers.ErrorMessageOnConnection);
+            }
+            finally
+            {
+                SettingsModel.AppStoreUrl = null;
+            }
+        }
+
+        [Fact]
         public void PackFindsTheToolsItLists()
         {
             try

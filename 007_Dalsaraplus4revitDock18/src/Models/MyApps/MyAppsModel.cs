@@ -114,6 +114,10 @@ namespace Dalsara.plus4revitDock18.Models.MyApps
             // not remain.
             ApplicationControllers.ErrorMessageOnConnection = "";
             AppSource = AppStoreSource.CreateDefaultAndInit();
+            if (AppSource == null && !string.IsNullOrWhiteSpace(SettingsModel.AppStoreUrl))
+            {
+                ApplicationControllers.ErrorMessageOnConnection = Ac.Mui.Localization.GetString("messageUnexpectedConnectionErrorNoInternet", "The store could not be reached. Please check your internet connection.");
+            }
             AvailableApps shopApps = GetAvailableShopApps();
             string vendor = ThemeManager.GetValue("Vendor");
             foreach (SmartRevitAppModel app in InstalledAppsModel.LoadedApps)
