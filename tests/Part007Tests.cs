@@ -40,8 +40,8 @@ namespace Tests
             SettingsModel.UpdateActionSetting = UpdateAction.InformingOnly;
             try
             {
-                // ReLoadMyApps cannot run under Mono: ApplicationControllers holds a WPF field. Its
-                // steps run here in its order: installed apps, shop source, then each shop app.
+                // ReLoadMyApps's steps run here in its order: installed apps, shop source, then each
+                // shop app.
                 AppsController.ReloadInstalledApps();
                 var model = new MyAppsModel { AppSource = AppStoreSource.CreateDefaultAndInit() };
                 var shop = model.GetAvailableShopApps().Apps;
