@@ -181,8 +181,7 @@ namespace Selnotia.MsiAppInstaller.Services
                                                 var assemblyFilesInAppFolder = Directory.GetFiles(appOutputFolder, fileAssemblyName, SearchOption.AllDirectories);
                                                 if (assemblyFilesInAppFolder != null && assemblyFilesInAppFolder.Length > 0)
                                                 {
-                                                    fileAssemblyName = fileAssemblyName.Substring(2, fileAssemblyName.Length - 2);
-                                                    var assemblyPath = Path.Combine(appOutputFolder, fileAssemblyName);
+                                                    var assemblyPath = Path.GetFullPath(assemblyFilesInAppFolder[0]);
                                                     session?.Log(string.Format("TOOlS4BIM DOCK : Reading app data: {0}", assemblyPath));
                                                     var appDescription = Utils.PackageReadUtils.ReadAppForDeployment(assemblyPath, session);
                                                     if (appDescription != null)
@@ -463,7 +462,7 @@ namespace Selnotia.MsiAppInstaller.Services
                 {
                     try
                     {
-                        if (AppStoreSource.UseDefaultProxy && !object.Equals(WebRequest.DefaultWebProxy.GetProxy(new Uri(appInstallerDownloadUrl)), appInstallerDownloadUrl))
+                        if (AppStoreSource.UseDefaultProxy && !object.Equals(WebRequest.DefaultWebProxy.GetProxy(new Uri(appInstallerDownloadUrl)), new Uri(appInstallerDownloadUrl)))
                         {
 
 
@@ -532,7 +531,7 @@ namespace Selnotia.MsiAppInstaller.Services
                 {
                     try
                     {
-                        if (AppStoreSource.UseDefaultProxy && !object.Equals(WebRequest.DefaultWebProxy.GetProxy(new Uri(appInstallerDownloadUrl)), appInstallerDownloadUrl))
+                        if (AppStoreSource.UseDefaultProxy && !object.Equals(WebRequest.DefaultWebProxy.GetProxy(new Uri(appInstallerDownloadUrl)), new Uri(appInstallerDownloadUrl)))
                         {
 
 
