@@ -12,9 +12,9 @@ namespace RalveDex.GeometryAnalyzer.GeometryParsers.Cuts.CutsParser
     public static class WupCutsParser
     {
         /// <summary>
-        /// The chain is clean cut, along-side cut, round hole, mortise, bird's mouth, seat cut, two
-        /// bird cuts, then the void parser. The rectangularHole and housingCut links are built but
-        /// are not reachable from the head.
+        /// The chain is clean cut, along-side cut, round hole, rectangular hole, housing cut, mortise,
+        /// bird's mouth, seat cut, two bird cuts, then the void parser. The rectangularHole and
+        /// housingCut links are reached from the round hole link.
         /// </summary>
         public static IChainedCutsParser CreateWupCutsParser()
         {
@@ -69,7 +69,7 @@ namespace RalveDex.GeometryAnalyzer.GeometryParsers.Cuts.CutsParser
             {
                 Predicate = CutsRecognizeUtils.IsPosibleRoundOpening,
                 CutParser = new RoundCutParserHundegger(),
-                Next = mortiseCut
+                Next = rectangularHole
             };
 
             IChainedCutParser alongSideCut = new ChainedParser()
