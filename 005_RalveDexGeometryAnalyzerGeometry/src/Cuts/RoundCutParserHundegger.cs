@@ -161,10 +161,19 @@ namespace RalveDex.GeometryAnalyzer.GeometryParsers.Cuts
                                                             opening.Type = CutType.RoundHole;
                                                         }
 
-                                                        // Assumes the first cut face is cylindrical; any
-                                                        // other face throws, and the catch turns that into
+                                                        // Uses the first cylindrical cut face; without one
+                                                        // the access throws, and the catch turns that into
                                                         // an empty list.
-                                                        XYZ radius = ((CylindricalFace)cut.CutFaces[0].F).get_Radius(0);
+                                                        CylindricalFace cylFace = null;
+                                                        foreach (var cutFace in cut.CutFaces)
+                                                        {
+                                                            if (cutFace.F is CylindricalFace)
+                                                            {
+                                                                cylFace = (CylindricalFace)cutFace.F;
+                                                                break;
+                                                            }
+                                                        }
+                                                        XYZ radius = cylFace.get_Radius(0);
                                                         // The length of the radius vector, e.g. a vector of
                                                         // (0.1, 0, 0) gives radius 0.1 and diameter 0.2.
                                                         opening.Radius = location.DistanceTo(location + radius);
