@@ -402,7 +402,7 @@ namespace RalveDex.Revit.SmartBrowser.CgTraderWeb
 
                   Functions.CopyFile(item.fileName, item.filePath, item.copy, ref usedFilePath, ref copied);
 
-                  if (item.copy && System.IO.File.Exists(usedFilePath))
+                  if (System.IO.File.Exists(usedFilePath))
                   {
                      Upload(Functions.ftpLink, Functions.ftpCgUser, Functions.ftpCGPass, usedFilePath, item.fileName);
                      if (item.copy && copied && System.IO.File.Exists(usedFilePath))
@@ -963,6 +963,8 @@ namespace RalveDex.Revit.SmartBrowser.CgTraderWeb
             rows.Add(row.InnerHtml);
          }
 
+         tempWebBrowser.Dispose();
+
 
 
          List<List<string>> allTables = new List<List<string>>();
@@ -1042,9 +1044,9 @@ namespace RalveDex.Revit.SmartBrowser.CgTraderWeb
 
                for (int r = 1; r < allArrayTables[t].Count; r++)
                {
-                  columns = allArrayTables[t][r].Count;
+                  int rowColumns = allArrayTables[t][r].Count;
 
-                  if (i < columns)
+                  if (i < rowColumns)
                   {
                      ParameterData oparam = new ParameterData(allArrayTables[t][r][0], allArrayTables[t][r][i], true, false);
                      otype.Parameters.Add(oparam);
