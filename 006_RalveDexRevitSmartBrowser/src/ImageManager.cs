@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Drawing;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text;
 using RalveDex.Revit.SmartBrowser.XMLDataClases;
 using System.Windows.Forms;
@@ -17,8 +18,20 @@ namespace RalveDex.Revit.SmartBrowser
     /// </summary>
     public class ImageManager
     {
+        private static readonly ConditionalWeakTable<ListViewItem, String> largeIconKeys = new ConditionalWeakTable<ListViewItem, String>();
+
+        private static void RememberImageKey(ListViewItem lvItem)
+        {
+            if (!String.IsNullOrEmpty(lvItem.ImageKey))
+            {
+                largeIconKeys.Remove(lvItem);
+                largeIconKeys.Add(lvItem, lvItem.ImageKey);
+            }
+        }
+
         /// <summary>
-        /// Only large icons use per-family thumbnails, keyed by the item text. List and detail
+        /// Only large icons use per-family thumbnails, keyed by the item's original image key, or
+        /// by the item text when none was recorded. List and detail
         /// views show image 0 for every item. In WinForms setting ImageIndex clears ImageKey, so
         /// the key is set again on each switch back to large icons.
         /// </summary>
@@ -32,12 +45,18 @@ namespace RalveDex.Revit.SmartBrowser
                     switch (listViewFiles.View)
                     {
                         case View.LargeIcon:
-                            lvItem.ImageKey = lvItem.Text;
+                            String storedKey;
+                            if (String.IsNullOrEmpty(lvItem.ImageKey))
+                            {
+                                lvItem.ImageKey = largeIconKeys.TryGetValue(lvItem, out storedKey) ? storedKey : lvItem.Text;
+                            }
                             break;
                         case View.List:
+                            RememberImageKey(lvItem);
                             lvItem.ImageIndex = 0;
                             break;
                         case View.Details:
+                            RememberImageKey(lvItem);
                             lvItem.ImageIndex = 0;
                             break;
                     }
