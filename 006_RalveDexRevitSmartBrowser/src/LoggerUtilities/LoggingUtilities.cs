@@ -70,7 +70,14 @@ namespace RalveDex.Revit.SmartBrowser.LoggerUtilities
 
         private static void OpenLogFile(Object stateInfo)
         {
-            Process.Start((string)stateInfo);
+            try
+            {
+                Process.Start((string)stateInfo);
+            }
+            catch (Exception exc)
+            {
+                MessageBox.Show("Log file show error:\n" + exc.Message, CurrentComponent.Component.DisplayName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+            }
         }
 
         /// <summary>
