@@ -524,6 +524,13 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                     string FFN = null;
                     string gFFN = null;
 
+                    GetFiles(textInput, out FFN, out gFFN);
+                    if (!string.Equals(textInput, value, StringComparison.OrdinalIgnoreCase) && System.IO.File.Exists(FFN))
+                    {
+                        MessageBoxUtilities.ShowText(Ac.Mui.Localization.GetString("messageConfiguration001", textInput), MessageBoxIcon.Exclamation);
+                        return;
+                    }
+
                     GetFiles(value, out FFN, out gFFN);
 
                     InputOutputUtilities.DeleteFile(FFN);
