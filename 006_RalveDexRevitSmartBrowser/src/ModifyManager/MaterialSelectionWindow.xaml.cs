@@ -144,6 +144,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                     if ( _openedDocument != null )
                     {
                         _openedDocument.Close(false);
+                        _openedDocument = null;
                     }
                     // A newly opened file replaces the whole list and the default selection
                     // instead of merging with the previous one.
