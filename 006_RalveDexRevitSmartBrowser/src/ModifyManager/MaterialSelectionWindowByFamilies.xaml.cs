@@ -131,7 +131,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                         var doc = DocumentUtils.FindOrOpenDocument(path, _doc.Application, out newlyOpened);
                         if ( doc != null )
                         {
-                            ExtractMaterialsAndCloseDocument(doc, !newlyOpened);
+                            ExtractMaterialsAndCloseDocument(doc, newlyOpened);
                         }
                         index++;
                         ProgressUtilities.IncrementProgressCounter(false);
@@ -187,7 +187,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                     {
                         // Merges into the existing list rather than replacing it, so materials
                         // from earlier families stay listed and the current selection is kept.
-                        ExtractMaterialsAndCloseDocument(doc, !newlyOpened);
+                        ExtractMaterialsAndCloseDocument(doc, newlyOpened);
                         AssignMaterialsForListView();
                         this.RFAFilePath = filePath;
                     }
@@ -202,7 +202,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
         /// <summary>
         /// Adds the document's materials whose names are not yet present. The first material seen
         /// under a name wins, and later ones with that name are skipped. The document is closed
-        /// without saving only when closeDocument is true and it had materials.
+        /// without saving only when closeDocument is true.
         /// </summary>
         private void ExtractMaterialsAndCloseDocument(Document doc, bool closeDocument=true)
         {
@@ -228,10 +228,10 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                         // files.
                         _materials = _materials.OrderBy(x => x.Name, new AlphanumComparatorIvariantCultureInfo<string>()).ToList();
                     }
-                    if ( closeDocument)
-                    {
-                        doc.Close(false);
-                    }
+                }
+                if ( closeDocument)
+                {
+                    doc.Close(false);
                 }
 
             }
