@@ -581,7 +581,9 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                                 // existingSavedJobsData.SavedJobs in memory, after the save above.
                                 var savedJobsDataTable = FormDataTableForSavedJobsForFormSelectItem(existingSavedJobsData);
                                 _filesDictionary[Ac.Mui.Localization.GetString("globalCaptionSavedJobs")] = savedJobsDataTable;
+                                _isLoaded = false;
                                 this.dataGrid.DataSource = savedJobsDataTable;
+                                _isLoaded = true;
                             }
                         }
                     }
