@@ -334,7 +334,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                             }
                             if (!column.Name.Equals(GlobalConstants.ColumnName_TypeName) && !column.Name.Equals(GlobalConstants.ColumnName_FamilyName) && !column.Name.Equals(GlobalConstants.ColumnName_Category))
                             {
-                                ParameterData parameterData = familyTypeInfo.typeParamsCurrent.Find(x => x.ParameterName == column.Name || x.ParameterNameGuid == column.Name);
+                                ParameterData parameterData = familyTypeInfo == null ? null : familyTypeInfo.typeParamsCurrent.Find(x => x.ParameterName == column.Name || x.ParameterNameGuid == column.Name);
                                 // A match by plain name is dropped when the data table also has a
                                 // column named by the parameter's ParameterNameGuid, so a
                                 // plain-named column does not take the state of a shared parameter
@@ -545,7 +545,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                                     row.Cells.Cell(column.Name, true).ReadOnly = true;
                                 }
                             }
-                            else
+                            else if (familyTypeInfo != null)
                             {
                                 if (column.Name.Equals(GlobalConstants.ColumnName_FamilyName))
                                 {
