@@ -194,9 +194,6 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                                                                 parameterData1.Formula = frmFormulas.ResultFormula;
 
                                                                 if (parameterData1.parameterState == null)
-                                                                    parameterData1.parameterState = new ParamInfoForModifyState();
-
-                                                                if (parameterData1.parameterState == null)
                                                                 {
                                                                     parameterData1.parameterState = new ParamInfoForModifyState();
                                                                     parameterData1.parameterState.parameterStatus = ActionStatus.AddFormula;
