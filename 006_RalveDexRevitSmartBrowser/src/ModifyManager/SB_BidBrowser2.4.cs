@@ -110,7 +110,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                     // The hidden type-info column holds the FamilyTypeInfo object for the row. A
                     // row without one is skipped.
                     var typeInfo = (FamilyTypeInfo)cell.OwningRow.Cells[GlobalConstants.ColumnName_ZALTEZACurrentFamilyTypeInfo].Value;
-                    if (typeInfo != null && typeInfo.typeParamsCurrent != null)
+                    if (defaultParameterData == null && typeInfo != null && typeInfo.typeParamsCurrent != null)
                     {
                         // ищем параметр с именем из выбранного столбца
                         foreach (var column in columns)
