@@ -177,7 +177,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                             // Only families where some but not all types were selected are marked
                             // here. Each one's table rows are refreshed after its types get their
                             // DeleteType status.
-                            if (typesForDelete1.Value.Count != familyInfos[typesForDelete1.Key].Types.Count && !deletedItemsInFamily)
+                            if (typesForDelete1.Value.Count != familyInfos[typesForDelete1.Key].Types.Count)
                             {
                                 var selectedFamilies = UserFamilies.OFamily.Where(f => f.oPath.Equals(typesForDelete1.Key));
 
