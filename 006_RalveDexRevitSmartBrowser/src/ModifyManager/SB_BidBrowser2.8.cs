@@ -610,7 +610,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                 OFamily = families
             };
             var dataTable = DataManager.BuildDataTableWithoutWorker(currentUserFamilies, allParameterDataByParameterName, this._uiApp.ActiveUIDocument.Document, FormModifyFamilies.FamilyTypesAndParameters);
-            if (this.UserFamilies.OFamily != null)
+            if (this.UserFamilies.OFamily != null && !ReferenceEquals(this.UserFamilies.OFamily, families))
             {
                 this.UserFamilies.OFamily.Clear();
             }
