@@ -104,6 +104,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
         }
 
         bool _formulaDelete = false;
+        bool _writingBackValue = false;
 
         public SB_BidBrowser2()
         {
@@ -241,9 +242,9 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
         string cellValueChanges = string.Empty;
         void dataGridView_CellValueChanged(object sender, DataGridViewCellEventArgs e)
         {
-            // Value changes made while formulas are being removed are neither logged nor
-            // converted.
-            if (_formulaDelete)
+            // Value changes made while formulas are being removed, or while a value is written
+            // back in display units below, are neither logged nor converted.
+            if (_formulaDelete || _writingBackValue)
                 return;
 
             // cellCount is 0 only between batches. The first CellValueChanged of a batch takes the
@@ -350,9 +351,17 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                             {
                                 // The value is reformatted from the API value so the cell shows it
                                 // in display units. Writing it back raises CellValueChanged again
-                                // for this cell.
+                                // for this cell, which is skipped while _writingBackValue is set.
                                 p.ParameterValue = UnitUtilities.MyUnit.ConvertFromApiToVisibleStringValue(p.ParameterApiValue, _document, p.UnitTypeByDisplayUnitType);
-                                dataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = p.ParameterValue;
+                                _writingBackValue = true;
+                                try
+                                {
+                                    dataGridView.Rows[e.RowIndex].Cells[e.ColumnIndex].Value = p.ParameterValue;
+                                }
+                                finally
+                                {
+                                    _writingBackValue = false;
+                                }
                             }
                             else
                             {
