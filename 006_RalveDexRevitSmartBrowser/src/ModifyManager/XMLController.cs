@@ -337,8 +337,7 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                     _fileNamePath.Add(Ac.Mui.Localization.GetString("comboBoxItemOriginal"), _originalFilePath);
                 }
             }
-            // GetExistingFolderAndFiles adds each backup with Dictionary.Add. That call throws if
-            // a name is already a key.
+            // GetExistingFolderAndFiles adds each backup whose name is not already a key.
             GetExistingFolderAndFiles();
 
             if (_fileNamePath != null)
@@ -376,7 +375,10 @@ namespace RalveDex.Revit.SmartBrowser.ModifyManager
                 }
                 foreach (string existingBackUp in backUpFiles)
                 {
-                    _fileNamePath.Add(Path.GetFileNameWithoutExtension(existingBackUp), existingBackUp);
+                    if (!_fileNamePath.ContainsKey(Path.GetFileNameWithoutExtension(existingBackUp)))
+                    {
+                        _fileNamePath.Add(Path.GetFileNameWithoutExtension(existingBackUp), existingBackUp);
+                    }
                 }
             }
         }
