@@ -380,8 +380,8 @@ namespace RalveDex.Revit.SmartBrowser.OleStorageRead
                             using (Image image = bitmap)
                             {
                                 // GDI+ needs its source stream for the life of the bitmap, so a
-                                // clone is returned before the stream is disposed.
-                                return image.Clone() as Image;
+                                // pixel copy is returned before the stream is disposed.
+                                return new Bitmap(image);
                             }
                         }
                     }
