@@ -45,8 +45,8 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
             {
                 CommonFunctions.CommonFunctions.GetXMLFilePathWithPermissionCheck(ref XMLFilePath);
 
-                // The handler stays attached while family files are opened in the loop. The cancel
-                // returns after a file has started, and the normal end, remove it again.
+                // The handler stays attached while family files are opened in the loop. Every cancel
+                // return and the normal end remove it again.
                 _uiApp.DialogBoxShowing += new EventHandler<DialogBoxShowingEventArgs>(UpdateFamilyManager.Application_DialogBoxShowing);
 
                 ThumbnailCreator.ThumbnailCreator thumbnailCreator = new ThumbnailCreator.ThumbnailCreator(128, 128);
@@ -136,6 +136,18 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
                             }
                         }
 
+                        _uiApp.DialogBoxShowing -= new EventHandler<DialogBoxShowingEventArgs>(UpdateFamilyManager.Application_DialogBoxShowing);
+                        if (System.IO.File.Exists(GlobalConstants.fullPathTemplateToCopy))
+                        {
+                            InputOutputUtilities.DeleteFile(GlobalConstants.fullPathTemplateToCopy);
+                        }
+                        try
+                        {
+                            thumbnailCreator.Dispose();
+                        }
+                        catch
+                        {
+                        }
                         return;
                     }
                     bool fileExit = true;
@@ -592,6 +604,13 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
                                             Progress.Hide(true);
                                         }
                                         InputOutputUtilities.DeleteFile(GlobalConstants.fullPathTemplateToCopy);
+                                        try
+                                        {
+                                            thumbnailCreator.Dispose();
+                                        }
+                                        catch
+                                        {
+                                        }
                                         return;
                                     }
 
@@ -632,6 +651,13 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
                                 {
                                     Progress.Hide(true);
                                 }
+                                try
+                                {
+                                    thumbnailCreator.Dispose();
+                                }
+                                catch
+                                {
+                                }
                                 return;
                             }
 
@@ -647,12 +673,17 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
                                     }
                                     trace_step += trace_step_increment;
                                 }
-                                catch
+                                catch (Exception erc)
                                 {
-                                    // The decrement cancels the loop's increment, so the next pass
-                                    // handles index i again instead of moving past a failed save.
-                                    i--;
-                                    continue;
+                                    // A failed checkpoint save is logged, and the entries stay in
+                                    // memory for the next save.
+                                    try
+                                    {
+                                        LoggingUtilities.WriteToLogFile(erc.Message, RfaFilePaths.ElementAt(i).ToString(), families.OFamily.Count());
+                                    }
+                                    catch
+                                    {
+                                    }
                                 }
                             }
                         }
@@ -763,12 +794,20 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
                                     Progress.Hide(true);
                                 }
                                 InputOutputUtilities.DeleteFile(GlobalConstants.fullPathTemplateToCopy);
+                                try
+                                {
+                                    thumbnailCreator.Dispose();
+                                }
+                                catch
+                                {
+                                }
                                 return;
                             }
                         }
                     }
                 }
 
+                string finalSaveError = null;
                 //serialize xml
                 try
                 {
@@ -787,7 +826,8 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
                     {
                     }
 
-                    // A failed final save is tried once more, and both failures are only logged.
+                    // A failed final save is tried once more. A second failure is logged and shown
+                    // to the user in place of the summary.
                     try
                     {
                         if (families != null && families.OFamily != null && families.OFamily.Count > 0)
@@ -797,6 +837,7 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
                     }
                     catch (Exception err)
                     {
+                        finalSaveError = err.Message;
                         try
                         {
                             LoggingUtilities.WriteToLogFile("Finished Reading RFA Files, serialization error\r\n" + err.Message, string.Empty, families.OFamily.Count());
@@ -829,7 +870,14 @@ namespace RalveDex.Revit.SmartBrowser.ParameterUtils
                     {
                     }
                 }
-                System.Windows.Forms.MessageBox.Show(families_added_count.ToString() + "/" + counter.ToString() + Localization.GetString("messageElementsWereAddedSuccessfully"), ConfigAppDomain.GetComponentDisplayName(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
+                if (finalSaveError != null)
+                {
+                    System.Windows.Forms.MessageBox.Show(String.Format(Localization.GetString("messageSaveError"), finalSaveError), ConfigAppDomain.GetComponentDisplayName(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
+                }
+                else
+                {
+                    System.Windows.Forms.MessageBox.Show(families_added_count.ToString() + "/" + counter.ToString() + Localization.GetString("messageElementsWereAddedSuccessfully"), ConfigAppDomain.GetComponentDisplayName(), System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Asterisk);
+                }
             }
         }
     }
