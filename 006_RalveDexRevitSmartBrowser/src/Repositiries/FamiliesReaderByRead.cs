@@ -54,7 +54,7 @@ namespace RalveDex.Revit.SmartBrowser.Repositiries
             XmlReaderSettings settings = new XmlReaderSettings();
             settings.IgnoreComments = true;
             settings.IgnoreWhitespace = true;
-            using (Stream stream = new FileStream(XmlFilePath, FileMode.Open))
+            using (Stream stream = new FileStream(XmlFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 using (XmlReader xmlReader = XmlReader.Create(stream, settings))
                 {
@@ -242,7 +242,7 @@ namespace RalveDex.Revit.SmartBrowser.Repositiries
         public List<string> ReadAllPngPathsFromXml(string fullPath)
         {
             List<string> PngPaths = new List<string>();
-            using (Stream stream = new FileStream(fullPath, FileMode.Open))
+            using (Stream stream = new FileStream(fullPath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
             {
                 using (XmlReader xmlReader = XmlReader.Create(stream))
                 {
