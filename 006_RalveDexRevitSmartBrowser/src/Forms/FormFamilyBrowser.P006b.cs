@@ -84,7 +84,7 @@ namespace RalveDex.Revit.SmartBrowser.Forms
             ImageManager.PopulateListView(ref _images, ref listViewFiles, list);
         }
 
-        /// <summary>Lists the families found; the search trims the types of the families it is given, so it is given a copy.</summary>
+        /// <summary>Lists the families found.</summary>
         void Search(Families families)
         {
             var request = new SearchRequestManager

@@ -59,8 +59,7 @@ namespace RalveDex.Revit.SmartBrowser.Search
 
                         if (TypesFound.Count > 0)
                         {
-                            oFamily newFamily = Families[i];
-                            newFamily.Types.Clear();
+                            oFamily newFamily = Families[i].ShallowCopy();
                             newFamily.Types = TypesFound;
                             FoundFamilies.Add(newFamily);
                         }
@@ -103,8 +102,7 @@ namespace RalveDex.Revit.SmartBrowser.Search
 
                         if (TypesFound.Count > 0)
                         {
-                            oFamily newFamily = Families[i];
-                            newFamily.Types.Clear();
+                            oFamily newFamily = Families[i].ShallowCopy();
                             newFamily.Types = TypesFound;
                             FoundFamilies.Add(newFamily);
                         }

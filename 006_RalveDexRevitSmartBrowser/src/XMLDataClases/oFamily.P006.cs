@@ -41,6 +41,12 @@ namespace RalveDex.Revit.SmartBrowser.XMLDataClases
         public bool fromWeb;
         [XmlElement(IsNullable = true)] public FamilyAndTypeInfo FamilyStatus;
 
+        /// <summary>A copy with the same field values; giving the copy other Types leaves this family's Types as they are.</summary>
+        public oFamily ShallowCopy()
+        {
+            return (oFamily)MemberwiseClone();
+        }
+
         /// <summary>The value a tree level (by its MlCode) shows for a family; null for other codes.</summary>
         public static object GetValueByFilterName(string mlCode, oFamily family)
         {
