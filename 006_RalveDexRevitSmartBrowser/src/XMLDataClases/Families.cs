@@ -461,14 +461,14 @@ namespace RalveDex.Revit.SmartBrowser.XMLDataClases
                                             // outer catch then turns the whole result into null.
                                             if (!typeInfosPaths[family.oPath].ContainsKey(type.TypeName))
                                             {
-                                                typeInfosPaths[family.oPath].Add(type.TypeName, type.Parameters);
+                                                typeInfosPaths[family.oPath].Add(type.TypeName, type.Parameters == null ? null : new List<ParameterData>(type.Parameters));
                                                 try
                                                 {
                                                     if(!CollectionUtils.IsNullOrEmptyIList(family.FamilyParameters))
                                                     {
-                                                        // The dictionary holds the type's own Parameters
-                                                        // list, not a copy, so the family-level parameters
-                                                        // are appended to that same list.
+                                                        // The dictionary holds a copy of the type's Parameters
+                                                        // list, so the family-level parameters are appended
+                                                        // to the copy only.
                                                         typeInfosPaths[family.oPath][type.TypeName].AddRange(family.FamilyParameters);
                                                     }
                                                 }
