@@ -114,7 +114,7 @@ namespace RalveDex.Revit.SmartBrowser.XMLDataClases
                 {
                     foreach (oType oType in types)
                     {
-                        ParameterData findParameter = oType.Parameters.Where(p => p.Equals(parameterData)).FirstOrDefault();
+                        ParameterData findParameter = oType.Parameters == null ? null : oType.Parameters.Where(p => p.Equals(parameterData)).FirstOrDefault();
                         if (findParameter == null)
                         {
                             includeParameter = false;
