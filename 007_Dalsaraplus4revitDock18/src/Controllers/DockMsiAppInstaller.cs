@@ -39,7 +39,7 @@ namespace Dalsara.plus4revitDock18.Controllers
 
         /// <summary>
         /// fullPathToMSI is also the fallback source of the app name when AppName is blank, in
-        /// every install method.
+        /// InstallApp. InstallApps and InstallAppsForUpdate use each app's own temp package.
         /// </summary>
         public DockMsiAppInstaller(string fullPathToMSI)
         {
@@ -280,10 +280,10 @@ namespace Dalsara.plus4revitDock18.Controllers
                     string appName = app.AppName;
                     if (string.IsNullOrWhiteSpace(appName))
                     {
-                        appName = AppInstallerFromConfig.GetAppName(fullPathToMSI);
+                        appName = AppInstallerFromConfig.GetAppName(app.InstallTempFilePath);
                     }
-                    // The version comes from each app's own temp package, while the name fallback
-                    // uses fullPathToMSI.
+                    // The version and the name fallback both come from each app's own temp
+                    // package.
                     string productVersion = AppInstallerFromConfig.GetProductVersion(app.InstallTempFilePath);
 
                     string folderDocktools = System.IO.Path.Combine(
@@ -324,11 +324,11 @@ namespace Dalsara.plus4revitDock18.Controllers
                             string appName = appDescription.AppName;
                             if (string.IsNullOrWhiteSpace(appName))
                             {
-                                appName = AppInstallerFromConfig.GetAppName(fullPathToMSI);
+                                appName = AppInstallerFromConfig.GetAppName(appDescription.InstallTempFilePath);
                             }
-                            // Outside the per-app try. A missing extraction folder throws to the
-                            // outer catch, which ends the whole method with false.
-                            string[] filesAddin = Directory.GetFiles(appDescription.InstallPathFinal, "*.addin", SearchOption.AllDirectories);
+                            // Outside the per-app try. A missing extraction folder is treated as
+                            // having no manifests, so the remaining apps are still processed.
+                            string[] filesAddin = Directory.Exists(appDescription.InstallPathFinal) ? Directory.GetFiles(appDescription.InstallPathFinal, "*.addin", SearchOption.AllDirectories) : new string[0];
                             if (filesAddin.Any())
                             {
                                 try
@@ -408,7 +408,7 @@ namespace Dalsara.plus4revitDock18.Controllers
                     string appName = app.AppName;
                     if (string.IsNullOrWhiteSpace(appName))
                     {
-                        appName = AppInstallerFromConfig.GetAppName(fullPathToMSI);
+                        appName = AppInstallerFromConfig.GetAppName(app.InstallTempFilePath);
                     }
                     string productVersion = AppInstallerFromConfig.GetProductVersion(app.InstallTempFilePath);
 
@@ -443,7 +443,7 @@ namespace Dalsara.plus4revitDock18.Controllers
                             string appName = appDescription.AppName;
                             if (string.IsNullOrWhiteSpace(appName))
                             {
-                                appName = AppInstallerFromConfig.GetAppName(fullPathToMSI);
+                                appName = AppInstallerFromConfig.GetAppName(appDescription.InstallTempFilePath);
                             }
                             if (Progress.IsShown)
                             {
@@ -470,17 +470,22 @@ namespace Dalsara.plus4revitDock18.Controllers
                                         string[] dllFoundPaths = Directory.GetFiles(dllDirectory, fileDLL, SearchOption.AllDirectories);
                                         if ((dllFoundPaths != null) && (dllFoundPaths.Length > 0))
                                         {
-                                            // Drops the first two characters of the Assembly
-                                            // value, e.g. ".\Tool.dll" becomes "Tool.dll". A value
-                                            // shorter than two characters throws. The path is then
-                                            // built from the manifest's folder, not from the match
-                                            // found above.
-                                            fileRelativePath = fileRelativePath.Substring(2, fileRelativePath.Length -2);
+                                            // Drops a leading relative prefix from the Assembly
+                                            // value, e.g. ".\Tool.dll" becomes "Tool.dll". The path
+                                            // is then built from the manifest's folder, not from
+                                            // the match found above.
+                                            if (fileRelativePath.StartsWith(".\\") || fileRelativePath.StartsWith("./"))
+                                            {
+                                                fileRelativePath = fileRelativePath.Substring(2, fileRelativePath.Length -2);
+                                            }
                                             string assemblyFile = Path.Combine(dllDirectory, fileRelativePath);
 
                                             SmartRevitAppBase revitExtension = appReaderController.ReadApp(appDescription, assemblyFile);
-                                            appRegisterController.RegisterApp(revitExtension);
-                                            outputList.Add(revitExtension);
+                                            if (revitExtension != null)
+                                            {
+                                                appRegisterController.RegisterApp(revitExtension);
+                                                outputList.Add(revitExtension);
+                                            }
                                         }
                                         else
                                         {
