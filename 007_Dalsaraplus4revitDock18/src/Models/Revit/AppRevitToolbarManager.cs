@@ -300,6 +300,8 @@ namespace Dalsara.plus4revitDock18.Models.Revit
                 {
                     Create(app);
 
+                    CommandQueueController.EnqueueTask(() =>
+                    {
                     var founds = RevitRibbonUtils.Find(this.CreatedTabName, this.CreatedPanelName, app.AppName);
 
                     if (founds != null && founds.Count > 0)
@@ -340,6 +342,7 @@ namespace Dalsara.plus4revitDock18.Models.Revit
                             }
                         }
                     }
+                    });
                 });
             }
             catch
