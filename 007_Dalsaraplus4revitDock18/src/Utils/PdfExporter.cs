@@ -26,7 +26,7 @@ namespace Dalsara.plus4revitDock18.Utils
                 {
                     // Save document
                     string fullFilePath = dlg.FileName;
-                    string filename = dlg.SafeFileName;
+                    string filename = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString() + ".xps");
                     XpsDocument Paper = new XpsDocument(filename, FileAccess.Write);
                     XpsDocumentWriter xpsdw = XpsDocument.CreateXpsDocumentWriter(Paper);
                     xpsdw.Write(doc);
