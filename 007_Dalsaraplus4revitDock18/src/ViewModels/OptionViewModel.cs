@@ -47,7 +47,7 @@ namespace Dalsara.plus4revitDock18.ViewModels
         public ObservableCollection<AppFilter> AppFilters { get; private set; }
 
         /// <summary>
-        /// Republishes the snapshot taken at load, returning listeners to the starting order.
+        /// Republishes the snapshot taken at load or last save, returning listeners to that order.
         /// </summary>
         public void Cancel()
         {
@@ -64,6 +64,7 @@ namespace Dalsara.plus4revitDock18.ViewModels
             settings.OrderMap = AppFilters.Select(f => f.ID).ToList();
 
             _settingsRepository.Save(settings);
+            _initialOrder = AppFilters.Select(f => MakeFilterCopy(f)).ToList();
         }
 
         #region OpenLicensesCommand:ICommand
@@ -118,7 +119,7 @@ namespace Dalsara.plus4revitDock18.ViewModels
         }
 
         /// <summary>
-        /// Every close publishes the initial order, including after Save.
+        /// Every close publishes the snapshot order, which after Save is the saved order.
         /// </summary>
         private void ViewClosed()
         {
