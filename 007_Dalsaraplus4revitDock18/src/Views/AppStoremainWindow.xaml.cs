@@ -616,6 +616,10 @@ namespace Dalsara.plus4revitDock18.Views
         {
             DockMsiAppInstaller.AppInstalled += AppInstalled;
             ApplicationControllers.AfterUninstall += AppUninstalled;
+            ApplicationControllers.AppsReloaded -= RefreshBindings;
+            ApplicationControllers.AppsReloaded += RefreshBindings;
+            ApplicationControllers.ActivateAppClick -= ActivateAppClick;
+            ApplicationControllers.ActivateAppClick += ActivateAppClick;
             Dalsara.plus4revitDock18.Views.Themes.ThemeManager.ApplyCurrentTheme(this);
             // Starts with no selection, which leaves the command menu empty until an app is
             // picked.
@@ -1077,10 +1081,10 @@ namespace Dalsara.plus4revitDock18.Views
         }
 
         /// <summary>
-        /// Moves each app to its saved position by swapping, visiting saved entries in ascending
-        /// index order. With saved {A:0, B:1, C:2} and list [C, A, B], A moves to 0 giving [A, C,
-        /// B], then B moves to 1 giving [A, B, C], and C is already at 2. Any exception leaves the
-        /// list in its current order.
+        /// Moves each shown app to the next position from the front by swapping, visiting saved
+        /// entries in ascending index order. With saved {A:0, B:1, C:2} and list [C, A, B], A moves
+        /// to 0 giving [A, C, B], then B moves to 1 giving [A, B, C], and C is already at 2. Any
+        /// exception leaves the list in its current order.
         /// </summary>
         private void OrderApps(IList<AppDescription> filteredApps, AppGroup group)
         {
@@ -1098,14 +1102,19 @@ namespace Dalsara.plus4revitDock18.Views
                 // Ascending order fills positions from the front, so a later swap does not move an
                 // app that has already been placed.
                 sortFilteredApps = sortFilteredApps.OrderBy(x => x.Value).ToDictionary(k => k.Key, v => v.Value);
+                int target = 0;
                 foreach (var index in sortFilteredApps)
                 {
                     // The position is looked up again on every pass because earlier swaps have
-                    // moved items. Apps with no saved entry return -1 and stay where they are.
+                    // moved items. Saved apps that are not shown return -1 and take no position.
                     int currentIndex = filteredApps.ToList().FindIndex(x => x.ID == index.Key);
-                    if (currentIndex != -1 && currentIndex != index.Value)
+                    if (currentIndex != -1)
                     {
-                        filteredApps.Swap<AppDescription>(currentIndex, index.Value);
+                        if (currentIndex != target)
+                        {
+                            filteredApps.Swap<AppDescription>(currentIndex, target);
+                        }
+                        target++;
                     }
                 }
             }
