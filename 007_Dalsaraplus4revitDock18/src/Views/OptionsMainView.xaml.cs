@@ -175,10 +175,12 @@ namespace Dalsara.plus4revitDock18.Views
             }
             catch
             {
+                this.DialogResult = false;
+                return;
             }
 
-            // This runs on every path, so the dialog closes with DialogResult true even when a
-            // question was answered No.
+            // This runs on every path that does not throw, so the dialog closes with DialogResult
+            // true even when a question was answered No.
             this.DialogResult = true;
             this.Close();
         }
