@@ -35,9 +35,14 @@ namespace Dalsara.plus4revitDock18.Views
                 // given to CreateRibbonPanel must equal the created tab's name.
                 ConfigAppDomain.SetSmartDockVendorPanelName(Ac.Mui.Localization.GetString("ribbonTabTools4Bim", "TOOLS 4 BIM"));
 
-                // Revit throws if the tab already exists. The catch then skips every button below
-                // it.
-                uiaApp.CreateRibbonTab(Ac.Mui.Localization.GetString("ribbonTabTools4Bim","TOOLS 4 BIM"));
+                // Revit throws if the tab already exists. The existing tab is then used.
+                try
+                {
+                    uiaApp.CreateRibbonTab(Ac.Mui.Localization.GetString("ribbonTabTools4Bim","TOOLS 4 BIM"));
+                }
+                catch (Autodesk.Revit.Exceptions.ArgumentException)
+                {
+                }
                 var panel = uiaApp.CreateRibbonPanel(Ac.Mui.Localization.GetString("ribbonTabTools4Bim", "TOOLS 4 BIM"), Ac.Mui.Localization.GetString("ribbonPanelTools4Bim","TOOLS 4 BIM"));
 
                 ShowHideDock = new ToggleButton();
