@@ -102,6 +102,7 @@ namespace Dalsara.plus4revitDock18.Views
             catch
             {
                 //no filter settings exist
+                _filters = filters.ToLinkedList();
             }
 
             Filters?.ForEach(f => RefreshNotification(f.Value));
@@ -300,8 +301,10 @@ namespace Dalsara.plus4revitDock18.Views
         {
             // Selection is carried over by ID because the old nodes do not belong to the new list.
             // It becomes null if the ID is gone.
-            var selectedFilterId = SelectedFilter.Value.ID;
+            var selectedFilterId = SelectedFilter?.Value.ID;
+            _filters?.ForEach(f => f.PropertyChanged -= VisibilityChanged);
             _filters = newFilters.ToLinkedList();
+            _filters.ForEach(f => f.PropertyChanged += VisibilityChanged);
             SelectedFilter = _filters.Iterate().FirstOrDefault(n => n.Value.ID == selectedFilterId);
             OnPropertyChanged(nameof(Filters));
         }
