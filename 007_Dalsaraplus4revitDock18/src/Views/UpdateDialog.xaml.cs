@@ -38,12 +38,13 @@ namespace Dalsara.plus4revitDock18.Views
             {
                 labelProgressBar.Content = Ac.Mui.Localization.GetString("messageDownloadingUpdate", "Downloading update...");
                 // The three callbacks update the dialog in order: progress, end of download, then
-                // the installer exit code. A failure to start leaves the label on "Downloading
-                // update...".
+                // the installer exit code. A failure to start shows an error and closes the dialog.
                 ApplicationControllers.DockUpdateChecker.DownloadAndInstallDockUpdate(DownloadProgressChanged, DownloadProgressCompleated, InstallCompleated);
             }
-            catch
+            catch (Exception ex)
             {
+                MessageBoxUtils.ShowErrorMessage(string.Format(Ac.Mui.Localization.GetString("messageUnexpectedError", "Unexpected error occurred:\n{0}"), ex.Message));
+                this.Close();
             }
         }
 
