@@ -193,7 +193,10 @@ namespace Dalsara.plus4revitDock18.Views.WPF
             {
                 using (var stream = response.GetResponseStream())
                 {
-                    return (Bitmap)System.Drawing.Image.FromStream(stream);
+                    using (var image = System.Drawing.Image.FromStream(stream))
+                    {
+                        return new Bitmap(image);
+                    }
                 }
             }
         }
