@@ -185,6 +185,7 @@ namespace RalveDex.Revit.Extentions.Calculate.Profile
                     IList<CompoundStructureLayer> csLayers = host_compoundStructure.GetLayers();
 
                     double layerWidthCumulative = 0;
+                    double previousLayerWidth = 0;
                     List<int> verticalLayerWidthCumulative = new List<int>();
                     if (csLayers != null)
                     {
@@ -240,9 +241,8 @@ namespace RalveDex.Revit.Extentions.Calculate.Profile
                             {
                                 // A layer that shares its position with the previous one sits
                                 // beside it, not after it, so the previous layer's width is taken
-                                // back out of the running total. This matches the previous width
-                                // only when both layers are equally wide.
-                                cumulative = -0.5 * layerWidth - (layerWidthCumulative - layerWidth) + wall.Width / 2.0;
+                                // back out of the running total.
+                                cumulative = -0.5 * layerWidth - (layerWidthCumulative - previousLayerWidth) + wall.Width / 2.0;
                             }
 
                             XYZ offsetVector1 = wall.Orientation * cumulative;
@@ -285,6 +285,7 @@ namespace RalveDex.Revit.Extentions.Calculate.Profile
                             if (isVerticial == false)
                             {
                                 layerWidthCumulative = layerWidthCumulative + layerWidth;
+                                previousLayerWidth = layerWidth;
                             }
 
                         }
