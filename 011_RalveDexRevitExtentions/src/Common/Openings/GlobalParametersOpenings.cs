@@ -162,10 +162,9 @@ namespace RalveDex.Revit.Extentions.Common.Openings
 
         /// <summary>
         /// Each name lists the parameter's localized variants separated by semicolons, so lookups
-        /// must split on ';'. This value ends in a tab character, which is part of the stored
-        /// string.
+        /// must split on ';'. Each variant must match the parameter name exactly.
         /// </summary>
-        public static string ParameterName_CutOffset = "Cut Offset;Schnittversatz;Odsunięcie Wycięcia;Зазор;컷 옵셋\t";
+        public static string ParameterName_CutOffset = "Cut Offset;Schnittversatz;Odsunięcie Wycięcia;Зазор;컷 옵셋";
         public static string ParameterName_DepthOffset = "Depth Offset";
 
         public static string ParameterName_Host = "Host";
