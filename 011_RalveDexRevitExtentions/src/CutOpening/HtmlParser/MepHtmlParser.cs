@@ -85,14 +85,22 @@ namespace RalveDex.Revit.Extentions.CutOpening.HtmlParser
             {
                 if(OpenHtmlDocument(ref fullFilePath))
                 {
-                    HtmlDocument htmlDoc = wbData.Document;
                     try
                     {
-                        // Pumps the message loop so the browser can finish loading before rows are
-                        // read; a failure here is ignored.
-                        Application.DoEvents();
+                        // Pumps the message loop until the browser has finished loading, before
+                        // rows are read; a failure here is ignored.
+                        do
+                        {
+                            Application.DoEvents();
+                        }
+                        while (wbData.ReadyState != WebBrowserReadyState.Complete);
                     }
                     catch { }
+                    HtmlDocument htmlDoc = wbData.Document;
+                    if (htmlDoc == null)
+                    {
+                        return false;
+                    }
                     HtmlElementCollection htmlTableRowElems = htmlDoc.GetElementsByTagName("tr");
                     bool htmlIsOpeningToMEPHtml = false;
                     bool htmlIsNotValid = false;
@@ -166,7 +174,11 @@ namespace RalveDex.Revit.Extentions.CutOpening.HtmlParser
                 // Declared per row so the lambda captures the current row.
                 Func<ElementPair,bool> wherePredicate = null;
 
-                // Assumes every row has enough cells; a shorter row throws here.
+                // Rows without enough cells are skipped.
+                if (row.Children.Count <= pipeColumnIndex || row.Children.Count <= hostColumnIndex)
+                {
+                    continue;
+                }
                 HtmlElement pipeColumn = row.Children[pipeColumnIndex];
                 if(pipeColumn.InnerText != null)
                 {
