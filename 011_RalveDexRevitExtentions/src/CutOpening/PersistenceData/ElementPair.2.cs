@@ -707,9 +707,15 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
                                                 (currentFamilyInstance.Location as LocationPoint).Point = temp; // positioning to cutting element location mark point
                                                 createElement.Commit();
                                             }
-                                            catch { createElement.RollBack(); }
+                                            catch { currentFamilyInstance = null; createElement.RollBack(); }
                                         }
-                                        catch { }
+                                        catch
+                                        {
+                                            if (createElement.GetStatus() == TransactionStatus.Started)
+                                            {
+                                                createElement.RollBack();
+                                            }
+                                        }
 
                                         if (currentFamilyInstance != null)
                                         {
