@@ -379,8 +379,8 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
 				try
 				{
 					//Knowing normal and location face can be defined
-					var topPlaneHostElement = PlaneUtils.NewPlane(bottomPlanarFaceOriginOfHost, fitstFaceNormal);
-					var bottomPlaneHostElement = PlaneUtils.NewPlane(bottomPlanarFaceOriginOfHost, topPlanarFaceOriginOfHost);
+					var topPlaneHostElement = PlaneUtils.NewPlane(fitstFaceNormal, topPlanarFaceOriginOfHost);
+					var bottomPlaneHostElement = PlaneUtils.NewPlane(fitstFaceNormal, bottomPlanarFaceOriginOfHost);
 
 					if (bottomPlaneHostElement != null)
 					{
@@ -427,7 +427,7 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
 							// Rotation happens before the plan and vertical distances are taken,
 							// so those distances use the rotated points.
 							RotatePointsOfIntersectionIfNormalOfPlaneIsRotated(HostElement.oElement,
-								ref l0, ref l1, bottomPlanarFaceOriginOfHost);
+								ref l0, ref l1, fitstFaceNormal);
 
 							//Horizontal distance
 							XYZ p1 = new XYZ(l0.X, l0.Y, 0);
