@@ -58,7 +58,7 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
                             // A rectangular element in a round opening takes the larger side as
                             // the diameter. Otherwise the element's actual diameter is used.
                             if (ElementForm == OpeningShape.Rectangle)
-                                Diameter = Math.Max(object_width, object_height);
+                                Diameter = Math.Max(object_width, object_height) * 2;
                             else
                                 Diameter = Dimentions.ActualDim1;
                              parD.Set(Diameter);
