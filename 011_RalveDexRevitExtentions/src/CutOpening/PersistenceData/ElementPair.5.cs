@@ -558,7 +558,7 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
                             {
                                 // When insert data was found and IFC elements are enabled, the IFC
                                 // data, IFC GUID and id are stored on the cutting element and the
-                                // method returns false. When they are disabled, it returns false
+                                // method returns true. When they are disabled, it returns false
                                 // and leaves the cutting element's IFC fields as they were.
                                 if (ElementChecker.ENABLE_IFC_ELEMENTS)
                                 {
@@ -566,7 +566,7 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
                                     oElementPair.CuttingElement.IFCElementData = elementData;
                                     oElementPair.CuttingElement.IFC_GUID = RalveDex.ElementUtils.ParameterUtils.GetParameterValueString(el, BuiltInParameter.IFC_GUID);
                                     oElementPair.CuttingElement.Id = el.Id.IntegerValue;
-                                    return retVal;
+                                    return true;
                                 }
                                 else
                                 {
@@ -574,12 +574,12 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
                                 }
                             }
                             else
-                                retVal = true;
+                                retVal = false;
                         }
                     }
                 }
                 // Reached when el does not qualify, or when it qualifies but no insert data could
-                // be built. That last case is the only one that returns true. In both cases the
+                // be built. Both cases return false. In both cases the
                 // IFC flag and data are cleared. A null Category or a null CuttingElement throws
                 // and ends in the catch with false.
                 oElementPair.CuttingElement.IsIFCElement = false;
@@ -682,7 +682,7 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
                         return true;
                     }
                     //IFC Element on the same host
-                    if (xmlOpening.CuttingElement.IsIFCElement && System.String.IsNullOrWhiteSpace(xmlOpening.CuttingElement.IFC_GUID) && xmlOpening.CuttingElement.IFC_GUID == rvtOpening.CuttingElement.IFC_GUID && xmlOpening.HostElement.Id == rvtOpening.HostElement.Id)
+                    if (xmlOpening.CuttingElement.IsIFCElement && !System.String.IsNullOrWhiteSpace(xmlOpening.CuttingElement.IFC_GUID) && xmlOpening.CuttingElement.IFC_GUID == rvtOpening.CuttingElement.IFC_GUID && xmlOpening.HostElement.Id == rvtOpening.HostElement.Id)
                     {
                         //if we found an ifc element witch match provide it
                         return true;
