@@ -115,7 +115,7 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
                 {
                     if (elementInfo.Element != null)
                     {
-                        return IsOpening(elementInfo.Element);
+                        return IsMepCurve(elementInfo.Element);
                     }
                 }
             }
