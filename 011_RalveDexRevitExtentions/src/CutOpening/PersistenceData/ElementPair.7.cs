@@ -83,7 +83,7 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
                     // NotFoundStructuralHost or Delete result ends the evaluation early and leaves
                     // earlier entries in ChangeTypes as they are.
                     List<MEPCurve> connectedElements = DamperUtils.GetStartAndEndMepCurvesForElementWith2Connectors(oElement);
-                    if (CollectionUtils.IsNullOrEmptyIList(connectedElements) && connectedElements.Count != 2)
+                    if (CollectionUtils.IsNullOrEmptyIList(connectedElements) || connectedElements.Count != 2)
                     {
                         PairStateType = ElementChangeType.NotConnected;
                     }
@@ -125,15 +125,15 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
                         ElementChangeType checkTypeChange = CheckType(docManager.CurrentProjectDocument, mappingConfig, connectedElements, ref newType);
                         if (checkTypeChange != ElementChangeType.None)
                         {
-                            if (mepCurveChangeType == ElementChangeType.InvalidChangeType || mepCurveChangeType == ElementChangeType.Delete)
+                            if (checkTypeChange == ElementChangeType.InvalidChangeType || checkTypeChange == ElementChangeType.Delete)
                             {
                                 PairStateType = checkTypeChange;
                                 return;
                             }
                             else
                             {
-                                // A Delete from CheckType's exception path lands here and is
-                                // turned into the pair state by the Delete scan below.
+                                // Any other result from CheckType is kept as one change among
+                                // several.
                                 ChangeTypes.Add(checkTypeChange);
                             }
 
@@ -632,6 +632,7 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
                                                     if (DuctAccesoryUtilities.CheckIfPipeWillStillHaveSomeDistanceAfterDamperMove(mepCurveLocation, intersectionPoint, direction, dumperHalfLength))
                                                     {
                                                         ElementTransformUtils.MoveElement(oElement.Document, oElement.Id, move);
+                                                        InsertedPoint = new XYZPoint(intersectionPoint);
                                                         if (ChangeTypes.Contains(ElementChangeType.ChangePosition))
                                                         {
                                                             ChangeTypes.Remove(ElementChangeType.ChangePosition);
