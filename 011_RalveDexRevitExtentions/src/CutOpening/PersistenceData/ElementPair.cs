@@ -562,7 +562,7 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData {
                     }
                 }
             } catch {
-
+                throw;
             }
             return result;
         }
