@@ -194,7 +194,7 @@ namespace RalveDex.Revit.SmartBrowserDock.Common.DataStructures.Filtering.Trees
         public bool NormalizeTree(FilterableTree<T> parent)
         {
             var hadToJoin = false;
-            if (parent != null)
+            if (parent != null && parent._filter != null)
             {
                 // Needs a parent with a non-null filter, so the root itself is never regrouped.
                 _filter.GetSuperFilter().Do(superFilter =>
