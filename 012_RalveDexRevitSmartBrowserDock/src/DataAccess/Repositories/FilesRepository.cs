@@ -33,9 +33,9 @@ namespace RalveDex.Revit.SmartBrowserDock.DataAccess.Repositories
 
 		public List<string> Get()
 		{
-			// The extension pattern is matched by the file system, so the returned entries are
-			// full paths.
-			return Directory.GetFiles(DirectoryPath, "*" + FileExtension).ToList();
+			// The extension pattern is matched by the file system; the returned entries are
+			// names without the folder and the extension.
+			return Directory.GetFiles(DirectoryPath, "*" + FileExtension).Select(filePath => Path.GetFileName(filePath)).Select(name => name.Substring(0, name.Length - FileExtension.Length)).ToList();
 		}
 
 		public Maybe<string> Get(string fileName)
