@@ -39,9 +39,8 @@ namespace RalveDex.Revit.SmartBrowserDock.DataAccess.Repositories
         
         public void Delete(T configuration)
         {
-            // Adds ".xml", while reads and saves use RepositoryFullPath as is, so a path that
-            // already ends in ".xml" deletes a different file.
-            var filePath = RepositoryFullPath + ".xml";
+            // Uses RepositoryFullPath as is, the same path that reads and saves use.
+            var filePath = RepositoryFullPath;
 
             if (File.Exists(filePath))
             {
