@@ -1,5 +1,6 @@
 using RalveDex.Revit.SmartBrowserDock.BusinessLogic.Model.Data;
 using Autodesk.Revit.UI;
+using Autodesk.Revit.DB;
 using System.Windows;
 
 namespace RalveDex.Revit.SmartBrowserDock.Plugin.DragAndDrop
@@ -13,7 +14,12 @@ namespace RalveDex.Revit.SmartBrowserDock.Plugin.DragAndDrop
 		{
 			// The data must be a FamilyModel, otherwise the cast throws.
 			FamilyModel familyModel = (FamilyModel)data;
-			document.Document.LoadFamily(familyModel.Path);
+			using (Transaction transaction = new Transaction(document.Document, "Load Family"))
+			{
+				transaction.Start();
+				document.Document.LoadFamily(familyModel.Path);
+				transaction.Commit();
+			}
 			MessageBox.Show("asdsadsa");
 		}
 	}
