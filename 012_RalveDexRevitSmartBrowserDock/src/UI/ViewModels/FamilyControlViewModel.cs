@@ -208,8 +208,8 @@ namespace RalveDex.Revit.SmartBrowserDock.UI.ViewModels
         private bool ValidateFamily(FamilyModel model)
         {
             // Called with a family the can-execute checks did not gate in OpenFamily, so a null
-            // model throws here rather than showing the message.
-            if (!File.Exists(model.Path))
+            // model shows the message as well.
+            if (!File.Exists(model?.Path))
             {
                 _messenger.ShowError("Family file doesn't exist anymore.");
                 return false;
