@@ -149,9 +149,9 @@ namespace RalveDex.Revit.SmartBrowserDock.UI.ViewModels
         private bool CanReadFamiles()
         {
             var isContinued = true;
-            // DirectoryInfo.Exists is false for a path that does not exist, which here only means
-            // thumbnails and 3D files are skipped.
-            if (!new DirectoryInfo(Settings.ExtraFilesLocation).Exists)
+            // Directory.Exists is false for a path that is empty, unset or does not exist, which
+            // here only means thumbnails and 3D files are skipped.
+            if (!Directory.Exists(Settings.ExtraFilesLocation))
             {
                 isContinued = this._messageService.ShowYesNoMessage("Family thumbnails and 3D DWF files will not be created,\nbecause location which you provided doesn't exist.\nWould you like to continue?");
             }
