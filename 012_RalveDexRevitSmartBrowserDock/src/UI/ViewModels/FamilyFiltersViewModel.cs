@@ -202,13 +202,18 @@ namespace RalveDex.Revit.SmartBrowserDock.UI.ViewModels
             // search runs on the old collection before it is replaced.
             ResetSearch();
             // A new collection is created for each run instead of clearing the old one.
-            this._filteredModels = new FilterableCollection<FamilyModel>();
+            var filteredModels = new FilterableCollection<FamilyModel>();
+            this._filteredModels = filteredModels;
 
             this._eventAggregator.GetEvent<FamilyLoadingStartedEvent>().Publish();
             // Filtering runs on a worker thread between the start and finish events; the tree and
             // selection are set after the await, back on the calling context.
-            await Task.Run(() => this._filteredModels.Filter(LoadFamilies(), filterFactories));
+            await Task.Run(() => filteredModels.Filter(LoadFamilies(), filterFactories));
             this._eventAggregator.GetEvent<FamilyLoadingFinishedEvent>().Publish();
+            if (!ReferenceEquals(filteredModels, this._filteredModels))
+            {
+                return;
+            }
 
             Filters = SearchTree(_filteredModels, this._searcher);
             // Take(1) selects the first top-level filter by default, or nothing when the
