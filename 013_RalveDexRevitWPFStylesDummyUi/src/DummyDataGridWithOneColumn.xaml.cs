@@ -10,6 +10,7 @@ namespace RalveDex.Revit.WPFStyles.DummyUi
 
         public DummyDataGridWithOneColumn(List<Element> elements)
         {
+            Items = elements;
             // Loads the window layout from the paired markup; must run before any control is used.
             InitializeComponent();
         }
