@@ -27,7 +27,7 @@ namespace Dalsara.plus4revitDock18.Controllers.AppStore {
                     var url = app.InstallerUrl;
                     #region proxy
                     try {
-                        if (Start.UseDefaultProxy && !Object.Equals(WebRequest.DefaultWebProxy.GetProxy(new Uri(url)), url)) {//check if a proxy needed
+                        if (Start.UseDefaultProxy && !Object.Equals(WebRequest.DefaultWebProxy.GetProxy(new Uri(url)), new Uri(url))) {//check if a proxy needed
                             var proxyAddress = WebRequest.DefaultWebProxy.GetProxy(new Uri(url));
                             var webProxy = new WebProxy(proxyAddress, false);
                             webProxy.Credentials = CredentialCache.DefaultNetworkCredentials;
@@ -144,7 +144,7 @@ namespace Dalsara.plus4revitDock18.Controllers.AppStore {
                     var url = app.InstallerUrl;
                     #region proxy
                     try {
-                        if (Start.UseDefaultProxy && !Object.Equals(WebRequest.DefaultWebProxy.GetProxy(new Uri(url)), url)) {//check if a proxy needed
+                        if (Start.UseDefaultProxy && !Object.Equals(WebRequest.DefaultWebProxy.GetProxy(new Uri(url)), new Uri(url))) {//check if a proxy needed
                             var proxyAddress = WebRequest.DefaultWebProxy.GetProxy(new Uri(url));
                             var webProxy = new WebProxy(proxyAddress, false);
                             webProxy.Credentials = CredentialCache.DefaultNetworkCredentials;
@@ -197,7 +197,7 @@ namespace Dalsara.plus4revitDock18.Controllers.AppStore {
                     var url = app.InstallerUrl;
                     #region proxy
                     try {
-                        if (Start.UseDefaultProxy && !Object.Equals(WebRequest.DefaultWebProxy.GetProxy(new Uri(url)), url)) {//check if a proxy needed
+                        if (Start.UseDefaultProxy && !Object.Equals(WebRequest.DefaultWebProxy.GetProxy(new Uri(url)), new Uri(url))) {//check if a proxy needed
                             var proxyAddress = WebRequest.DefaultWebProxy.GetProxy(new Uri(url));
                             var webProxy = new WebProxy(proxyAddress, false);
                             webProxy.Credentials = CredentialCache.DefaultNetworkCredentials;
@@ -275,7 +275,7 @@ namespace Dalsara.plus4revitDock18.Controllers.AppStore {
                 var url = app.InstallerUrl;
                 #region proxy
                 try {
-                    if (Start.UseDefaultProxy && !Object.Equals(WebRequest.DefaultWebProxy.GetProxy(new Uri(url)), url)) {//check if a proxy needed
+                    if (Start.UseDefaultProxy && !Object.Equals(WebRequest.DefaultWebProxy.GetProxy(new Uri(url)), new Uri(url))) {//check if a proxy needed
                         var proxyAddress = WebRequest.DefaultWebProxy.GetProxy(new Uri(url));
                         var webProxy = new WebProxy(proxyAddress, false);
                         webProxy.Credentials = CredentialCache.DefaultNetworkCredentials;
@@ -415,7 +415,7 @@ namespace Dalsara.plus4revitDock18.Controllers.AppStore {
                 var url = app.InstallerUrl;
                 #region proxy
                 try {
-                    if (Start.UseDefaultProxy && !Object.Equals(WebRequest.DefaultWebProxy.GetProxy(new Uri(url)), url)) {//check if a proxy needed
+                    if (Start.UseDefaultProxy && !Object.Equals(WebRequest.DefaultWebProxy.GetProxy(new Uri(url)), new Uri(url))) {//check if a proxy needed
                         var proxyAddress = WebRequest.DefaultWebProxy.GetProxy(new Uri(url));
                         var webProxy = new WebProxy(proxyAddress, false);
                         webProxy.Credentials = CredentialCache.DefaultNetworkCredentials;
