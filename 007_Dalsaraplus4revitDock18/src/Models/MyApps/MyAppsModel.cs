@@ -279,7 +279,7 @@ namespace Dalsara.plus4revitDock18.Models.MyApps
                                     // A proxy is set only when the default proxy resolves the URL
                                     // to an address other than the URL itself. Proxy errors are
                                     // ignored and the download goes ahead without one.
-                                    if (!object.Equals(WebRequest.DefaultWebProxy.GetProxy(new Uri(appInStore.IconUrl)), appInStore.IconUrl))
+                                    if (!object.Equals(WebRequest.DefaultWebProxy.GetProxy(new Uri(appInStore.IconUrl)), new Uri(appInStore.IconUrl)))
                                     {
                                         var proxyUrl = WebRequest.DefaultWebProxy.GetProxy(new Uri(appInStore.IconUrl));
                                         WebProxy proxy = new WebProxy(proxyUrl, false);
