@@ -28,16 +28,16 @@ namespace Tests
             new AppDescription { AppGUID = guid, AppShortName = shortName, AppName = name, Version = version, RevitVersion = "2018", AppCommerceType = AppCommercialType.Commercial };
 
         /// <summary>
-        /// A package holding Tool/short.addin naming ./short.dll, the dll and its .dtx description.
+        /// A package holding Tool/short.addin naming ./short.dll (or the given assembly), the dll and its .dtx description.
         /// </summary>
-        public static string Pack(string folder, AppDescription app)
+        public static string Pack(string folder, AppDescription app, string assembly = null)
         {
             Directory.CreateDirectory(folder);
             string msi = Path.Combine(folder, app.AppShortName + "_" + app.Version + ".msi");
             using (var zip = ZipFile.Open(msi, ZipArchiveMode.Create))
             {
                 Write(zip, "Property.idt", "ProductName\t" + app.AppName + "\nProductVersion\t" + app.Version + "\n");
-                Write(zip, "Tool/" + app.AppShortName + ".addin", "<RevitAddIns><AddIn Type=\"Command\"><Assembly>./" + app.AppShortName + ".dll</Assembly></AddIn></RevitAddIns>");
+                Write(zip, "Tool/" + app.AppShortName + ".addin", "<RevitAddIns><AddIn Type=\"Command\"><Assembly>" + (assembly ?? "./" + app.AppShortName + ".dll") + "</Assembly></AddIn></RevitAddIns>");
                 zip.CreateEntryFromFile(Path.Combine(Bin, "Prism.dll"), "Tool/" + app.AppShortName + ".dll");
                 string dtx = Path.Combine(Root, Guid.NewGuid() + ".dtx");
                 XmlSerializerUtils.SerializeXml(app, dtx);

@@ -46,6 +46,26 @@ namespace Tests
         }
 
         [Fact]
+        public void InstallFromFolderRegistersAnAssemblyNamedWithoutARelativePrefix()
+        {
+            string guid = Guid.NewGuid().ToString();
+            string msi = Part001Package.Pack(Path.Combine(Part001Package.Root, "plain"), Part001Package.Description(guid, "Plain", "Plain Tool", "1.0.0"), "Plain.dll");
+            try
+            {
+                AppInstallerFromConfig.InstallAppsFromFolder(new Session(), new[] { msi });
+                using (var key = Part001Package.AppKey(guid))
+                {
+                    Assert.NotNull(key);
+                    Assert.Equal("Plain.dll", key.GetValue("AssemblyName"));
+                }
+            }
+            finally
+            {
+                Part001Package.Unregister(guid);
+            }
+        }
+
+        [Fact]
         public void DistributorAddressIsSavedOnlyWhenItIsAnAbsoluteUri()
         {
             var session = new Session();
