@@ -119,6 +119,27 @@ namespace Tests
         }
 
         [Fact]
+        public void OlderWupChainReadsACrossLapFromTheTopAsAHousing()
+        {
+            var op = (MachineOperation)Assert.Single(Analyze(RalveDex.GeometryAnalyzer.GeometryParsers.Cuts.CutsParser.WupCutsParser.CreateWupCutsParser(), Profiled(new Document(), 0, 0, L, 0, L, H, 2, H, 2, 0.7, 1.5, 0.7, 1.5, H, 0, H)));
+            Assert.Equal(CutType.Housing, op.Type);
+            Assert.Equal(0.3, op.Depth, 9);
+        }
+
+        [Fact]
+        public void BtlxChainReadsABlindDrillingWhoseBottomFaceComesFirst()
+        {
+            var beam = Drilled(new Document(), false);
+            var faces = ((Solid)beam.Geometry.Single()).Faces.Cast<Face>().ToList();
+            // The planar bottom is listed before the cylinder.
+            faces.Reverse(faces.Count - 2, 2);
+            beam.Geometry = new GeometryElement(new[] { new Solid(faces) });
+            var op = (MachineOperation)Assert.Single(Analyze(BTLXCutsParser.CreateBTLXCutsParser(), beam));
+            Assert.Equal(CutType.RoundHole, op.Type);
+            Assert.Equal(R, op.Radius, 9);
+        }
+
+        [Fact]
         public void ShortWupChainReadsTheDrillingByItsCylinder()
         {
             var op = (MachineOperation)Assert.Single(Analyze(NewWup.CreateWupCutsParser1(), Drilled(new Document(), false)));
