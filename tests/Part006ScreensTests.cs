@@ -301,5 +301,63 @@ namespace Tests
                 Assert.Equal("T2", firstType);
             }
         }
+
+        [Fact]
+        public void RenamingAConfigurationToAnotherOnesNameKeepsBoth()
+        {
+            string Saved(string name) => ApplicationData.GetFileName(Path.Combine(GlobalConstants.Folder_CurrentMultiConfig, GlobalConstants.Prefix_sp_ + name + ".xml"));
+            string saved = null, afterRename = null;
+            using (var box = new Part006Sandbox(
+                (typeof(FormSelectItem), PickFirstRow),
+                Modifier(form =>
+                {
+                    var configurations = form.ConfigController;
+                    configurations.ButtonSaveAs.PerformClick();
+                    saved = File.ReadAllText(Saved("one"));
+                    configurations.ComboBoxSavedConfiguration.SelectedIndex = 0;
+                    form.bidBrowser.GenericButton.PerformClick();
+                    configurations.ButtonSaveAs.PerformClick();
+                    configurations.RenameClick();
+                    afterRename = File.ReadAllText(Saved("one"));
+                }),
+                Answer("one"),
+                Ok<SelectElementsForm>(f => { foreach (DataGridViewRow row in f.dataGridViewParameters.Rows) row.Cells[0].Value = false; }),
+                Answer("two"),
+                Answer("one")))
+            {
+                Library(box);
+                Modify(box);
+                Assert.Equal(saved, afterRename);
+                Assert.True(File.Exists(Saved("two")));
+            }
+        }
+
+        [Fact]
+        public void ChangingSeveralValuesWithUnitsAtOnceLogsOneChange()
+        {
+            int steps = 0;
+            string description = null;
+            using (var box = new Part006Sandbox(
+                (typeof(FormSelectItem), PickFirstRow),
+                Modifier(form =>
+                {
+                    var grid = form.bidBrowser;
+                    grid.dataGridView.CurrentCell = Row(grid, "A", "T1").Cells["Width"];
+                    Row(grid, "B", "T1").Cells["Width"].Selected = true;
+                    Click(grid, "menuItemChangeValue");
+                    steps = grid.steps;
+                    description = form.XmlController.XmlInformation.ModificationDescription;
+                }),
+                Answer("1500")))
+            {
+                var path = Library(box);
+                var library = Families.OpenFamiliesLibraryFromPath(path);
+                foreach (var p in library.OFamily.SelectMany(f => f.Types).SelectMany(t => t.Parameters)) p.DisplayUnitTypeParameter = DisplayUnitType.DUT_MILLIMETERS;
+                ApplicationData.SerializeXmlWithPath(library, path);
+                Modify(box);
+                Assert.Equal(1, steps);
+                Assert.Single(description.Split(new[] { "\n\n" }, StringSplitOptions.RemoveEmptyEntries));
+            }
+        }
     }
 }
