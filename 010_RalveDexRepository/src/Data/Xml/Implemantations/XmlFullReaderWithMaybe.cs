@@ -48,7 +48,7 @@ namespace RalveDex.Repository.Data.Xml.Implemantations
             T item = null;
             try
             {
-                using (var fileStream = new FileStream(filePath, System.IO.FileMode.Open))
+                using (var fileStream = new FileStream(filePath, System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.ReadWrite))
                 {
                     using (var reader = XmlReader.Create(fileStream))
                     {
