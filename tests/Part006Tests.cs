@@ -126,6 +126,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ParametersCommonToAllTypesLeaveOutOneThatATypeWithoutParametersLacks()
+        {
+            var types = new List<oType>
+            {
+                new oType { TypeName = "D900", Parameters = new List<ParameterData> { new ParameterData("Width", "0.9", false, true) } },
+                new oType { TypeName = "D1200" },
+            };
+            Assert.Empty(oType.GetAllParametersFromFamilyTypes(types, true));
+
+            types[1].Parameters = new List<ParameterData> { new ParameterData("Width", "1.2", false, true) };
+            Assert.Equal(new[] { "Width" }, oType.GetAllParametersFromFamilyTypes(types, true).Select(p => p.ParameterName));
+        }
+
+        [Fact]
         public void SubCategoryCsvRoundTripsAndAWrongHeaderIsRefused()
         {
             using (var box = new Part006Sandbox())
