@@ -72,9 +72,13 @@ namespace Tests
             // before its image is made.
             Assert.Equal(typeof(DockVisibilityController), typeof(Start).Assembly.GetType(Ribbon.ShowHideDock.ClassToStart, true));
             Assert.True(((IExternalCommandAvailability)new ButtonAlwaysAvailable()).IsCommandAvailable(new UIApplication(), new CategorySet()));
-            // The host refuses a second tab of the name, and the ribbon then makes nothing more.
-            new Ribbon().CreateRibbon(app);
-            Assert.Single(app.Panels);
+            // Where another add-in of the vendor made the tab first, the host refuses a second tab
+            // of the name, and the ribbon adds its panel to the existing tab.
+            var shared = new UIControlledApplication(new UIApplication());
+            shared.CreateRibbonTab("TOOLS 4 BIM");
+            new Ribbon().CreateRibbon(shared);
+            Assert.Equal(new[] { "TOOLS 4 BIM" }, shared.Tabs);
+            Assert.Equal("TOOLS 4 BIM", Assert.Single(shared.Panels).Tab);
         }
 
         [Fact]
