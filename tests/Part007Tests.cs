@@ -118,6 +118,36 @@ namespace Tests
         }
 
         [Fact]
+        public void BatchInstallAndUpdateOfAnUnnamedAppUseItsPackagesName()
+        {
+            string guid = Guid.NewGuid().ToString();
+            var app = Part001Package.Description(guid, "Unnamed", "Unnamed Tool", "3.0.2");
+            var update = Part001Package.Description(guid, "Unnamed", "Unnamed Tool", "3.0.3");
+            app.InstallTempFilePath = Part001Package.Pack(Path.Combine(Root, "batch"), app);
+            update.InstallTempFilePath = Part001Package.Pack(Path.Combine(Root, "batch"), update);
+            // The list names no app; the folder takes the name from each app's own package.
+            app.AppName = "";
+            update.AppName = "";
+            try
+            {
+                DockMsiAppInstaller.InstallApps(new List<AppDescription> { app });
+                using (var key = Part001Package.AppKey(guid))
+                {
+                    Assert.Equal(Path.Combine(ToolsFolder, "Unnamed Tool", "3.0.2", "Tool"), Path.GetFullPath((string)key.GetValue("AppConfiguration")));
+                }
+                DockMsiAppInstaller.InstallAppsForUpdate(new List<AppDescription> { update });
+                using (var key = Part001Package.AppKey(guid))
+                {
+                    Assert.Equal(Path.Combine(ToolsFolder, "Unnamed Tool", "3.0.3", "Tool"), Path.GetFullPath((string)key.GetValue("AppConfiguration")));
+                }
+            }
+            finally
+            {
+                Part001Package.Unregister(guid);
+            }
+        }
+
+        [Fact]
         public void ActivationTakesOnlyWellFormedKeysAndTheLicenceClientRefuses()
         {
             var aggregator = new Prism.Events.EventAggregator();
