@@ -87,6 +87,31 @@ namespace Tests
         }
 
         [Fact]
+        public void RoundOpeningInAFloorCoversTheWholeRectangularDuct()
+        {
+            var scene = new OpeningScene();
+            var doc = scene.Doc;
+            var floor = doc.Add(new Floor { Category = new Category(BuiltInCategory.OST_Floors, "Floors") });
+            var faces = Part005Beams.Box(new XYZ(0, 0, 2.5), new XYZ(10, 10, 3));
+            faces.ForEach(f => f.Reference = new Reference { ElementId = floor.Id });
+            floor.Geometry = new GeometryElement(new[] { new Solid(faces) });
+            var duct = doc.Add(new Duct { Width = 0.4, Height = 0.3, Category = new Category(BuiltInCategory.OST_DuctCurves, "Ducts"), Location = new LocationCurve { Curve = Line.CreateBound(new XYZ(5, 5, 0), new XYZ(5, 5, 5)) } });
+            var family = doc.Add(new Family { Name = Constants.Round_Face_Opening_RFA });
+            var round = doc.Add(new FamilySymbol { Name = Constants.Round_Face_Opening_SymbolName, Family = family, Category = new Category(BuiltInCategory.OST_GenericModel, "Generic Models") });
+            foreach (var name in new[] { GlobalParametersOpenings.D_ParameterName, "Cut Offset", "Depth" })
+                round.AddParameter(new Parameter(new InternalDefinition(name, BuiltInParameter.INVALID, ParameterType.Length), 0.0));
+            var pair = new ElementPair(duct, floor) { CurrentElementForm = OpeningShape.Round };
+            pair.Dimentions = DimensionsInfo.GetDimmensions(pair.CuttingElement);
+            var result = ElementChangeTypeResult.Updated;
+            var t = new Transaction(doc, "insert");
+            t.Start();
+            Assert.True(pair.InsertUpdatePair(scene.Manager, false, ref result, false));
+            t.Commit();
+
+            Assert.Equal(0.5, pair.oElement.LookupParameter(GlobalParametersOpenings.D_ParameterName).AsDouble(), 6);
+        }
+
+        [Fact]
         public void ADuctPassingBeyondTheWallsEndGetsNoOpening()
         {
             var scene = new OpeningScene();
