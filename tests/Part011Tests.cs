@@ -205,6 +205,22 @@ namespace Tests
         }
 
         [Fact]
+        public void XmlIfcPairMatchesTheModelPairByItsIfcGuidOnTheSameHost()
+        {
+            var xml = Pair("host", -2008000, "Ducts", ElementCategory.RoundDuct);
+            var model = Pair("host", -2000151, "Generic Models", ElementCategory.RoundDuct);
+            foreach (var pair in new[] { xml, model })
+            {
+                pair.CuttingElement.IsIFCElement = true;
+                pair.CuttingElement.IFC_GUID = "2O2Fr$t4X7Zf8NOew3FLOH";
+            }
+
+            Assert.True(ElementPair.IsEqualOrSubOpening(xml, model));
+            model.CuttingElement.IFC_GUID = "0M6o7Znnv7hxsbWgeu7oQq";
+            Assert.False(ElementPair.IsEqualOrSubOpening(xml, model));
+        }
+
+        [Fact]
         public void ObliqueCrossingWidensTheOpening()
         {
             ElementPair.GetWHRecalculated(0.5, 0.4, 0.4, 0, 0.2, out var width, out var height);
