@@ -112,6 +112,28 @@ namespace Tests
         }
 
         [Fact]
+        public void OpeningInABeamSitsOnItsTopFaceAndTakesTheBeamsDepth()
+        {
+            var scene = new OpeningScene();
+            var doc = scene.Doc;
+            var faces = Part005Beams.Box(new XYZ(0, -0.25, 2), new XYZ(10, 0.25, 3));
+            var beam = Part005Beams.Beam(doc, new XYZ(0, 0, 2.5), new XYZ(10, 0, 2.5), faces);
+            beam.Category = new Category(BuiltInCategory.OST_StructuralFraming, "Structural Framing");
+            faces.ForEach(f => f.Reference = new Reference { ElementId = beam.Id });
+            var duct = doc.Add(new Duct { Width = 0.4, Height = 0.3, Category = new Category(BuiltInCategory.OST_DuctCurves, "Ducts"), Location = new LocationCurve { Curve = Line.CreateBound(new XYZ(5, 0, 0), new XYZ(5, 0, 5)) } });
+            var pair = new ElementPair(duct, beam);
+            pair.Dimentions = DimensionsInfo.GetDimmensions(pair.CuttingElement);
+            var result = ElementChangeTypeResult.Updated;
+            var t = new Transaction(doc, "insert");
+            t.Start();
+            Assert.True(pair.InsertUpdatePair(scene.Manager, false, ref result, false));
+            t.Commit();
+
+            Assert.True(new XYZ(5, 0, 3).IsAlmostEqualTo(((LocationPoint)pair.oElement.Location).Point));
+            Assert.Equal(1.0, pair.oElement.LookupParameter("Depth").AsDouble(), 6);
+        }
+
+        [Fact]
         public void ADuctPassingBeyondTheWallsEndGetsNoOpening()
         {
             var scene = new OpeningScene();
