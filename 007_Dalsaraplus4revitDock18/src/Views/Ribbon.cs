@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -86,6 +87,9 @@ namespace Dalsara.plus4revitDock18.Views
 
         internal class Button
         {
+            [DllImport("gdi32.dll")]
+            private static extern bool DeleteObject(IntPtr hObject);
+
             protected RibbonButton icButton;
 
             private RibbonPanel icParentRibbonPanel;
@@ -190,9 +194,16 @@ namespace Dalsara.plus4revitDock18.Views
             {
 
                 IntPtr ip = Image.GetHbitmap();
-                System.Windows.Media.Imaging.BitmapSource convertedImage = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ip, IntPtr.Zero, System.Windows.Int32Rect.Empty,
-                                                                                             System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-                return convertedImage;
+                try
+                {
+                    System.Windows.Media.Imaging.BitmapSource convertedImage = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(ip, IntPtr.Zero, System.Windows.Int32Rect.Empty,
+                                                                                                 System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
+                    return convertedImage;
+                }
+                finally
+                {
+                    DeleteObject(ip);
+                }
             }
         }
 
