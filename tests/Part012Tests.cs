@@ -328,6 +328,23 @@ namespace Tests
         }
 
         [Fact]
+        public void OpeningAShownFamilyAfterTheLibraryChangedShowsTheMessage()
+        {
+            var manager = new Manager();
+            var messenger = new Messenger();
+            var toolbar = new FamilyControlViewModel(_events, NewSearch(), manager, messenger);
+            var list = new FamilyListMultiViewModel(_events, new FamilyModelDisplayMapper());
+            _events.GetEvent<FamilyCollectionChangedEvent>().Publish(SelectLibrary(StandardLibrary()).Get());
+            var shown = list.FilteredFamilies.First();
+
+            SelectLibrary(Library("Windows", Family("Window Tilt", Rfa("Windows/Window Tilt.rfa"), 0, "2022", "800x1200:Width=800")));
+            list.OpenFamilyCommand.Execute(shown);
+
+            Assert.Empty(manager.Calls);
+            Assert.Equal(new[] { "Family file doesn't exist anymore." }, messenger.Shown);
+        }
+
+        [Fact]
         public void ExecutorRunsOneQueuedActionPerIdlingTick()
         {
             var host = new UIApplication();
