@@ -1,6 +1,6 @@
 // Stand-in for the host program's API (Autodesk.Revit.DB): planes, arcs, faces, edges and solids as plain
 // records with real vector maths. No geometry kernel: solids are the faces they are built from, and a
-// curve meets a face only where it crosses it inside its loops (cylindrical faces: Geometry.P011.cs).
+// curve meets a face only where it crosses it inside its loops (cylindrical faces: Geometry.PlanesAndProjections.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -1,5 +1,5 @@
 // Stand-in for the host program's API (Autodesk.Revit.DB): planes, outlines, and what part 011 reads of the faces
-// and solids of Geometry.P005.cs: normals, projections, line/cylinder crossings, volume, centroid and edges of a
+// and solids of Geometry.FacesAndSolids.cs: normals, projections, line/cylinder crossings, volume, centroid and edges of a
 // solid, and extrusions. Plain vector maths only; elements carry the geometry a caller gives them (Element.Geometry).
 using System;
 using System.Collections.Generic;
