@@ -166,6 +166,7 @@ namespace Tests
             Assert.True(CommonFunctions.ValidateFormula("\"ab\\\"c\""));
             Assert.False(CommonFunctions.ValidateFormula("\"ab\"c\""));
             Assert.False(CommonFunctions.ValidateFormula("\"ab\\\""));
+            Assert.False(CommonFunctions.ValidateFormula("\""));
             Assert.True(CommonFunctions.CheckIfFileIsBackupFile("Door.0003.rfa"));
             Assert.False(CommonFunctions.CheckIfFileIsBackupFile("Door.v2.rfa"));
         }

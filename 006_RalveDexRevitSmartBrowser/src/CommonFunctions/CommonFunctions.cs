@@ -643,7 +643,7 @@ namespace RalveDex.Revit.SmartBrowser.CommonFunctions
 		/// </summary>
 		internal static bool ValidateFormula(string formula)
 		{
-			if (formula.StartsWith("\"") && formula.EndsWith("\""))
+			if (formula.Length > 1 && formula.StartsWith("\"") && formula.EndsWith("\""))
 			{
 				string testFormula = formula.Substring(1);
 				testFormula = testFormula.Substring(0, testFormula.Length - 1);
