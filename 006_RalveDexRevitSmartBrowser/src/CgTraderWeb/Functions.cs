@@ -27,7 +27,7 @@ namespace RalveDex.Revit.SmartBrowser.CgTraderWeb
    public class Functions
    {
       static string ftpLink = @"ftp://import.cgtrader.com/revit/";
-      static string httpAddress = @"http://www.cgtrader.com/";
+      static string httpAddress = @"https://www.cgtrader.com/";
 
       static string ftpCgUser = "<ftp-user>";
       static string ftpCGPass = "<ftp-password>";
