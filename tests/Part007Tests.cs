@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Dalsara.plus4revitDock18.Controllers;
 using Dalsara.plus4revitDock18.Controllers.AppStore;
 using Dalsara.plus4revitDock18.Controllers.UninstallApp;
@@ -181,6 +183,37 @@ namespace Tests
             return new MyAppsModel { AppSource = AppStoreSource.CreateDefaultAndInit() }.GetAvailableShopApps();
         }
 
+        /// <summary>
+        /// Under Mono the dock's message box, a WPF type, does not load: the first method that names it
+        /// fails as a whole, later ones only where they call it.
+        /// </summary>
+        private static void MessageBoxFailsWhereItIsCalled()
+        {
+            Record.Exception(() => ModalContentMessageBoxUtils.ShowMessage(""));
+        }
+
+        /// <summary>
+        /// Runs the callbacks posted to it on the test's thread, as the dock's window runs a download's.
+        /// </summary>
+        private class Posts : SynchronizationContext
+        {
+            private readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+
+            public override void Post(SendOrPostCallback d, object state)
+            {
+                queue.Add(() => d(state));
+            }
+
+            public void RunWhile(Func<bool> condition)
+            {
+                while (condition() && queue.TryTake(out var post, 10000))
+                {
+                    // Where a callback shows the message box, it fails under Mono.
+                    Record.Exception(post);
+                }
+            }
+        }
+
         [Fact]
         public void UnreadableShopIsReportedAndReadableShopIsNot()
         {
@@ -267,6 +300,30 @@ namespace Tests
                 DockMsiAppInstaller.AppInstalled -= onInstalled;
                 SettingsModel.AppStoreUrl = null;
                 Part001Package.Unregister(browser);
+            }
+        }
+
+        [Fact]
+        public void FailedDownloadHandsOnNoInstaller()
+        {
+            MessageBoxFailsWhereItIsCalled();
+            var app = new AppDescription { InstallerUrl = new Uri(Path.Combine(Part001Package.Bin, "Missing.msi")).AbsoluteUri };
+            string handedOn = null;
+            var downloader = new AppDownloader();
+            downloader.AppDownloaded += (downloaded, path) => handedOn = path;
+            var previous = SynchronizationContext.Current;
+            var posts = new Posts();
+            SynchronizationContext.SetSynchronizationContext(posts);
+            try
+            {
+                downloader.DownloadApp(app);
+                posts.RunWhile(() => app.AppIsBeingInstalled);
+                Assert.False(app.AppIsBeingInstalled);
+                Assert.Null(handedOn);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
             }
         }
 

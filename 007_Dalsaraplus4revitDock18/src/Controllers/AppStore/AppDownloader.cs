@@ -329,6 +329,12 @@ namespace Dalsara.plus4revitDock18.Controllers.AppStore {
             try {
                 var app = e.UserState as AppDescription;
                 app.AppIsBeingInstalled = false;
+                if (e.Error != null || e.Cancelled) {
+                    if (e.Error != null) {
+                        Utils.ModalContentMessageBoxUtils.ShowMessage(e.Error.Message);
+                    }
+                    return;
+                }
                 var tempFolder = InputOutputUtils.GetTemporaryPath();
                 var url = app.InstallerUrl;
                 var fileName = Path.GetFileName(url);
