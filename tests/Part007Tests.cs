@@ -304,6 +304,31 @@ namespace Tests
         }
 
         [Fact]
+        public void ParallelDownloadOfAMixedBatchHandsOnTheDownloadedTool()
+        {
+            MessageBoxFailsWhereItIsCalled();
+            List<AppDescription> handedOn = null;
+            var previous = SynchronizationContext.Current;
+            var posts = new Posts();
+            try
+            {
+                var shop = Shop();
+                var downloader = new AppDownloader();
+                downloader.AppsDownloaded += apps => handedOn = apps;
+                SynchronizationContext.SetSynchronizationContext(posts);
+                // The shop ships no FABWindow package.
+                downloader.DownloadApps(new List<AppDescription> { shop.FindAppByFeatureName("CutOpening"), shop.FindAppByFeatureName("FABWindow") });
+                posts.RunWhile(() => handedOn == null);
+                Assert.Equal("CutOpening", Assert.Single(handedOn).AppShortName);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(previous);
+                SettingsModel.AppStoreUrl = null;
+            }
+        }
+
+        [Fact]
         public void FailedDownloadHandsOnNoInstaller()
         {
             MessageBoxFailsWhereItIsCalled();

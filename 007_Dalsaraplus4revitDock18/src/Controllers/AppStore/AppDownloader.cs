@@ -238,7 +238,7 @@ namespace Dalsara.plus4revitDock18.Controllers.AppStore {
                         Directory.CreateDirectory(tempFolder);
                         if (Directory.Exists(tempFolder)) {
                             _appsForDownload = apps;
-                            var downloadTasks = apps.Select(url => DownloadAppTask(url, tempFolder));
+                            var downloadTasks = apps.Select(url => DownloadAppTask(url, tempFolder).ContinueWith(task => task.Status == TaskStatus.RanToCompletion ? task.Result : url));
                             var myTasks = downloadTasks.ToList();
                             var results = await Task.WhenAll(myTasks);
                             if (!CollectionUtils.IsNullOrEmptyIList(results)) {
@@ -252,6 +252,9 @@ namespace Dalsara.plus4revitDock18.Controllers.AppStore {
                                     if (AppsDownloaded != null) {
                                         AppsDownloaded(succesfullDownloaded);
                                     }
+                                }
+                                else {
+                                    Utils.ModalContentMessageBoxUtils.ShowMessage(Localization.GetString("messageAppsWereNotDownloaded", "Applications were not downloaded"));
                                 }
                             }
                         }
