@@ -353,6 +353,18 @@ namespace Tests
         }
 
         [Fact]
+        public void DownloadThatCannotStartIsReportedAndLeavesTheAppNotBeingInstalled()
+        {
+            MessageBoxFailsWhereItIsCalled();
+            var app = new AppDescription { InstallerUrl = "no address" };
+            // The error goes to the message box, which fails under Mono.
+            Assert.NotNull(Record.Exception(() => new AppDownloader().DownloadAppWitModalProgress(app)));
+            Assert.False(app.AppIsBeingInstalled);
+            Assert.NotNull(Record.Exception(() => new AppDownloader().DownloadApp(app)));
+            Assert.False(app.AppIsBeingInstalled);
+        }
+
+        [Fact]
         public void ItemButtonsHideAndShowAToolByItsGuid()
         {
             string guid = Guid.NewGuid().ToString();

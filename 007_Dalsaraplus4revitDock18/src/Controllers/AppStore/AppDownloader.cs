@@ -51,7 +51,9 @@ namespace Dalsara.plus4revitDock18.Controllers.AppStore {
                     Utils.ModalContentMessageBoxUtils.ShowDowloadProgressBar();
                 }
             }
-            catch {
+            catch (Exception ex) {
+                app.AppIsBeingInstalled = false;
+                Utils.ModalContentMessageBoxUtils.ShowMessage(ex.Message);
             }
         }
 
@@ -219,7 +221,9 @@ namespace Dalsara.plus4revitDock18.Controllers.AppStore {
                     client.DownloadFileAsync(new Uri(url), tempFolder + fileName, app);
                 }
             }
-            catch {
+            catch (Exception ex) {
+                app.AppIsBeingInstalled = false;
+                Utils.ModalContentMessageBoxUtils.ShowMessage(ex.Message);
             }
         }
 
