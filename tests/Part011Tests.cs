@@ -149,6 +149,20 @@ namespace Tests
         }
 
         [Fact]
+        public void AnExportedOpeningWhoseDuctMissesTheWallIsReportedNotInserted()
+        {
+            var scene = new OpeningScene();
+            ((LocationCurve)scene.Duct.Location).Curve = Line.CreateBound(new XYZ(12, -3, 1), new XYZ(12, 3, 1));
+            var pair = new ElementPair(scene.Duct, scene.Wall) { OpeningStatus = OpeningType.Exported };
+            pair.Dimentions = DimensionsInfo.GetDimmensions(pair.CuttingElement);
+            var result = ElementChangeTypeResult.Updated;
+            var t = new Transaction(scene.Doc, "insert");
+            t.Start();
+            Assert.False(pair.InsertUpdatePair(scene.Manager, false, ref result, false));
+            t.Commit();
+        }
+
+        [Fact]
         public void FindChangesReportsAResizedOpeningAndUndoRestoresIt()
         {
             var scene = new OpeningScene();

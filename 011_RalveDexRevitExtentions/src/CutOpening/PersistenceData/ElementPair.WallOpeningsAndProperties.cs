@@ -261,11 +261,12 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
 
             #region Size and marker
 
-            // An exported opening goes ahead even without two fresh intersection points. The code
-            // below still indexes intersectingFaces[0] and intersectingPoints[0] and [1], so those
-            // lists must already hold those items.
-            if ((intersectingPoints != null && intersectingPoints.Count == 2) ||
-                OpeningStatus == OpeningType.Exported)
+            // An exported opening also goes ahead with more than two intersection points. The code
+            // below indexes intersectingFaces[0] and intersectingPoints[0] and [1] (each point comes
+            // with its face), so with fewer than two points no opening is made and the insertion
+            // reports false.
+            if (intersectingPoints != null && (intersectingPoints.Count == 2 ||
+                (OpeningStatus == OpeningType.Exported && intersectingPoints.Count > 2)))
             {
                 //1. Получение размеров на основе точек
                 double hostThicness = GetHostThickness(uiApp);
