@@ -227,6 +227,17 @@ namespace Tests
         }
 
         [Fact]
+        public void GroupingByHostLeavesOutOnlyThePairsWithoutAHost()
+        {
+            var a = Pair("host-a", -2008000, "Ducts", ElementCategory.RoundDuct);
+            var noGuid = Pair(null, -2008000, "Ducts", ElementCategory.RoundDuct);
+
+            var byHost = ElementPair.GroupByHost(new List<ElementPair> { a, new ElementPair(), noGuid });
+            Assert.Equal(new[] { a }, byHost["host-a"]);
+            Assert.Single(byHost);
+        }
+
+        [Fact]
         public void XmlPairMatchesTheModelPairOrOneOfItsSubPairs()
         {
             var xml = Pair("host", -2008000, "Ducts", ElementCategory.RoundDuct);

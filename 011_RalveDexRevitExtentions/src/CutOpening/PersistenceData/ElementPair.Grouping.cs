@@ -101,8 +101,8 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
         }
 
         /// <summary>
-        /// Builds a pair without a host, so HostElement stays null. GroupByHost then throws on such
-        /// a pair and returns null for the whole list.
+        /// Builds a pair without a host, so HostElement stays null. GroupByHost leaves such a pair
+        /// out.
         /// </summary>
         public ElementPair(Element pipe)
             : this()
@@ -132,11 +132,12 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
             try
             {
                 // Pairs that share a host GUID end up in one list. Groups are ordered by that GUID
-                // before the dictionary is built. A null list, a pair without HostElement or a
-                // null host GUID makes this throw, and the method then returns null.
-                IOrderedEnumerable<IGrouping<string, ElementPair>> groupedByParameterOrdered = elementPairs.GroupBy(x => x.HostElement.GUID).OrderBy(g => g.Key);
-                // Empty input gives null, not an empty dictionary, unlike the other grouping
-                // methods. Callers must check for null.
+                // before the dictionary is built. Pairs without HostElement or host GUID are left
+                // out, as the other grouping methods leave out pairs without a CuttingElement. A
+                // null list makes this throw, and the method then returns null.
+                IOrderedEnumerable<IGrouping<string, ElementPair>> groupedByParameterOrdered = elementPairs.Where(x => x.HostElement != null && x.HostElement.GUID != null).GroupBy(x => x.HostElement.GUID).OrderBy(g => g.Key);
+                // Empty input, or input without any pair that has a host, gives null, not an empty
+                // dictionary, unlike the other grouping methods. Callers must check for null.
                 if (groupedByParameterOrdered != null && groupedByParameterOrdered.Count() > 0)
                     retVal = groupedByParameterOrdered.ToDictionary(g => g.Key, g => g.ToList());
             }
