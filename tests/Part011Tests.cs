@@ -184,6 +184,27 @@ namespace Tests
         }
 
         [Fact]
+        public void ResizingAnOpeningWithInstanceSizesGivesItTheWindowsWidthAndHeight()
+        {
+            var doc = new Document();
+            var window = doc.Add(new FamilyInstance());
+            window.AddParameter(RevitDocuments.BuiltIn("Width", BuiltInParameter.FAMILY_WIDTH_PARAM, ParameterType.Length, 3.0));
+            window.AddParameter(RevitDocuments.BuiltIn("Height", BuiltInParameter.FAMILY_HEIGHT_PARAM, ParameterType.Length, 4.0));
+            var opening = doc.Add(new FamilyInstance { Symbol = doc.Add(new FamilySymbol()) });
+            foreach (var bip in new[] { BuiltInParameter.CASEWORK_WIDTH, BuiltInParameter.CASEWORK_HEIGHT, BuiltInParameter.CASEWORK_DEPTH })
+                opening.AddParameter(RevitDocuments.BuiltIn(bip.ToString(), bip, ParameterType.Length, 1.0));
+            var pair = new ElementPair { CuttingElement = new CuttingElement { oElement = window }, oElement = opening, PairStateType = ElementChangeType.ChangeDimension };
+            var result = ElementChangeTypeResult.Inserted;
+            var t = new Transaction(doc, "resize");
+            t.Start();
+            Assert.True(pair.InsertUpdateStructuralOpening(new CutDocumentManager(new UIApplication(doc)), null, ref result));
+            t.Commit();
+
+            Assert.Equal(3.0, opening.get_Parameter(BuiltInParameter.CASEWORK_WIDTH).AsDouble(), 6);
+            Assert.Equal(4.0, opening.get_Parameter(BuiltInParameter.CASEWORK_HEIGHT).AsDouble(), 6);
+        }
+
+        [Fact]
         public void DeletedPairRemovesItsOpening()
         {
             var scene = new OpeningScene();

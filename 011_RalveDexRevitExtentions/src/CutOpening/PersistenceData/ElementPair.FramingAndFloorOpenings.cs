@@ -174,7 +174,7 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
 				//no matter that families are hard type dependede.
 				ParameterUtils.SetParameterValue(opening, BuiltInParameter.CASEWORK_HEIGHT, h_window_api);
 				ParameterUtils.SetParameterValue(opening, BuiltInParameter.CASEWORK_HEIGHT, h_window_api);
-				ParameterUtils.SetParameterValue(opening, BuiltInParameter.CASEWORK_WIDTH, h_window_api);
+				ParameterUtils.SetParameterValue(opening, BuiltInParameter.CASEWORK_WIDTH, w_window_api);
 				ParameterUtils.SetParameterValue(opening, BuiltInParameter.CASEWORK_DEPTH, w_window_api);
 
 				return true;
