@@ -184,6 +184,29 @@ namespace Tests
         }
 
         [Fact]
+        public void UndoingACutOffsetChangeRestoresTheDiagonalOffsetOfARoundOpeningForARectangularDuct()
+        {
+            var scene = new OpeningScene();
+            var family = scene.Doc.Add(new Family { Name = Constants.Round_Face_Opening_RFA });
+            var round = scene.Doc.Add(new FamilySymbol { Name = Constants.Round_Face_Opening_SymbolName, Family = family, Category = new Category(BuiltInCategory.OST_GenericModel, "Generic Models") });
+            foreach (var name in new[] { GlobalParametersOpenings.D_ParameterName, "Cut Offset", "Depth" })
+                round.AddParameter(new Parameter(new InternalDefinition(name, BuiltInParameter.INVALID, ParameterType.Length), 0.0));
+            var pair = new ElementPair(scene.Duct, scene.Wall) { CutOffset = 0.1, CurrentElementForm = OpeningShape.Round };
+            pair.Dimentions = DimensionsInfo.GetDimmensions(pair.CuttingElement);
+            var result = ElementChangeTypeResult.Updated;
+            var t = new Transaction(scene.Doc, "insert");
+            t.Start();
+            Assert.True(pair.InsertUpdatePair(scene.Manager, false, ref result, false));
+            var offset = pair.oElement.LookupParameter("Cut Offset");
+            offset.Set(0.5);
+            pair.FindChanges(scene.Manager, false);
+            Assert.True(pair.InsertUpdatePair(scene.Manager, true, ref result, false));
+            t.Commit();
+
+            Assert.Equal(0.1 * Math.Sqrt(2), offset.AsDouble(), 9);
+        }
+
+        [Fact]
         public void ResizingAnOpeningWithInstanceSizesGivesItTheWindowsWidthAndHeight()
         {
             var doc = new Document();

@@ -299,13 +299,15 @@ namespace RalveDex.Revit.Extentions.CutOpening.PersistenceData
                     {
                         double cutOffset = CutOffset;
 
-                        if (ElementForm == OpeningShape.Rectangle && CurrentElementForm == OpeningShape.Round)
+                        if (ElementForm == OpeningShape.Rectangle && CurrentElementForm == OpeningShape.Round && PairStateType == ElementChangeType.None)
                         {
                             // A rectangular cut fitted with a round opening needs the offset along
                             // the diagonal, offset × √2, so the circle still clears the corners:
                             // 0.1 becomes √(0.01 + 0.01) ≈ 0.141. The grown value is written back
-                            // to CutOffset, so each further call with the same two shapes
-                            // multiplies it by √2 again (0.141 becomes 0.2).
+                            // to CutOffset, which the change checks compare with the opening. So
+                            // only an insertion, whose state is already cleared to None, scales;
+                            // updates and undo run with their change state and write the stored
+                            // value as it is.
                             cutOffset = Math.Sqrt(Math.Pow(cutOffset, 2) + Math.Pow(cutOffset, 2));
                             CutOffset = cutOffset;
                         }
