@@ -61,6 +61,8 @@ namespace Tests
         }
     }
 
+    /// <summary>Shares the opening family names held in Constants with the other class of this collection.</summary>
+    [Collection("Part011Constants")]
     public class Part011OpeningPairTests
     {
         static ElementPair Pair(string hostGuid, int categoryId, string categoryName, ElementCategory category)
@@ -394,6 +396,8 @@ namespace Tests
         }
     }
 
+    /// <summary>Shares the opening family names held in Constants with the other class of this collection.</summary>
+    [Collection("Part011Constants")]
     public class Part011SettingsTests
     {
         static string NewFolder() => Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
