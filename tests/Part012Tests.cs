@@ -117,6 +117,20 @@ namespace Tests
             Assert.Equal("800", family.Types.Single().Parameters.Single().ParameterValue);
         }
 
+        [Fact]
+        public void CachedRepositoryDeletesFromStorageBeforeTheFirstGet()
+        {
+            var path = Path.Combine(_dir, "Settings.xml");
+            var repository = new CachedRepository<BrowseSettings>(new XmlFileRepositoryWithMaybe<BrowseSettings>(path, new XmlFullReaderWithMaybe<BrowseSettings>(path)), s => s.ID.ToString());
+            var settings = new BrowseSettings();
+            repository.Save(settings);
+            Assert.True(File.Exists(path));
+
+            repository.Delete(settings);
+
+            Assert.False(File.Exists(path));
+        }
+
         FamilyFiltersViewModel Filters(FilterFactoryListViewModel factories) =>
             new FamilyFiltersViewModel(factories, _events, new IFilterFactory<FamilyModel>[0], new FilterTreeSearcherFactory<FamilyModel>(), () => factories.GetSelectedFactories());
 

@@ -26,16 +26,15 @@ namespace RalveDex.Revit.SmartBrowserDock.DataAccess.Repositories
 
 		public void Delete(T item)
 		{
-			// Deletes reach the inner repository only when the item is already cached, so nothing
-			// is deleted before the first Get().
+			// A cached entry is dropped, then the delete always reaches the inner repository.
 			_cache.Do(delegate(IDictionary<string, T> c)
 			{
 				if (c.ContainsKey(_getID(item)))
 				{
 					c.Remove(_getID(item));
-					_familyRepository.Delete(item);
 				}
 			});
+			_familyRepository.Delete(item);
 		}
 
 		public List<T> Get()
