@@ -263,6 +263,19 @@ namespace Tests
             Assert.Equal("1000x2100", Assert.Single(types.Types).Name);
         }
 
+        [Fact]
+        public void FamilyFolderViewModelsStartWithDefaultSettingsOnAFirstRun()
+        {
+            Func<string, IRepositoryWithMaybe<BrowseSettings>> none = name => new XmlFileRepositoryWithMaybe<BrowseSettings>(Path.Combine(_dir, name), new XmlFullReaderWithMaybe<BrowseSettings>(Path.Combine(_dir, name)));
+            var creation = new FamilyCreationViewModel(_events, none("Creation.xml"), null, null, null, new Messenger());
+            Assert.Equal("", creation.Settings.FamiliesLocation);
+            Assert.False(creation.ReadFamiliesCommand.CanExecute(null));
+
+            var files = none("Files.xml");
+            Assert.Equal("", new FamilyFilesLocationViewModel(files).Settings.ExtraFilesLocation);
+            Assert.Single(files.Get());
+        }
+
         FileInformationMultiViewModel FileInformation(IRepository<BrowseSettingsv2> settings, Messenger messenger) =>
             new FileInformationMultiViewModel(
                 new QuickFactory<IRepositoryWithMaybe<XmlInformation>, string>(p => new XmlFileRepositoryWithMaybe<XmlInformation>(p, new XmlPartialReader<XmlInformation>(nameof(XmlInformation)))),

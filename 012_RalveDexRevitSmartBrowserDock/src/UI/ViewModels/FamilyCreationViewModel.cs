@@ -10,6 +10,7 @@ namespace RalveDex.Revit.SmartBrowserDock.UI.ViewModels
     using RalveDex.Revit.SmartBrowserDock.Common.Messaging;
     using RalveDex.Revit.SmartBrowserDock.UI.Base;
     using RalveDex.Revit.SmartBrowserDock.UI.Events;
+    using RalveDex.Revit.SmartBrowserDock.UI.Factories;
     using RalveDex.Revit.SmartBrowserDock.UI.Wrappers;
     using Autodesk.Revit.UI;
     using Prism.Events;
@@ -191,13 +192,9 @@ namespace RalveDex.Revit.SmartBrowserDock.UI.ViewModels
 
         private void LoadSettings()
         {
-            // Settings is null if the repository returns no settings, and the handler setup that
-            // follows then fails.
-            Settings = this
-                ._settingsRepository
-                .Get()
-                .Select(s => new BrowseSettingsWrapper(s))
-                .FirstOrDefault();
+            // With no stored settings, as on a first run, default settings are built and saved.
+            Settings = new BrowseSettingsWrapper(new DefaultSettingsFactory()
+                .Construct(this._settingsRepository));
         }
 
         #endregion Initialize

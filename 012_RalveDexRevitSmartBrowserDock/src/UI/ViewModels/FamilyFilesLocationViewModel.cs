@@ -5,6 +5,7 @@ namespace RalveDex.Revit.SmartBrowserDock.UI.ViewModels
     using RalveDex.Repository.Repositories.Interfaces;
     using RalveDex.Revit.SmartBrowserDock.BusinessLogic.Settings;
     using RalveDex.Revit.SmartBrowserDock.UI.Base;
+    using RalveDex.Revit.SmartBrowserDock.UI.Factories;
     using RalveDex.Revit.SmartBrowserDock.UI.Wrappers;
     using System;
     using System.Linq;
@@ -95,11 +96,9 @@ namespace RalveDex.Revit.SmartBrowserDock.UI.ViewModels
 
         private void LoadSettings()
         {
-            // Unlike the creation view model, this wraps FirstOrDefault directly, so an empty
-            // repository produces a wrapper around null rather than a null Settings.
-            Settings = new BrowseSettingsWrapper(_settingsRepository
-                .Get()
-                .FirstOrDefault());
+            // With no stored settings, as on a first run, default settings are built and saved.
+            Settings = new BrowseSettingsWrapper(new DefaultSettingsFactory()
+                .Construct(_settingsRepository));
         }
 
         #endregion Initialize
