@@ -16,7 +16,6 @@ namespace RalveDex.Revit.SmartBrowserDock.UI.ViewModels
     using Prism.Events;
     using System;
     using System.IO;
-    using System.Linq;
     using System.Windows.Forms;
 
     #endregion Imports

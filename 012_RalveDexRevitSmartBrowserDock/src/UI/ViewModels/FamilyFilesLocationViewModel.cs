@@ -8,7 +8,6 @@ namespace RalveDex.Revit.SmartBrowserDock.UI.ViewModels
     using RalveDex.Revit.SmartBrowserDock.UI.Factories;
     using RalveDex.Revit.SmartBrowserDock.UI.Wrappers;
     using System;
-    using System.Linq;
     using System.Windows.Forms;
 
     #endregion Imports
